@@ -1,0 +1,23 @@
+using UnityEngine;
+
+public class CareerJobs : MonoBehaviour {
+
+    public CareerData[] datas;
+
+    public void SetUpEnemies()
+    {
+        // Level data is picked by wave index, which must be within datas.
+        CareerData data = datas[GameManager.Instance.CareerModeWaveIndex];
+        CarFactory fac = CarFactory.GetCarFactory();
+        
+
+        for (int i = 0; i < data.Enemies.Length; i++)
+        {
+            // Empty IDs are skipped, leaving that slot's Obj unset.
+            if(string.IsNullOrEmpty(data.Enemies[i].ID)) { continue; }   
+
+            GameObject Enemy = fac.CreateEnemyCar(System.Array.Find<CareerEnemyCarData>(fac.EnemyCarDatas, p => p.ID == data.Enemies[i].ID), GameManager.Instance.careerGameMode == CareerGameMode.police, data.Enemies[i].IsScort);
+            data.Enemies[i].Obj = Enemy;
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using UnityEngine;
+
+public class CopItemSosCopter : CareerItemBase, Iinitializable
+{
+    private GameObject instance;
+    private GameObject CopterPrefab;
+
+    private InGameUIController controller;
+
+
+    void Start ()
+    {
+        CopterPrefab = CarFactory.GetCarFactory().SosCopPrefab;
+	}
+
+    public void Init()
+    {
+        controller = FindObjectOfType<InGameUIController>();
+    }
+
+    public override ItemUI.Type GetItemType()
+    {
+        return ItemUI.Type.SosCopter;
+    }
+
+    public override bool DoTasks()
+    {
+        if (Amount <= 0) { return false; }
+        // Only one helicopter at a time; a warning is shown while one exists.
+        if(instance != null)
+        {
+            controller.LastWarningTime = Time.time;
+            controller.WarningLabel.text = Localization.dictionary["HELICOPTER_WARNING"][Localization.languageIndex];
+            return false;
+        }
+
+        instance = CareerFlowManager.GetFlowManager().SpawnCopter(CopterPrefab);
+
+        Amount--;
+        // Tag is set after spawning; the finder then targets any enemy, not only unique ones.
+        instance.tag = "SOS";
+        // Make Heli Point to Enemies
+        TargetFinder finder = instance.GetComponentInChildren<TargetFinder>();
+        finder.TargetTag = "Enemy";
+        finder.Unique = false;
+        return true;
+    }
+}

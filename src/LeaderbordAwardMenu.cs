@@ -1,0 +1,7 @@
+using Newtonsoft.Json;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LeaderbordAwardMenu : MonoBehaviour
+{
+}

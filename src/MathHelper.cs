@@ -1,0 +1,292 @@
+using UnityEngine;
+using System.Text;
+
+public static class MathHelper
+{
+    /// <summary>
+    /// Reads the low 24 bits as 0xRRGGBB and drops higher bits. 0xFF8000 gives (1, 0.502, 0) with
+    /// alpha 1.
+    /// </summary>
+    public static Color IntToColor(int value)
+    {
+        int r = (value >> 16) & 255;
+        int g = (value >> 8) & 255;
+        int b = (value & 255);
+
+        return new Color((float)r / 255, (float)g / 255, (float)b / 255);
+    }
+    /// <summary>
+    /// Inverse of IntToColor, and alpha is ignored. Components outside 0..1 spill into the
+    /// neighbouring byte.
+    /// </summary>
+    public static int ColorToInt(Color color)
+    {
+        int r = Mathf.RoundToInt(color.r * 255);
+        int g = Mathf.RoundToInt(color.g * 255);
+        int b = Mathf.RoundToInt(color.b * 255);
+
+        int color32 = (r << 16) + (g << 8) + (b);
+        return color32;
+    }
+
+    /// <summary>
+    /// The do-while needs at least one pixel, because an empty image indexes -1. Given extra
+    /// colors, the result is the midpoint of both averages.
+    /// </summary>
+    public static Color GetAvgColor(Texture2D img, params Color[] colors)
+    {
+        var avg = img.GetPixels32();
+
+        int length = avg.Length;
+
+        float r = 0;
+        float g = 0;
+        float b = 0;
+
+        do
+        {
+            length--;
+
+            r += avg[length].r;
+            g += avg[length].g;
+            b += avg[length].b;
+
+        } while (length > 0);
+
+        length = avg.Length;
+
+        Color col1 = new Color32((byte)(r / length), (byte)(g / length), (byte)(b / length), 0);
+
+        if (colors.Length > 0)
+        {
+            Color col2 = GetColorsAvg(colors);
+            return (col1 + col2) * .5f;
+        }
+
+        return col1;
+    }
+
+    public static Color GetColorsAvg(params Color[] colors)
+    {
+        int length = colors.Length;
+
+        float r = 0;
+        float g = 0;
+        float b = 0;
+
+        do
+        {
+            length--;
+
+            r += colors[length].r;
+            g += colors[length].g;
+            b += colors[length].b;
+
+        } while (length > 0);
+
+        length = colors.Length;
+
+        return new Color32((byte)(r / length), (byte)(g / length), (byte)(b / length), 0);
+    }
+
+    /// <summary>
+    /// Linear remap that extrapolates outside the old range. 5 in 0..10 mapped to 100..200 gives
+    /// 150. OldMin equal to OldMax divides by zero.
+    /// </summary>
+    public static float ToNewRange(float OldValue, float OldMin, float OldMax, float NewMin, float NewMax)
+    {
+        float NewValue = (OldValue - OldMin) * (NewMax - NewMin) / (OldMax - OldMin) + NewMin;
+
+        return NewValue;
+    }
+
+    /// <summary>
+    /// 125.7 gives "02:05". Minutes are not capped, so 6000 gives "100:00".
+    /// </summary>
+    public static string FormattedTime(float seconds)
+    {
+        StringBuilder str = new StringBuilder();
+
+        int minutes = (int)seconds / 60;
+        seconds %= 60;
+        seconds = Mathf.Floor(seconds);
+
+        if (minutes < 10)
+        {
+            str.Append("0" + minutes.ToString());
+        }
+        else
+        {
+            str.Append(minutes.ToString());
+        }
+
+        str.Append(":");
+
+        if (seconds < 10f)
+        {
+            str.Append("0" + seconds.ToString());
+        }
+        else
+        {
+            str.Append(seconds.ToString());
+        }
+
+        return str.ToString();
+    }
+
+    /// <summary>
+    /// Sign of the turn from fwd to targetDir about up. Parallel vectors give 0.
+    /// </summary>
+    public static float AngleDir(Vector3 fwd, Vector3 targetDir, Vector3 up)
+    {
+        Vector3 perp = Vector3.Cross(fwd, targetDir);
+        float dir = Vector3.Dot(perp, up);
+
+        if (dir > 0f)
+        {
+            return 1.0f;
+        }
+        else if (dir < 0f)
+        {
+            return -1.0f;
+        }
+        else
+        {
+            return 0.0f;
+        }
+    }
+
+    /// <summary>
+    /// Degrees in -180..180 of the XZ vector from "to" toward "from", measured from +X toward +Z.
+    /// </summary>
+    public static float AngleXZ(Vector3 from, Vector3 to)
+    {
+        return Mathf.Atan2(from.z - to.z, from.x - to.x) * 180 / Mathf.PI;
+    }
+
+
+    public static float PerpProductXZ(Vector3 v1, Vector3 v2)
+    {
+        return PerpProduct(v1.x, v1.z, v2.x, v2.z);
+    }
+
+    public static float PerpProduct(Vector2 v1, Vector2 v2)
+    {
+        return PerpProduct(v1.x, v1.y, v2.x, v2.y);
+    }
+
+    /// <summary>
+    /// 2D cross product. It is positive when v2 lies counterclockwise of v1.
+    /// </summary>
+    public static float PerpProduct(float v1_x, float v1_y,
+                   float v2_x, float v2_y)
+    {
+        return v1_x * v2_y - v1_y * v2_x;
+    }
+
+
+    /// <summary>
+    /// Intersects two infinite lines on the XZ plane, and y is always 0. Parallel directions make b
+    /// zero, giving infinite or NaN coordinates.
+    /// </summary>
+    public static Vector3 IntersectionPointXZ(Vector3 v1Pos, Vector3 v1Dir,
+                                Vector3 v2Pos, Vector3 v2Dir)
+    {
+        Vector3 buffer;
+        buffer.x = v2Pos.x - v1Pos.x;
+        buffer.z = v2Pos.z - v1Pos.z;
+        buffer.y = 0f;
+
+        var a = PerpProductXZ(buffer, v2Dir);
+        var b = PerpProductXZ(v1Dir, v2Dir);
+
+        var t = a / b;
+        Vector3 resault;
+        resault.x = v1Pos.x + v1Dir.x * t;
+        resault.z = v1Pos.z + v1Dir.z * t;
+        resault.y = 0f;
+        return resault;
+
+    }
+
+
+    /// <summary>
+    /// Unclamped lerp. From 0 to 10, t = 1.5 gives 15.
+    /// </summary>
+    public static float LerpOverThanRange(float v0, float v1, float t)
+    {
+        return (1 - t) * v0 + t * v1;
+    }
+
+    /// <summary>
+    /// Assumes the curve rises over time 0..1 and searches only there. iterationCount must be
+    /// positive. After that many misses it returns NaN.
+    /// </summary>
+    public static float CurveBinarySearchForTime(AnimationCurve curve, float expectedValue,int iterationCount,float maxDistanceFromExpectedValue,float CurveMultipler = 1)
+    {
+        float mid;
+
+        float high = 1;
+        float low = 0;
+
+        float condition;
+        float maxValue = expectedValue + Mathf.Abs(maxDistanceFromExpectedValue);
+        float minValue = expectedValue - Mathf.Abs(maxDistanceFromExpectedValue);
+
+        do
+        {
+            mid = (high + low) *.5f;
+            condition = (curve.Evaluate(mid) * CurveMultipler);
+            if (condition <= maxValue && condition >= minValue) return mid;
+            if (condition < expectedValue)
+            {
+                low = mid;
+            }
+            else if (condition > expectedValue)
+            {
+                high = mid;
+            }
+            iterationCount--;
+        } while (iterationCount != 0);
+        Debug.LogError("Can not find Value closect is: " + condition);
+
+        return float.NaN;
+    }
+    /// <summary>
+    /// Returns the value with the largest magnitude, keeping its sign: (-5, 3) gives -5. An empty
+    /// array throws.
+    /// </summary>
+    public static float MaxValue(params float[] values)
+    {
+        float correntvalue = values[0];
+        if (values.Length > 1)
+        {
+            for (int i = 1; i < values.Length; i++)
+            {
+                if (Mathf.Abs(correntvalue) < Mathf.Abs(values[i])) correntvalue = values[i];
+            }
+        }
+        return correntvalue;
+    }
+
+    /// <summary>
+    /// Rotates about space's up by y, then its right by x, then its forward by z, applied on top of
+    /// the current world rotation.
+    /// </summary>
+    public static void RotateInOtherSpace(Transform target, float x, float y, float z, Transform space)
+    {
+        Vector3 ax = space.TransformVector(Vector3.up);
+        Vector3 ay = space.TransformVector(Vector3.right);
+        Vector3 az = space.TransformVector(Vector3.forward);
+        target.rotation = Quaternion.AngleAxis(z, az) * Quaternion.AngleAxis(x, ay) * Quaternion.AngleAxis(y, ax) * target.rotation;
+    }
+
+    public static Vector3 AbsVector(Vector3 vector3)
+    {
+        vector3.x = Mathf.Abs(vector3.x);
+        vector3.y = Mathf.Abs(vector3.y);
+        vector3.z = Mathf.Abs(vector3.z);
+        return vector3;
+    }
+
+}

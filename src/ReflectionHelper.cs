@@ -1,0 +1,25 @@
+using System;
+using System.Linq.Expressions;
+
+
+class ReflectionHelper
+{
+    /// <summary>
+    /// The body must be a member access such as () =&gt; someField. Any other expression throws
+    /// InvalidCastException.
+    /// </summary>
+    public static string GetVariableName<T>(Expression<Func<T>> expr)
+    {
+        var e = (MemberExpression)expr.Body;
+        return e.Member.Name;
+    }
+
+    public static string GetFunctionName<T>(Action<T> method)
+    {
+        return method.Method.Name;
+    }
+    internal static string GetFunctionName(Action method)
+    {
+        return method.Method.Name;
+    }
+}

@@ -1,0 +1,152 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.Linq;
+using System;
+
+namespace UIExtensions
+{
+    public class DraggablePanel : MonoBehaviour
+    {
+        public Grid.Type type;
+        public Grid PageIconsGrid;
+        public GameObject Icon;
+        public Color SelectedColor;
+        public Color UnselectedColor;
+
+        Vector3 BasePos;
+        UIScrollView view;
+        [HideInInspector]
+        public Action<GameObject> OnSeenObj = obj => { return; };
+
+        private List<UISprite> icons = new List<UISprite>();
+
+        void Awake()
+        {
+            // The world position at Awake is the reference point; pages are measured against it
+            // later.
+            BasePos = transform.position;
+            view = GetComponent<UIScrollView>();
+        }
+
+        public void Arrange()
+        {
+            Transform CurrentTransfom = null;
+            float CurrentDistance = float.PositiveInfinity;
+            // Includes inactive pages; sibling order must match the order of the icons for
+            // highlighting to line up.
+            var Pages = GetComponentsInChildren<PageUnit>(true).Select(a => a.transform).ToList();
+            float point = BasePos.x;
+
+            if (type == Grid.Type.Vertical)
+            {
+                point = BasePos.y;
+            }
+
+            // Shifts the target point to where the current momentum would come to rest, computed
+            // by GetMomentumDist.
+            point += GetMomentumDist(view.currentMomentum.magnitude, view.momentumAmount);
+
+
+            for (int i = 0; i < Pages.Count; i++)
+            {
+                var page = Pages[i];
+
+                float dist;
+
+                if (type == Grid.Type.Horizontal)
+                {
+                    dist = Mathf.Abs(page.position.x - point);
+                }
+                else
+                {
+                    dist = Mathf.Abs(page.position.y - point);
+                }
+
+                if (dist < CurrentDistance)
+                {
+                    CurrentDistance = dist;
+                    CurrentTransfom = page;
+                }
+            }
+            if (CurrentTransfom != null)
+            {
+
+                // Adds a new CenterOnScrollView every time it is called; that component does the
+                // snapping.
+                CurrentTransfom.gameObject.AddComponent<CenterOnScrollView>().SetToCenter();
+                UpdateIcons(CurrentTransfom.GetSiblingIndex());
+                OnSeenObj(CurrentTransfom.gameObject);
+            }
+        }
+
+        /// <summary>
+        /// Centers on a given page, skipping the nearest-page search.
+        /// </summary>
+        public void Arrange(Transform toShow)
+        {
+            toShow.gameObject.AddComponent<CenterOnScrollView>().SetToCenter();
+            UpdateIcons(toShow.GetSiblingIndex());
+            OnSeenObj(toShow.gameObject);
+        }
+
+        public void SetUpIcons()
+        {
+            // Rebuilds the icons from scratch, one for each PageUnit, including inactive ones.
+            PageIconsGrid.transform.ClearChildren();
+            icons.Clear();
+
+
+            var Pages = GetComponentsInChildren<PageUnit>(true).Select(a => a.transform).ToList();
+
+            for (int i = 0; i < Pages.Count; i++)
+            {
+                GameObject obj = (GameObject)Instantiate(Icon);
+
+                obj.transform.SetParent(PageIconsGrid.transform);
+
+                // Resets scale after parenting, since SetParent keeps the world scale.
+                obj.transform.localScale = Vector3.one;
+
+                icons.Add(obj.GetComponent<UISprite>());
+            }
+
+            PageIconsGrid.Reposition();
+        }
+
+        /// <summary>
+        /// Stopping distance under constant deceleration, v²/(2d), with the sign of the momentum.
+        /// For example momentum 4 and damping 2 give 16/4 = 4, and momentum -4 gives -4.
+        /// </summary>
+        float GetMomentumDist(float momentum, float damping)
+        {
+            float sign = Mathf.Sign(momentum);
+
+            // Damping of zero divides by zero and gives infinity, or NaN when the momentum is zero
+            // too.
+            float dist = (momentum * momentum) / (2 * damping);
+
+            return dist * sign;
+        }
+
+        void UpdateIcons(int index)
+        {
+            // No icons have been set up yet, so there is nothing to colour.
+            if (icons == null || icons.Count < 1)
+                return;
+
+            for (int i = 0; i < icons.Count; i++)
+            {
+                if (i == index)
+                {
+                    icons[i].color = SelectedColor;
+                }
+                else
+                {
+                    icons[i].color = UnselectedColor;
+                }
+            }
+        }
+
+    }
+
+}
