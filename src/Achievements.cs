@@ -392,7 +392,7 @@ public class Achievements:MonoBehaviour, IEzSaver
 
         // Distance tiers count only in classic traffic mode; all other counters here are checked
         // in any mode.
-        if (GameManager.Instance.gameMode == GameMode.Classic && GameManager.Instance.classicGameMode == ClassicGameMode.Traffic)
+        if (GameManager.Instance.gameMode == GameMode.Classic && GameManager.Instance.classicGameMode == ClassicGameMode.Endless)
         {
             //For Distance
             if (!data[NotificationType.Gone30Km].Got)
@@ -591,7 +591,7 @@ public class Achievements:MonoBehaviour, IEzSaver
         if (data[NotificationType.WantedPerfect] == true && GameManager.Instance.careerGameMode == CareerGameMode.wanted)
             return;
 
-        if (data[NotificationType.CopPerfect] == true && GameManager.Instance.careerGameMode == CareerGameMode.cop)
+        if (data[NotificationType.CopPerfect] == true && GameManager.Instance.careerGameMode == CareerGameMode.police)
             return;
 
         bool result = true;

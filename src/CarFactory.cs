@@ -222,7 +222,7 @@ public class CarFactory : MonoBehaviour {
 		string targetTag = "Player";
 
 
-		if(GameManager.Instance.careerGameMode == CareerGameMode.chase){
+		if(GameManager.Instance.careerGameMode == CareerGameMode.police){
 			targetTag = "Player,SOS,Copter";
 			updateOnSos = true;
 		}

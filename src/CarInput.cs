@@ -42,7 +42,7 @@ public class CarInput : MonoBehaviour
 
     void Update()
     {
-        if (GameSettings.Instance.data.steeringType == SteeringType.Accelerometer)
+        if (GameSettings.Instance.data.steeringType == SteeringType.Tilt)
         {
             // Lerp factor 1/60 * 24 = 0.4 per frame, so tilt smoothing depends on frame rate.
             accelerometerCurrntX = Mathf.Lerp(accelerometerCurrntX, Input.acceleration.x * sensitivity, Epsilon * filterSpeed);

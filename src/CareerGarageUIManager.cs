@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Reflection;
-using DigitalRubyShared;
 
 /// <summary>
 /// Garage screen controller: stocks item slots and gunner seats, sets up the player's car, and
@@ -398,7 +397,7 @@ public class CareerGarageUIManager : MonoBehaviour, IEzSaver
     /// </summary>
     public void SaveData()
     {
-        if (GameManager.Instance.careerGameMode == CareerGameMode.cop)
+        if (GameManager.Instance.careerGameMode == CareerGameMode.police)
         {
             string dataPath = "CopCareerData.data";
             this.WriteToFile((CopItemsData)data, dataPath);
@@ -445,7 +444,7 @@ public class CareerGarageUIManager : MonoBehaviour, IEzSaver
     {
         // Cop uses the cop file and type, and every other mode falls through to the wanted ones.
         string dataPath = "WantedCareerData.data";
-        if (GameManager.Instance.careerGameMode == CareerGameMode.cop)
+        if (GameManager.Instance.careerGameMode == CareerGameMode.police)
         {
             dataPath = "CopCareerData.data";
         }

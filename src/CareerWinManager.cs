@@ -143,8 +143,8 @@ public class CareerWinManager : MonoBehaviour
         if (!HasWon)
         {
             Lost = true;
-            CareerModeStats.Reset();
-            CareerModeStats.SetTimer(timer);
+            CareerModeStats.Instance.Reset();
+            CareerModeStats.Instance.SetTimer(timer);
             Invoke("LoadGameOverScene", DelayForLost);
         }
     }
@@ -576,8 +576,8 @@ public class CareerWinManager : MonoBehaviour
     {
         HasWon = true;
         ScoreManager.Instance.SaveAndResetClassicParams();
-        CareerModeStats.Reset();
-        CareerModeStats.SetCheck(0);
+        CareerModeStats.Instance.Reset();
+        CareerModeStats.Instance.SetCheck(0);
 
 
 
@@ -585,14 +585,14 @@ public class CareerWinManager : MonoBehaviour
         // sub-second remainders and exceeded time both miss it.
         if (timer.Minutes > 0 || timer.Seconds > 0)
         {
-            CareerModeStats.SetCheck(1);
+            CareerModeStats.Instance.SetCheck(1);
         }
 
         if (Player.GetComponent<Health>().health >= 50)
         {
-            CareerModeStats.SetCheck(2);
+            CareerModeStats.Instance.SetCheck(2);
         }
-        CareerModeStats.SetTimer(timer);
+        CareerModeStats.Instance.SetTimer(timer);
 
         // Win and loss both load the same results scene after DelayForLost seconds, and
         // CareerModeStats tells them apart.

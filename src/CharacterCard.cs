@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using DigitalRubyShared;
 
 /// <summary>
 /// A hire card for a gunner. Hiring it tells the manager to put the prefab on the selected seat.

@@ -228,7 +228,7 @@ public class FinalScoreMenu : MonoBehaviour
         // Career runs go back to the level selector that matches the career mode.
         if(GameManager.Instance.gameMode == GameMode.Career)
         {
-            if(GameManager.Instance.careerGameMode == CareerGameMode.CopMode)
+            if(GameManager.Instance.careerGameMode == CareerGameMode.police)
             {
                 LevelChange.LoadLevelAsync("CareerCopLevelSelector");
             }

@@ -53,7 +53,7 @@ public class GameModeMenu : MonoBehaviour
         // Cleared on any response so a failed attempt can be retried with another tap.
         GoingKnockOut = false;
 
-        if (response.StatusCode == HttpPostResponseData.ResponseStatus.Success)
+        if (response.StatusCode == System.Net.HttpStatusCode.OK)
         {
             ConnectedToInternet = true;
             var data = JsonConvert.DeserializeObject<UserIdHandler.Response>(response.Response);
@@ -65,7 +65,7 @@ public class GameModeMenu : MonoBehaviour
 
     void OnInternetResponse(HttpPostResponseData response)
     {
-        if (response.StatusCode == HttpPostResponseData.ResponseStatus.Success)
+        if (response.StatusCode == System.Net.HttpStatusCode.OK)
         {
             ConnectedToInternet = true;
             var data = JsonConvert.DeserializeObject<UserIdHandler.Response>(response.Response);

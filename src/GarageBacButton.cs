@@ -1,5 +1,4 @@
 using UnityEngine;
-using DigitalRubyShared;
 
 public class GarageBacButton : MonoBehaviour
 {
@@ -26,7 +25,7 @@ public class GarageBacButton : MonoBehaviour
     {
         ReturnMoenyForCharacters();
 
-        if (GameManager.Instance.careerGameMode == CareerGameMode.cop)
+        if (GameManager.Instance.careerGameMode == CareerGameMode.police)
         {
 
             LevelChange.LoadLevelAsync("CareerCopLevelSelector", true, false);

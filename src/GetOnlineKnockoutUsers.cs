@@ -1,5 +1,4 @@
 using UnityEngine;
-using strange.extensions.signal.impl;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 
@@ -16,7 +15,7 @@ public class GetOnlineKnockoutUsers : MonoBehaviour
 
     void showUsers(HttpPostResponseData Data)
     {
-        if (Data.StatusCode == HttpPostResponseData.ResponseStatus.Success && Title != null)
+        if (Data.StatusCode == System.Net.HttpStatusCode.OK && Title != null)
         {
             Title.enabled = true;
             var answer = JsonConvert.DeserializeObject<Dictionary<string, string>>(Data.Response);

@@ -197,7 +197,7 @@ public class InGameUIController : MonoBehaviour
             RightBrakObject.SetActive(true);
             SteerButtonObject.SetActive(true);
         }
-        else if (GameSettings.Instance.data.steeringType == SteeringType.Gyro)
+        else if (GameSettings.Instance.data.steeringType == SteeringType.Tilt)
         {
             // Gyro steering has no slider or steer buttons, so the brake moves to the left side.
             RightBrakObject.SetActive(false);

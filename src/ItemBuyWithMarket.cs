@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Soomla.Store;
-using DigitalRubyShared;
 
 public class ItemBuyWithMarket : MonoBehaviour
 {

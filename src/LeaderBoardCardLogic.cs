@@ -1,4 +1,3 @@
-using HighwayRacer.Functionalities;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -261,7 +261,7 @@ public class LeaderBoardListLogic : MonoBehaviour
     {
         // OneWay is the default for any mode other than Normal or TimeTrial.
         this.selectedMode = "OneWay";
-        if (GameManager.Instance.classicGameMode== ClassicGameMode.Normal)
+        if (GameManager.Instance.classicGameMode== ClassicGameMode.Endless)
         {
             if (GameManager.Instance.IsTowWayGame)
             {

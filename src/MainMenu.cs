@@ -1,5 +1,3 @@
-using GoogleMobileAdsExtension;
-using HighwayRacer.GooglePlay;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

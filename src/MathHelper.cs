@@ -273,7 +273,7 @@ public static class MathHelper
     /// Rotates about space's up by y, then its right by x, then its forward by z, applied on top of
     /// the current world rotation.
     /// </summary>
-    public static void RotateInOtherSpace(Transform target, float x, float y, float z, Transform space)
+    public static void RotateInOtherSpace(this Transform target, float x, float y, float z, Transform space)
     {
         Vector3 ax = space.TransformVector(Vector3.up);
         Vector3 ay = space.TransformVector(Vector3.right);

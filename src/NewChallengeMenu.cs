@@ -268,7 +268,7 @@ public class NewChallengeMenu : MonoBehaviour
             return;
         }
 
-        if (response.StatusCode == HttpPostResponseData.ResponseStatus.Success)
+        if (response.StatusCode == System.Net.HttpStatusCode.OK)
         {
             FriendsGrid.transform.ClearChildren();
             var data = JsonConvert.DeserializeObject<FriendMenu.FriendResponse<FriendMenu.FriendGetUnit>>(response.Response);
@@ -308,7 +308,7 @@ public class NewChallengeMenu : MonoBehaviour
 
     void OnGotUserID(HttpPostResponseData response)
     {
-        if (response.StatusCode == HttpPostResponseData.ResponseStatus.Success)
+        if (response.StatusCode == System.Net.HttpStatusCode.OK)
         {
             var data = JsonConvert.DeserializeObject<UserIdHandler.Response>(response.Response);
             UserManager.Instance.userProfile.UserID = data.userId;
@@ -334,7 +334,7 @@ public class NewChallengeMenu : MonoBehaviour
 
     void OnMatchCreate(HttpPostResponseData response)
     {
-        if (response.StatusCode == HttpPostResponseData.ResponseStatus.Success)
+        if (response.StatusCode == System.Net.HttpStatusCode.OK)
         {
             var data = JsonConvert.DeserializeObject<ChallengeCreatedData> (response.Response);
 

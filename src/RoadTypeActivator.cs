@@ -1,5 +1,4 @@
 using UnityEngine;
-using Semsar;
 
 public class RoadTypeActivator : MonoBehaviour
 {

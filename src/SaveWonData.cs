@@ -136,7 +136,7 @@ public class SaveWonData : MonoBehaviour, IEzSaver {
 
 		// load data
         BaseCareerItemsData data;
-        if (GameManager.Instance.careerGameMode == CareerGameMode.cop) {
+        if (GameManager.Instance.careerGameMode == CareerGameMode.police) {
             string dataFile = Append + "CopCareerData.data";
             data = EzSaverExtension.ReadFromFile<CopItemsData>(this, dataFile);
         } else {
@@ -150,7 +150,7 @@ public class SaveWonData : MonoBehaviour, IEzSaver {
 		CreditTotalLabel.text = data.Money.ToString();
 
 		// save
-		if (GameManager.Instance.careerGameMode == CareerGameMode.cop) {
+		if (GameManager.Instance.careerGameMode == CareerGameMode.police) {
 			string dataFile = Append + "CopCareerData.data";
 			EzSaverExtension.WriteToFile(this, data as CopItemsData, dataFile, false);
 		} else {
@@ -163,7 +163,7 @@ public class SaveWonData : MonoBehaviour, IEzSaver {
     }
 
     void HandleIcon () {
-        if (GameManager.Instance.careerGameMode == CareerGameMode.cop) {
+        if (GameManager.Instance.careerGameMode == CareerGameMode.police) {
             IconSpr.spriteName = CopIcon;
         } else {
             IconSpr.spriteName = WantedIcon;

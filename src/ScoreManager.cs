@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Prime31.ZestKit;
 using Soomla;
 using Soomla.Store;
 

@@ -117,7 +117,7 @@ public class SettingMenu : MonoBehaviour
 			if (soundSources[i])
 			{
 				// SFX sources follow SoundLevel; every other type follows MusicLevel.
-				if (soundSources[i].type == AudioType.SFX)
+				if (soundSources[i].type == AudioSourceType.Sound)
 				{
 					soundSources[i].SetVolume(GameSettings.Instance.data.SoundLevel);
 				}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using strange.extensions.signal.impl;
 
 /// <summary>
 /// Cycles through a fixed list of option values and reports the chosen one to the challenge menu.

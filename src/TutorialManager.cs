@@ -151,7 +151,7 @@ public class TutorialManager : MonoBehaviour {
 		if (Application.platform == RuntimePlatform.Android)
         {
             // if it is on gas auto accllration mode,
-            if (GameSettings.Instance.data.accerationType == GameSettingsData.EAccelerationType.Auto)
+            if (GameSettings.Instance.data.accerationType == AccelerationType.Auto)
             {
                 // check with two fingurs
                 if (usingNitro && Input.touchCount >= 2)

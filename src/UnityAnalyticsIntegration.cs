@@ -65,7 +65,7 @@ public class UnityAnalyticsIntegration : MonoBehaviour
 		if (CurrentItem !=null)
 		{
 			ConvertedPriceICRR  = Convert.ToDecimal(CurrentItem.PriceAfterDiscount);
-			if (CarsDataCollection.Region == ServerRegion.Iran)
+			if (CarsDataCollection.Region == ZenvoTor.Region.Iran)
 			{
 				ConvertedPriceICRR *= 10;
 			}

@@ -55,7 +55,7 @@ public class UserCarBlinkTillEmptySpace : MonoBehaviour
 
         // On Low quality, renderers with QualityActiveSelf are never toggled, so they keep
         // whatever state the quality setting gave them.
-        if (GameSettings.Instance.data.qulityType == QulityType.Low)
+        if (GameSettings.Instance.data.qulityType == QualityType.Good)
         {
             for (int i = 0; i < myRenders.Length; i++)
             {
@@ -97,7 +97,7 @@ public class UserCarBlinkTillEmptySpace : MonoBehaviour
             yield break;
 
 
-        if (GameSettings.Instance.data.qulityType == QulityType.Low)
+        if (GameSettings.Instance.data.qulityType == QualityType.Good)
         {
             for (int i = 0; i < myRenders.Length; i++)
             {
@@ -130,7 +130,7 @@ public class UserCarBlinkTillEmptySpace : MonoBehaviour
         while (true)
         {
 
-            if (GameSettings.Instance.data.qulityType == QulityType.Low)
+            if (GameSettings.Instance.data.qulityType == QualityType.Good)
             {
                 for (int i = 0; i < myRenders.Length; i++)
                 {

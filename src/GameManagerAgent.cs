@@ -1,0 +1,80 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Helpers for career enemies: switching them in and out of play, and making their health bar
+/// and off-screen position indicator.
+/// </summary>
+public class GameManagerAgent : MonoBehaviour
+{
+    static GameManagerAgent instance;
+
+    /// <summary>
+    /// Turns the enemy's CarMove and AI off or on after delay seconds; the object stays active.
+    /// </summary>
+    public static void SetEnemyAdtiveState(GameObject enemy, bool state, float delay = 0)
+    {
+        if (delay > 0)
+        {
+            if (instance == null)
+            {
+                instance = new GameObject("GameManagerAgent").AddComponent<GameManagerAgent>();
+            }
+            instance.StartCoroutine(SetLater(enemy, state, delay));
+            return;
+        }
+        CarMove move = enemy.GetComponent<CarMove>();
+        if (move != null)
+            move.enabled = state;
+        DozdMoveMentAI ai = enemy.GetComponent<DozdMoveMentAI>();
+        if (ai != null)
+            ai.enabled = state;
+    }
+
+    static IEnumerator SetLater(GameObject enemy, bool state, float delay)
+    {
+        yield return new WaitForSeconds(delay);
+        if (enemy != null)
+            SetEnemyAdtiveState(enemy, state);
+    }
+
+    public static EnemyHealthBar CreateHealthBarForObject(EnemyHealth health)
+    {
+        GameObject obj = new GameObject("HealthBar");
+        obj.transform.SetParent(health.transform);
+        obj.transform.localPosition = Vector3.up * 2;
+        obj.AddComponent<Slider>();
+        EnemyHealthBar bar = obj.AddComponent<EnemyHealthBar>();
+        bar.health = health;
+        return bar;
+    }
+
+    /// <summary>
+    /// Builds the indicator under the UI root: its sprite, the distance label as first child and
+    /// the two gradient sprites whose colours SetTweenColors sets.
+    /// </summary>
+    public static PosIndicator CreatePositionIndicatorForObject(Transform target)
+    {
+        GameObject obj = new GameObject("PosIndicator");
+        UIRoot root = FindObjectOfType<UIRoot>();
+        if (root != null)
+            obj.transform.SetParent(root.transform);
+        obj.AddComponent<UISprite>();
+        new GameObject("Distance").AddComponent<UILabel>().transform.SetParent(obj.transform);
+        PosIndicator pos = obj.AddComponent<PosIndicator>();
+        pos.GradientSprUp = CreateGradient(obj.transform, "GradientUp");
+        pos.GradientSprDown = CreateGradient(obj.transform, "GradientDown");
+        pos.Me = target;
+        return pos;
+    }
+
+    static GameObject CreateGradient(Transform parent, string name)
+    {
+        GameObject obj = new GameObject(name);
+        obj.transform.SetParent(parent);
+        obj.AddComponent<UISprite>();
+        obj.AddComponent<TweenColor>();
+        return obj;
+    }
+}

@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts from an empty engine, a server stand-in without replies and the services'
+// refusing defaults. All tests share one data folder, as the game keeps its save paths.
+public abstract class GameTest : IDisposable
+{
+    static GameTest()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+        foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+        {
+            if (type.ContainsGenericParameters)
+                continue;
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (!field.IsLiteral && !field.IsInitOnly)
+                    InitialStatics.Add(new KeyValuePair<FieldInfo, object>(field, field.GetValue(null)));
+            }
+        }
+    }
+
+    protected GameTest()
+    {
+        Engine.Reset();
+        NewSession();
+        GameServer.Start();
+        GameServer.Clear();
+        Device.Reset();
+        Android.Clear();
+        Store.Reset();
+        Ads.Reset();
+        GooglePlay.Reset();
+        Records.Reset();
+        Android.Answers["GetInternalDir"] = Application.persistentDataPath;
+    }
+
+    // The game's static fields as a fresh process has them, taken before any test runs.
+    static readonly List<KeyValuePair<FieldInfo, object>> InitialStatics = new List<KeyValuePair<FieldInfo, object>>();
+
+    // What a restart of the game's process does to its own static state.
+    protected static void NewSession()
+    {
+        foreach (KeyValuePair<FieldInfo, object> field in InitialStatics)
+            field.Key.SetValue(null, field.Value);
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+    }
+
+    protected static void Frames(int count, float seconds = 1 / 30f)
+    {
+        for (int i = 0; i < count; i++)
+            Engine.Frame(seconds);
+    }
+
+    // Runs frames until done() holds; the game's save workers run on their own threads meanwhile.
+    protected static bool RunUntil(Func<bool> done, int maxFrames = 900)
+    {
+        for (int i = 0; i < maxFrames; i++)
+        {
+            if (done())
+                return true;
+            Engine.Frame(1 / 30f);
+            Thread.Sleep(1);
+        }
+        return done();
+    }
+
+    protected static int Sent(string route)
+    {
+        return GameServer.Requests.FindAll(r => r.Route == route).Count;
+    }
+}
