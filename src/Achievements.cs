@@ -727,6 +727,15 @@ public class Achievements:MonoBehaviour, IEzSaver
     #endregion
 
     #region CloseTakeAmount
+	/// <summary>
+	/// Each load of the race level, TestLevel, starts the race's counts on the player's car.
+	/// </summary>
+	void OnLevelWasLoaded(int level)
+	{
+		if (Application.loadedLevelName == "TestLevel")
+			OnGameLevelLoaded();
+	}
+
     /// <summary>
     /// Unregistering before registering keeps a single OnCollision subscription across level
     /// reloads. Throws if the scene has no CollisionListener or no object tagged Player.

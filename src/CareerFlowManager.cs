@@ -81,6 +81,7 @@ public class CareerFlowManager : MonoBehaviour
     float CurrentEnemyWholeHealth;
     int MaxHelicopterCount;
     int CurrentCopterCount;
+    int MotorsDestroyed;
 
     bool Lost;
 
@@ -183,6 +184,12 @@ public class CareerFlowManager : MonoBehaviour
         IndexToDuty = new Dictionary<TaskStatues, int>();
         CheckWinInit();
         GenerateStartUpObj();
+        // The items the garage put on the car get their buttons in the race HUD.
+        CareerItemsInGameManager items = Player.GetComponent<CareerItemsInGameManager>();
+        if (items != null)
+        {
+            items.Init();
+        }
     }
 
     /// <summary>
@@ -573,11 +580,18 @@ public class CareerFlowManager : MonoBehaviour
         CurrentEnemyWholeHealth = EnemyUntouched * 100;
         MinDistWithEnemy = float.PositiveInfinity;
         MaxDistanceWithEnemy = 0f;
+        MotorsDestroyed = 0;
         for (int i = 0; i < enemies.Length; i++)
         {
 
             if (enemies[i] == null) continue;
             CarMove move = enemies[i].GetComponent<CarMove>();
+            // Motors are enemy cars whose AI type is Motor; one at zero health counts as destroyed.
+            DozdMoveMentAI ai = enemies[i].GetComponent<DozdMoveMentAI>();
+            if (ai != null && ai.type == EnemyVehichleData.Type.Motor && enemies[i].GetComponent<EnemyHealth>().Health <= 0)
+            {
+                MotorsDestroyed++;
+            }
 
             // Disabled enemies, whether not yet activated or knocked out, affect neither distance,
             // count nor health.
@@ -701,6 +715,20 @@ public class CareerFlowManager : MonoBehaviour
                     {
                         int index = IndexToDuty[TaskValues[i]];
                         SetCopterText(index);
+                        if (Result)
+                        {
+                            Duties[index].SetMarkState(true);
+                        }
+
+                    }
+                    break;
+
+                case TaskStatues.Motors:
+                    Result = MotorsDestroyed >= data.Motors;
+                    if (IndexToDuty.ContainsKey(TaskValues[i]))
+                    {
+                        int index = IndexToDuty[TaskValues[i]];
+                        Duties[index].SetText(string.Format("Destroy {0}/{1} Police Motors", MotorsDestroyed, data.Motors));
                         if (Result)
                         {
                             Duties[index].SetMarkState(true);

@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The classic cars, set in the garage scene. Each car's user data is saved in "ClassicCars.data"
 /// under the car's key (its StoreID, else its prefab name) and read back on first use of Instance.
-/// The data is saved when the object is disabled or destroyed (the garage is left) and on a buy.
+/// The data is saved when the object is disabled or destroyed (the garage is left) and when a
+/// store purchase or a given car makes a car owned.
 /// </summary>
 public class CarsDataCollection : MonoBehaviour, IEzSaver
 {
@@ -14,6 +15,7 @@ public class CarsDataCollection : MonoBehaviour, IEzSaver
 
     public CarData[] CarsData;
     public int userSelectedIndex;
+    // Set and saved by ClassicGarageTutorial on the first visit.
     [HideInInspector]
     public bool isVisited;
 
@@ -46,9 +48,6 @@ public class CarsDataCollection : MonoBehaviour, IEzSaver
         return string.IsNullOrEmpty(car.StoreID) ? car.MainObjectPrefab.name : car.StoreID;
     }
 
-    /// <summary>
-    /// isVisited keeps what was saved before this visit; the visit itself is saved at once.
-    /// </summary>
     void Load()
     {
         SaveData saved = this.ReadFromFile<SaveData>(FileName);
@@ -73,7 +72,7 @@ public class CarsDataCollection : MonoBehaviour, IEzSaver
     public void SaveToFile()
     {
         SaveData data = new SaveData();
-        data.Visited = true;
+        data.Visited = isVisited;
         foreach (CarData car in CarsData)
         {
             data.Cars[Key(car)] = car.userCarData;

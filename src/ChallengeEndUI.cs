@@ -48,6 +48,15 @@ public class ChallengeEndUI : MonoBehaviour
 		UpdateUI();
 	}
 
+	void Awake()
+	{
+		// The race ends here when the challenge's time, counted by ChallengeTimeAgent, runs out.
+		if(ChallengeTimeAgent.Instance != null)
+		{
+			ChallengeTimeAgent.Instance.OnTimeOver += OnGameEnd;
+		}
+	}
+
 	void OnDestroy()
 	{
 		if(ChallengeTimeAgent.Instance != null)
@@ -61,6 +70,7 @@ public class ChallengeEndUI : MonoBehaviour
 		{
 			return;
 		}
+		DoneJob = true;
 
 		GameManager.Instance.Pause();
 		MenuManager.Instance.Show("ChallengeEndUI");
@@ -247,6 +257,7 @@ public class ChallengeEndUI : MonoBehaviour
 		{
 			float maxRecord = 0f;
 			data = JsonConvert.DeserializeObject<ChallengeMenu.MatchData>(Response.Response, FileSerializer.setting);
+			GotMatchData = true;
 			
 			GameManager.Instance.currentMatch = data;
 			

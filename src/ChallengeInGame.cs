@@ -282,9 +282,17 @@ public class ChallengeInGame : MonoBehaviour
     {
         if (response.StatusCode == System.Net.HttpStatusCode.OK)
         {
+            var myRecord = Me == null ? null : Me.highestrecord;
             Data = JsonConvert
                 .DeserializeObject<ChallengeMenu.MatchData>(response.Response, FileSerializer.setting);
             GameManager.Instance.currentMatch = Data;
+            // The player is found again in the fresh data and keeps the best reached in this race,
+            // so their own entry is not ranked as a rival.
+            FindMe();
+            if (Me != null && myRecord > (Me.highestrecord ?? -1))
+            {
+                Me.highestrecord = myRecord;
+            }
             higherScoreThanUs = null;
 
             // Compares against the live score, not the stored best, so rivals already passed are

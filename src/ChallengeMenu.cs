@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -79,14 +80,18 @@ public class ChallengeMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// On the server's OK the prize is credited, 80% of the fee for each accepted participant as
-    /// the card shows it, and onOk runs.
+    /// On the server's OK (a reply whose "status", if any, is "success", as acceptMatch answers)
+    /// the prize is credited, 80% of the fee for each accepted participant as the card shows it,
+    /// and onOk runs.
     /// </summary>
     public void ClaimAward(long id, int fee, Action onOk)
     {
         HttpWebRequestSender.Instance.SendPostRequest("matches/claimAward", "matchId=" + id, (HttpPostResponseData response) =>
         {
             if (response.StatusCode != System.Net.HttpStatusCode.OK)
+                return;
+            var result = JsonConvert.DeserializeObject<Dictionary<string, string>>(response.Response);
+            if (result.ContainsKey("status") && result["status"].ToLower() != "success")
                 return;
             MatchData match = Array.Find(matches, p => p.id == id);
             int accepted = match == null ? 0 : Array.FindAll(match.Participants, p => p.accepted == 1).Length;

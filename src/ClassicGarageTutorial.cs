@@ -13,6 +13,8 @@ public class ClassicGarageTutorial : MonoBehaviour
         if (!CarsDataCollection.Instance.isVisited)
         {
             gameObject.SetActive(true);
+            CarsDataCollection.Instance.isVisited = true;
+            CarsDataCollection.Instance.SaveToFile();
         }
     }
 

@@ -143,11 +143,6 @@ public class ClassicShopMenu : MonoBehaviour
         centerCardName = null;
     }
 
-    public void Close()
-    {
-        Destroy(transform.root.gameObject);
-    }
-
     void ShowPopup(ClassicShopBuyPopupMenu.PayTypeEnam payType, float price, string title, string storeID, ClassicShopBuyPopupMenu.OnSuccessBuyDelegate onSuccess)
     {
         ClassicShopBuyPopupMenu.Instance.Show(payType, price, title, title, storeID);

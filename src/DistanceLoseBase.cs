@@ -20,13 +20,14 @@ public abstract class DistanceLoseBase
     protected abstract bool IsLosing(float minDistToEnemy, float maxDistAhead, float speedPercent);
 
     /// <summary>
-    /// Moves the meter by step seconds and returns whether it shows.
+    /// Moves the meter by step seconds and returns whether the rule is active (its meter shows
+    /// while it fills and drains unseen, as CareerWinManager.UpdateBusting does).
     /// </summary>
     public bool Update(float minDistToEnemy, float maxDistAhead, float speedPercent, float step)
     {
         bool losing = IsLosing(minDistToEnemy, maxDistAhead, speedPercent);
         Value = Mathf.MoveTowards(Value, losing ? 1 : 0, (losing ? FillPerSecond : DrainPerSecond) * step);
-        return Value > 0;
+        return losing;
     }
 
     public void UpdateUI(UIProgressBar progress, UILocalize localize)

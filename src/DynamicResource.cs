@@ -31,6 +31,14 @@ public class DynamicResource<T> where T : Object
         return asset;
     }
 
+    /// <summary>
+    /// Hands the asset to done once it is loaded.
+    /// </summary>
+    public void LoadAsync(Action<T> done)
+    {
+        done(Load());
+    }
+
     public static implicit operator T(DynamicResource<T> resource)
     {
         return resource == null ? null : resource.Load();
@@ -44,5 +52,10 @@ public class DynamicResource<T> where T : Object
 
 [Serializable]
 public class DynamicGameObject : DynamicResource<GameObject>
+{
+}
+
+[Serializable]
+public class DynamicResourceTexture : DynamicResource<Texture2D>
 {
 }

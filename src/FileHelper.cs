@@ -82,9 +82,18 @@ public class FileHelper
 
             Thread t = new Thread(() =>
             {
-                // SubFiles must already be set before this thread reads it, otherwise the call
-                // throws inside the thread and the sync never finishes.
-                SubFiles.DoProccess(SynkFileWithServerAsynk<string, string>);
+                // The master file is loaded before SubFiles is read; a load that throws ends the
+                // sync, so a later one can run.
+                try
+                {
+                    InitalizeMasterFileIfNeeded();
+                    SubFiles.DoProccess(SynkFileWithServerAsynk<string, string>);
+                }
+                catch (System.Exception ex)
+                {
+                    isSynking = false;
+                    Debug.LogError(ex.Message);
+                }
             });
             t.Start();
         }

@@ -57,9 +57,22 @@ public class GameManager
         GameStarted = true;
     }
 
+    /// <summary>
+    /// A classic run ends on the video ad menu (double the money), which goes on to the final
+    /// score menu; a knockout run on the level that waits for the match's result.
+    /// </summary>
     public void EndGame()
     {
         GameStarted = false;
+        if (gameMode == GameMode.Classic)
+            MenuManager.Instance.Show("VideoAdUI");
+        else if (gameMode == GameMode.KnockOut)
+        {
+            // A knockout run sends its record and waits for the match's result on its own level.
+            Time.timeScale = 1;
+            ScoreManager.Instance.SaveAndResetClassicParams();
+            LevelChange.LoadLevelAsync("KnockoutWaitForNextRun", true);
+        }
         if (OnGameEnded != null)
             OnGameEnded();
     }

@@ -12,11 +12,16 @@ public class GameManagerAgent : MonoBehaviour
 
     /// <summary>
     /// Turns the enemy's CarMove and AI off or on after delay seconds; the object stays active.
+    /// A car switched on with a delay is in play at once (the flow manager counts enemies by their
+    /// CarMove) and its AI starts driving after the delay.
     /// </summary>
     public static void SetEnemyAdtiveState(GameObject enemy, bool state, float delay = 0)
     {
         if (delay > 0)
         {
+            CarMove car = enemy.GetComponent<CarMove>();
+            if (state && car != null)
+                car.enabled = true;
             if (instance == null)
             {
                 instance = new GameObject("GameManagerAgent").AddComponent<GameManagerAgent>();

@@ -155,9 +155,9 @@ public class KnockoutTreeMenu : MonoBehaviour
         int index = GetMyCardIndex();
         if (lastIndex != index)
         {
-            // The previous highlight is cleared with First, which throws if no card has that
-            // CardIndex.
-            if (lastIndex != -1)
+            // The previous highlight is cleared; -1 (none yet) and int.MaxValue (the user in no
+            // match) have no card.
+            if (lastIndex != -1 && lastIndex != int.MaxValue)
                 KnockoutCards.First(q => q.CardIndex == lastIndex).SelectSprite.color = Color.black;
 
             // When the user is not found, the index becomes int.MaxValue, no card matches, and

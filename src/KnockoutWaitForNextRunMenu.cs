@@ -45,8 +45,11 @@ public class KnockoutWaitForNextRunMenu : MonoBehaviour
 			KnockoutLeague.Instance.leagueTable = JsonConvert.DeserializeObject<LeagueTable> (data.Response);
 			this.CurrentKnockoutData = FindCurrntCardInfo ();
 
-			// Assumes FindCurrntCardInfo found the user; if not, index stays int.MaxValue and this
-			// indexing throws.
+			// A table without the user (index int.MaxValue) has no match to wait for.
+			if (this.CurrentKnockoutData.index == int.MaxValue) {
+				Debug.LogError ("The user is not in the knockout table.");
+				return;
+			}
 			Knockout thisKnockout = KnockoutLeague.Instance.leagueTable.Knockout [this.CurrentKnockoutData.index];
 			// Either record still empty means the other side has not finished, so a countdown runs
 			// and a fetch follows when it ends.

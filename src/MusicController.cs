@@ -93,6 +93,7 @@ public class MusicController : MonoBehaviour
                 GetComponent<AudioSource>().time = 0;
             }
             GetComponent<AudioSource>().PlayDelayed(1);
+            status = MusicStatus.plaing;
         }
     }
 

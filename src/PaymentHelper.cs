@@ -104,8 +104,6 @@ public static class PaymentHelper
 
     public static void OnSoomlaRecovery(VirtualItem item, string payLoad, Dictionary<string, string> extra)
     {
-        PurchaseSender.OnRecovery(item, payLoad, extra);
-
         var types = System.Reflection.Assembly.GetExecutingAssembly().GetTypes();
         foreach (var type in types)
         {

@@ -246,8 +246,8 @@ public class ScoreManager : IEzSaver
         }
         else if(GameManager.Instance.gameMode == GameMode.Career)
         {
-            // Career and KnockOut runs only log analytics here; they add no money or score and
-            // touch no records.
+            // Career and KnockOut runs add no money or score and touch no local records; a
+            // knockout run's record goes to the league below.
             if (UnityAnalyticsIntegration.Instance != null)
             {
                 UnityAnalyticsIntegration.Instance.LogEvent(new EventHitBuilder()
@@ -296,6 +296,13 @@ public class ScoreManager : IEzSaver
                     7, currentClassicStat.OppositLineAmount.ToString("0.00"))
                            );
 
+        }
+        // A knockout run's score is the player's record in the match (home_record or away_record
+        // of the league table); the sender finishes only a request that has a callback.
+        if (GameManager.Instance.gameMode == GameMode.KnockOut)
+        {
+            HttpWebRequestSender.Instance.SendPostRequest("Leagues/submitrecord",
+                "username=" + GameManager.Instance.UserName + "&record=" + currentClassicStat.TotalScore, response => { }, true, true);
         }
         // Resetting at the end means the next run starts from zero in every mode, including
         // FreeRide.
@@ -458,8 +465,7 @@ public class ScoreManager : IEzSaver
         if (GameManager.Instance.gameMode != GameMode.Classic)
             return;
 
-        // Only the two-way branch sets this, so one-way and TimeTrial records notify achievements
-        // with 0.
+        // Stays 0 unless this run set a new record.
         float temphighscore = 0;
 
         switch (GameManager.Instance.classicGameMode)
@@ -506,6 +512,8 @@ public class ScoreManager : IEzSaver
                         }
                         userScoreData.OneWay = createHighscoreFromStats(currentClassicStat.TotalScore, userScoreData.OneWay.MaxComboOverTake);
 
+                        temphighscore = userScoreData.OneWay.HighScore;
+
 
                     }
 
@@ -531,6 +539,8 @@ public class ScoreManager : IEzSaver
                     }
 
                     userScoreData.TimeTrial = createHighscoreFromStats(currentClassicStat.TotalScore, userScoreData.TimeTrial.MaxComboOverTake);
+
+                    temphighscore = userScoreData.TimeTrial.HighScore;
                 }
 
                 if (userScoreData.TimeTrial.MaxComboOverTake < currentClassicStat.OverTakeComboAmount)

@@ -56,7 +56,8 @@ public class UserCarBlinkAndResetOnCrash : UserCarBaseCollisionHandler
         yield return new WaitForSeconds(2.5f);
         Crached = false;
 
-        // The handler is added again on every crash. Removing it happens only on the destroy path.
+        // Removed before it is added, so the handler runs once however many crashes there were.
+        blink.OnBlinkingEnd -= OnBlinkingEnd;
         blink.OnBlinkingEnd += OnBlinkingEnd;
         blink.BlinkAndReset();
     }

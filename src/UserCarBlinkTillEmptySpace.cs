@@ -93,6 +93,9 @@ public class UserCarBlinkTillEmptySpace : MonoBehaviour
 
         gameObject.layer = defualtLayer;
 
+        if (OnBlinkingEnd != null)
+            OnBlinkingEnd();
+
         if (RenderersStatus)
             yield break;
 
@@ -115,10 +118,6 @@ public class UserCarBlinkTillEmptySpace : MonoBehaviour
         }
 
         RenderersStatus = !RenderersStatus;
-
-
-        if (OnBlinkingEnd != null)
-            OnBlinkingEnd();
 
 
     }

@@ -17,6 +17,8 @@ namespace StandIn
         public static readonly List<string> Log = new List<string>();
         // What Resources.Load answers for a path, before any file or placeholder (see Prefab).
         public static readonly Dictionary<string, Object> Assets = new Dictionary<string, Object>();
+        // The additive levels loaded since the last Reset (they hold nothing: the host builds what they would).
+        public static readonly List<string> Additive = new List<string>();
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> scripts = new List<MonoBehaviour>();
@@ -81,6 +83,7 @@ namespace StandIn
             levels.Clear();
             resources.Clear();
             Assets.Clear();
+            Additive.Clear();
             Log.Clear();
             PlayerPrefs.prefs = null;
             time = unscaledTime = deltaTime = unscaledDeltaTime = levelTime = 0;
@@ -90,6 +93,7 @@ namespace StandIn
             level = "";
             Genuine = false;
             Platform = RuntimePlatform.Android;
+            UnityEngine.Random.InitState(0);
         }
 
         static void RunStarts()
@@ -430,7 +434,11 @@ namespace StandIn
                     levelTime = time;
                 }
                 l.op.isDone = true;
-                if (l.additive) continue;
+                if (l.additive)
+                {
+                    Additive.Add(l.name);
+                    continue;
+                }
                 if (!levels.Contains(l.name)) levels.Add(l.name);
                 int index = levels.IndexOf(l.name);
                 foreach (var b in scripts.ToArray())

@@ -17,6 +17,10 @@ namespace StandIn
             Payload = null;
             Extra = null;
             Purchases.Clear();
+            // A new process: the SDK's catalogue and its event subscribers start empty.
+            Soomla.Store.StoreInfo.Items.Clear();
+            Soomla.Store.StoreEvents.OnMarketPurchase = delegate { };
+            Soomla.Store.StoreEvents.OnMarketPurchaseCancelled = delegate { };
         }
     }
 

@@ -522,6 +522,8 @@ namespace UnityEngine
     {
         static System.Random rng = new System.Random();
 
+        public static void InitState(int seed) { rng = new System.Random(seed); }
+
         public static int Range(int min, int max) { return max > min ? rng.Next(min, max) : min; }
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
         public static float value { get { return (float)rng.NextDouble(); } }
@@ -550,7 +552,8 @@ namespace UnityEngine
         }
     }
 
-    // Evaluates with straight lines between keys (Unity's curves are smooth).
+    // Evaluates with straight lines between keys (Unity's curves are smooth). Serialized, so Instantiate copies it.
+    [System.Serializable]
     public class AnimationCurve
     {
         public Keyframe[] keys;

@@ -10,12 +10,11 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test starts from an empty engine, a server stand-in without replies and the services'
-// refusing defaults. All tests share one data folder, as the game keeps its save paths.
+// refusing defaults, on a new install: a data folder of its own.
 public abstract class GameTest : IDisposable
 {
     static GameTest()
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
         foreach (Type type in typeof(GameManager).Assembly.GetTypes())
         {
             if (type.ContainsGenericParameters)
@@ -30,6 +29,7 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
         Engine.Reset();
         NewSession();
         GameServer.Start();

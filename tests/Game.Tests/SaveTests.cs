@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Reflection;
 using StandIn;
 using System.Security.Cryptography;
 using System.Text;
@@ -28,5 +30,20 @@ public class SaveTests : GameTest
 
         Assert.Equal("{\"a\":1}", Encoding.UTF8.GetString(SecurityHelper.Decrypt(saved, "device-1" + 2911)));
         Assert.ThrowsAny<CryptographicException>(() => SecurityHelper.Decrypt(saved, "device-2" + 2911));
+    }
+
+    [Fact]
+    public void Safe_numbers_are_saved_as_plain_numbers_and_notice_tampering()
+    {
+        Dictionary<string, safeInt> saved = new Dictionary<string, safeInt> { { "cash", 1500 } };
+        string json = FileHelper.ConvertToJson<Dictionary<string, safeInt>>(saved);
+        Assert.Equal("{\"cash\":1500}", json);
+        Assert.Equal(1500, (int)((Dictionary<string, safeInt>)FileHelper.ConvertFromJson<Dictionary<string, safeInt>>(json))["cash"]);
+
+        object cash = saved["cash"];
+        Assert.True(((safeInt)cash).IntegrityCheck());
+        FieldInfo masked = typeof(safeInt).GetField("m_Masked", BindingFlags.NonPublic | BindingFlags.Instance);
+        masked.SetValue(cash, (int)masked.GetValue(cash) ^ 1);
+        Assert.False(((safeInt)cash).IntegrityCheck());
     }
 }
