@@ -23,27 +23,32 @@ public class QueueWorkItem
     {
         var wargs = new WorkItemArg() { Arg = arg, CB = OnComplete };
         WorkItemArgManager.SetData(wargs);
-        works.Enqueue(new Work()
+        lock (works)
         {
-            callback = callback,
-            parameter = wargs
-        });
-        // A thread starts only when this is the sole item or the last thread has ended. On the
-        // first call Count is 1, so a null Wacher is never read.
-        if (works.Count == 1 || !Wacher.IsAlive)
-        {
-            Wacher = new Thread(new ThreadStart(() => { WorkWacher(); }));
-            Wacher.Start();
+            works.Enqueue(new Work()
+            {
+                callback = callback,
+                parameter = wargs
+            });
+            // A thread starts only when this is the sole item: a running thread takes the others,
+            // and it decides to end under the same lock.
+            if (works.Count == 1)
+            {
+                Wacher = new Thread(new ThreadStart(() => { WorkWacher(); }));
+                Wacher.Start();
+            }
         }
     }
 
     private void WorkWacher()
     {
-        while (works.Count > 0)
+        Work work;
+        lock (works)
+            work = works.Peek();
+        while (work != null)
         {
             // Peeking and dequeuing only after the callback keeps Count above zero while work
             // runs. A concurrent QueueWork therefore does not start a second thread.
-            var work = works.Peek();
             try
             {
                 work.callback(work.parameter);
@@ -55,7 +60,11 @@ public class QueueWorkItem
                 Debug.LogError("queue error " + ex.Message + "\n" + ex.StackTrace);
                 LogToServer.Log("queue error ", ex.Message + "\n" + ex.StackTrace);
             }
-            works.Dequeue();
+            lock (works)
+            {
+                works.Dequeue();
+                work = works.Count > 0 ? works.Peek() : null;
+            }
         }
     }
 

@@ -6,15 +6,6 @@ using Xunit;
 
 public class CareerGarageTests : GameTest
 {
-    // Saves still queued by earlier tests would land over this test's files. The save queue runs
-    // in order, so once a new write has landed they all have.
-    public CareerGarageTests()
-    {
-        string mark = Guid.NewGuid().ToString();
-        EzSaverExtension.WriteToFile(null, new List<string> { mark }, "Settle.data");
-        Assert.True(RunUntil(() => EzSaverExtension.ReadFromFile<List<string>>(null, "Settle.data").Contains(mark)));
-    }
-
     static T Widget<T>(string name) where T : Component
     {
         return new GameObject(name).AddComponent<T>();

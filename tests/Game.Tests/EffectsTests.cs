@@ -105,6 +105,7 @@ public class EffectsTests : GameTest
         Transform cam = Camera.main.transform;
         Frames(1);
         Assert.Equal(race.Car.transform.position.z - 9.9f, cam.position.z, 3);
+        // The engine loops' RPM is an inspector value: nothing in the game's code sets it.
         engine.RPM = 0.2f;
         race.Drive(2);
         float lowPitch = engine.sounds[0].pitch;

@@ -56,6 +56,14 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         Engine.Reset();
+        // The saves this session queued (the last ones as its objects went) finish, as they would
+        // before the process ends.
+        FieldInfo works = typeof(QueueWorkItem).GetField("works", BindingFlags.NonPublic | BindingFlags.Instance);
+        foreach (KeyValuePair<FieldInfo, object> field in InitialStatics)
+        {
+            for (int i = 0; field.Value is QueueWorkItem && ((System.Collections.ICollection)works.GetValue(field.Value)).Count > 0 && i < 5000; i++)
+                Thread.Sleep(1);
+        }
     }
 
     protected static void Frames(int count, float seconds = 1 / 30f)

@@ -16,30 +16,6 @@ public class GarageTests : GameTest
     ClassicGarageMenu menu;
     NotEnoughMoneyPopup notEnough;
 
-    // A new install: 50,000 in cash and no garage save.
-    public GarageTests()
-    {
-        Settle();
-    }
-
-    // The test before may still be saving, and its late writes land in this test's save: once a
-    // mark written after them is read back they are done, and the test goes on in a new data folder.
-    // (The save queue can stall until the next write, so the mark is written again now and then.)
-    internal static void Settle()
-    {
-        string mark = Guid.NewGuid().ToString();
-        int frame = 0;
-        Assert.True(RunUntil(() =>
-        {
-            if (frame++ % 100 == 0)
-                EzSaverExtension.WriteToFile(null, new Dictionary<string, string> { { "mark", mark } }, "Settle");
-            return EzSaverExtension.ReadFromFile<Dictionary<string, string>>(null, "Settle").ContainsValue(mark);
-        }));
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-        NewSession();
-        Android.Answers["GetInternalDir"] = Application.persistentDataPath;
-    }
-
     internal static void StartCash(float cash)
     {
         ScoreManager.Instance.ClassicCashWithdrawing(ScoreManager.Instance.userTotalClassicCash);

@@ -11,12 +11,6 @@ public class ShopTests : GameTest
     NotEnoughMoneyPopup notEnough;
     GameObject coins, vanet, extraLife, doubleCoins, itemsPanel;
 
-    public ShopTests()
-    {
-        // A new install: 50,000 in cash, no items and no server price list.
-        GarageTests.Settle();
-    }
-
     static GameObject Card<T>(GameObject parent, string name) where T : Component
     {
         return GarageTests.Fill(GarageTests.Child(parent, name).AddComponent<T>()).gameObject;
