@@ -27,6 +27,7 @@ public class GameModeMenu : MonoBehaviour
 
     public void KnockOutModeButton()
     {
+        GameManager.Instance.gameMode = GameMode.KnockOut;
         // Stops repeated taps from sending several requests while one is pending.
         if (!GoingKnockOut)
         {

@@ -354,6 +354,7 @@ public class MenuTests : GameTest
         Assert.True(RunUntil(() => OnDisk("Profile.data").Contains("\"UserID\":42")));
         menu.KnockOutModeButton();
         Assert.True(RunUntil(() => Application.loadedLevelName == "KnockoutModeSelect"));
+        Assert.Equal(GameMode.KnockOut, GameManager.Instance.gameMode);
     }
 
     [Fact]
