@@ -19,16 +19,12 @@ public class CareerMissionTests : GameTest
     // place for its smoke; the player's has the combo counters the HUD reads.
     static GameObject CarPrefab(string path, bool enemy)
     {
-        GameObject car = Engine.Prefab(path);
-        car.AddComponent<Rigidbody>();
-        car.AddComponent<BoxCollider>();
-        CarMove move = car.AddComponent<CarMove>();
-        move.speedCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
-        move.GearsData = new GearData[0];
-        move.canStop = true;
+        GameObject car = Vehicle(path);
+        car.GetComponent<CarMove>().canStop = true;
         GameObject body = new GameObject("Body");
         body.transform.SetParent(car.transform);
         new GameObject("Engine").transform.SetParent(body.transform);
+        new GameObject("Character FR").transform.SetParent(body.transform);
         if (enemy)
         {
             car.AddComponent<EnemyHealth>();
@@ -43,6 +39,17 @@ public class CareerMissionTests : GameTest
         return car;
     }
 
+    static GameObject Vehicle(string path)
+    {
+        GameObject car = Engine.Prefab(path);
+        car.AddComponent<Rigidbody>();
+        car.AddComponent<BoxCollider>();
+        CarMove move = car.AddComponent<CarMove>();
+        move.speedCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+        move.GearsData = new GearData[0];
+        return car;
+    }
+
     static T Data<T>(T car, string path, bool enemy) where T : CareerCarData
     {
         car.Prefab = CarPrefab(path, enemy);
@@ -52,6 +59,27 @@ public class CareerMissionTests : GameTest
         car.Burned = Engine.Prefab("Burned").AddComponent<Rigidbody>();
         car.ExplosionParticle = Engine.Prefab("Explosion");
         return car;
+    }
+
+    // A gunner as CarFactory.AddCharacter seats him: his body (first child, with the spine)
+    // holds a rocket launcher; the rocket explodes around what it touches.
+    static GameObject Gunner(string path, float damage)
+    {
+        GameObject gunner = Engine.Prefab(path);
+        GameObject man = new GameObject("Man");
+        man.transform.SetParent(gunner.transform);
+        man.AddComponent<ChacacterSpine>();
+        EnemyShot gun = new GameObject("Gun").AddComponent<EnemyShot>();
+        gun.transform.SetParent(man.transform);
+        gun.BulletTransform = gun.transform;
+        gun.IsProjectile = true;
+        gun.Damage = damage;
+        gun.BulletTrace = Engine.Prefab(path + "Rocket");
+        gun.BulletTrace.AddComponent<Rigidbody>();
+        Projectile rocket = gun.BulletTrace.AddComponent<Projectile>();
+        rocket.EffectRange = 30;
+        rocket.ExploParticle = Engine.Prefab("Blast");
+        return gunner;
     }
 
     static CareerData Mission()
@@ -76,11 +104,16 @@ public class CareerMissionTests : GameTest
         factory.CarDatas = new[] { Data(new CareerCarData(), "PlayerCar", false) };
         CareerEnemyCarData cop = Data(new CareerEnemyCarData { ID = "cop" }, "CopCar", true);
         CareerEnemyCarData bike = Data(new CareerEnemyCarData { ID = "bike", type = EnemyVehichleData.Type.Motor }, "CopBike", true);
-        factory.EnemyCarDatas = new[] { cop, bike };
+        CareerEnemyCarData gunCar = Data(new CareerEnemyCarData { ID = "gun", CharacterFRResource = Gunner("EnemyGunner", 40) }, "GunCar", true);
+        CareerEnemyCarData venus = Data(new CareerEnemyCarData { ID = "venus_police_sos" }, "Venus", true);
+        factory.EnemyCarDatas = new[] { cop, bike, gunCar, venus };
         new GameObject("CareerWin").AddComponent<CareerJobs>().datas = new[] { m };
         Frames(1);
         UnityEngine.Object.FindObjectOfType<CareerJobs>().SetUpEnemies();
         player = factory.CreateCar(factory.CarDatas[m.PlayerCarIndex]);
+        // The garage points the enemies' drivers at the player's car (SetUpPlayerCar).
+        foreach (DozdMoveMentAI ai in UnityEngine.Object.FindObjectsOfType<DozdMoveMentAI>())
+            ai.Target = player.transform;
         if (garage != null)
             garage(player);
 
@@ -130,8 +163,8 @@ public class CareerMissionTests : GameTest
         hud.LifeUIController.LifePrefab = Engine.Prefab("Life");
         hud.LifeUIController.LifePrefab.AddComponent<UISprite>();
         hud.LifeUIController.Container = new GameObject("Lifes").AddComponent<UIGrid>().transform;
-        hud.Items = new ItemGameUI[2];
-        for (int i = 0; i < 2; i++)
+        hud.Items = new ItemGameUI[8];
+        for (int i = 0; i < 8; i++)
         {
             hud.Items[i] = new GameObject("Item").AddComponent<ItemGameUI>();
             hud.Items[i].gameObject.AddComponent<UIButton>();
@@ -202,17 +235,101 @@ public class CareerMissionTests : GameTest
         Assert.True(CareerModeStats.Instance.GetStat(0));
     }
 
+    // The physics engine's contact of a rocket with a car.
+    static void Hit(string rocket, GameObject car)
+    {
+        GameObject shot = null;
+        Assert.True(RunUntil(() => (shot = GameObject.Find(rocket + "(Clone)")) != null, 60));
+        shot.SendMessage("OnTriggerEnter", car.GetComponent<Collider>());
+        Frames(1);
+    }
+
+    [Fact]
+    public void A_fleeing_enemy_boosts_away_its_gunner_hits_the_player_and_the_players_gunner_blows_it_up()
+    {
+        CareerData m = Mission();
+        m.Cars = 1;
+        m.Enemies = new[] { Enemy("gun", 10) };
+        Race(m, CareerGameMode.police, car => factory.AddCharacter(car, "Character FR", "Enemy,Scort", false, Gunner("Gunner", 300)));
+        Drive(20, 5);
+        GameObject enemy = GameObject.FindWithTag("Enemy");
+        Assert.IsType<EvadeAI>(enemy.GetComponent<DozdMoveMentAI>());
+
+        Place(enemy, -10);
+        Assert.True(RunUntil(() => enemy.GetComponent<CarMove>().nitroInUse, 60));
+        Hit("EnemyGunnerRocket", player);
+        Assert.InRange(player.GetComponent<Health>().health, 1, 99);
+
+        Place(enemy, 15);
+        Hit("GunnerRocket", enemy);
+        Assert.Equal(50000, enemy.transform.position.y);
+        Assert.NotNull(GameObject.Find("Burned(Clone)"));
+        Assert.True(RunUntil(() => Application.loadedLevelName == "CareerWon", 120));
+        Assert.True(CareerModeStats.Instance.GetStat(0));
+    }
+
+    [Fact]
+    public void A_chaser_takes_the_players_lane_only_when_close_and_an_escort_keeps_to_it_ahead()
+    {
+        CareerData m = Mission();
+        m.Cars = 1;
+        EnemyVehichleData escort = Enemy("cop", 10);
+        escort.IsScort = true;
+        m.Enemies = new[] { Enemy("cop", 10), escort };
+        Race(m);
+        player.transform.position = new Vector3(5.8f, 0, 0);
+        Drive(20, 30);
+        DozdMoveMentAI chaser = GameObject.FindWithTag("Enemy").GetComponent<DozdMoveMentAI>();
+        ScortAI guard = GameObject.FindWithTag("Scort").GetComponent<ScortAI>();
+        Assert.Equal(0, chaser.LineIndex);
+        Assert.Equal(3, guard.LineIndex);
+        Assert.True(guard.controller.Steer > 0);
+
+        Place(chaser.gameObject, 5);
+        Frames(10);
+        Assert.Equal(3, chaser.LineIndex);
+        Assert.True(chaser.controller.Steer > 0);
+    }
+
+    [Fact]
+    public void A_gunner_aims_at_the_nearest_target_of_its_tags_in_its_arc_a_priority_tag_first()
+    {
+        EnemyShot gun = new GameObject("Gun").AddComponent<EnemyShot>();
+        TargetFinder finder = new GameObject("Seat").AddComponent<TargetFinder>();
+        finder.TargetScript = gun;
+        finder.TargetTag = "Enemy,Copter";
+        finder.Angle = 50;
+        Func<string, float, Transform> target = (tag, z) =>
+        {
+            GameObject go = new GameObject(tag + z);
+            go.tag = tag;
+            go.transform.position = new Vector3(0, 0, z);
+            return go.transform;
+        };
+        target("Traffic", 5);
+        target("Enemy", -8);
+        Transform near = target("Enemy", 10);
+        Transform copter = target("Copter", 40);
+        Frames(3);
+        Assert.Equal(near, gun.Target);
+
+        finder.Priority.Add("Copter", 1);
+        Frames(3);
+        Assert.Equal(copter, gun.Target);
+    }
+
     // The garage puts the chosen items on the car (CareerGarageUIManager.AddItemsToCar).
-    static void HealthItems(GameObject car)
+    static void Fit(GameObject car, BaseCareerItemsData saved, int amount, params Type[] kinds)
     {
         CareerItemsInGameManager items = car.AddComponent<CareerItemsInGameManager>();
-        WantedItemsData saved = new WantedItemsData();
-        saved.ExtraHealth = 3;
         items.data = saved;
-        CareerExHealthItem health = car.AddComponent<CareerExHealthItem>();
-        health.Amount = 2;
-        health.IconSpriteName = "health";
-        items.Items.Add(health);
+        foreach (Type kind in kinds)
+        {
+            CareerItemBase item = (CareerItemBase)car.AddComponent(kind);
+            item.Amount = amount;
+            item.IconSpriteName = kind.Name;
+            items.Items.Add(item);
+        }
     }
 
     [Fact]
@@ -220,10 +337,10 @@ public class CareerMissionTests : GameTest
     {
         CareerData m = Mission();
         m.Dist = 1000;
-        Race(m, CareerGameMode.wanted, HealthItems);
+        Race(m, CareerGameMode.wanted, car => Fit(car, new WantedItemsData { ExtraHealth = 3 }, 2, typeof(CareerExHealthItem)));
         ItemGameUI button = hud.Items[0];
         Assert.True(button.gameObject.activeSelf);
-        Assert.Equal("health", button.Icon.spriteName);
+        Assert.Equal("CareerExHealthItem", button.Icon.spriteName);
         Assert.Equal("2", button.CountLabel.text);
 
         button.SendMessage("OnClick");
@@ -240,6 +357,93 @@ public class CareerMissionTests : GameTest
         button.SendMessage("OnClick");
         Assert.Equal("0", button.CountLabel.text);
         Assert.False(button.GetComponent<UIButton>().isEnabled);
+    }
+
+    // Presses each item's button in turn: it spends its one charge and does what effects[i] holds.
+    void Press(params Func<bool>[] effects)
+    {
+        for (int i = 0; i < effects.Length; i++)
+        {
+            hud.Items[i].SendMessage("OnClick");
+            Assert.Equal("0", hud.Items[i].CountLabel.text);
+            Assert.True(RunUntil(effects[i], 60), hud.Items[i].Icon.spriteName);
+        }
+    }
+
+    [Fact]
+    public void Each_wanted_item_spends_its_charge_on_its_effect()
+    {
+        Engine.Prefab("PinsObj").AddComponent<Pins>();
+        Engine.Prefab("lightning").AddComponent<LightningController>();
+        CareerData m = Mission();
+        m.Dist = 1000;
+        m.Enemies = new[] { Enemy("cop", 10) };
+        Race(m, CareerGameMode.wanted, car => Fit(car, new WantedItemsData(), 1, typeof(CareerNit), typeof(CareerNitroX2PowerItem),
+            typeof(CareerNitroX2CapacityItem), typeof(CareerPinsItem), typeof(CareerSmokeItem), typeof(CareerElectricItem), typeof(CareerDamageItem), typeof(CareerExTimeItem)));
+        Drive(20, 30);
+        GameObject cop = GameObject.FindWithTag("Enemy");
+        cop.transform.position = new Vector3(-1.7f, 0, player.transform.position.z + 10);
+        CarMove car = player.GetComponent<CarMove>();
+        car.nitroVolume = 0.2f;
+        float power = car.nitroPower, use = car.nitroUnitUsePerSec;
+        TimeSpan time = flow.timer;
+
+        Press(() => car.nitroVolume == 1,
+            () => car.nitroPower == power * 2 && hud.NitroPowerX2Object.activeSelf,
+            () => car.nitroUnitUsePerSec == use / 2 && hud.NitroCapacityX2Object.activeSelf,
+            () => GameObject.Find("PinsObj(Clone)").transform.position.z == player.transform.position.z,
+            () => CareerSmokeItem.IsInUse && player.transform.Find("SmokeWhite(Clone)") != null,
+            () => !cop.GetComponent<DozdMoveMentAI>().enabled && cop.GetComponent<CarMove>().Steer < 0,
+            () => cop.GetComponent<EnemyHealth>().MultiPlier == 2 && hud.DamageX2Obj.activeSelf,
+            () => flow.timer - time > TimeSpan.FromSeconds(10));
+
+        GameObject.Find("PinsObj(Clone)").SendMessage("OnTriggerEnter", cop.GetComponent<Collider>());
+        Assert.Equal(60, cop.GetComponent<EnemyHealth>().Health);
+    }
+
+    // A helper the police call: its driver (an AI the SosController points at the nearest
+    // enemy) and its gunner's seat.
+    static GameObject Helper(string path)
+    {
+        GameObject car = Vehicle(path);
+        car.AddComponent<DozdMoveMentAI>();
+        new GameObject("Seat").AddComponent<TargetFinder>().transform.SetParent(car.transform);
+        return car;
+    }
+
+    [Fact]
+    public void Each_police_item_spends_its_charge_on_its_roadblock_or_helper()
+    {
+        CareerData m = Mission();
+        m.Cars = 1;
+        m.Enemies = new[] { Enemy("cop", 10) };
+        Race(m, CareerGameMode.police, car =>
+        {
+            factory.RahBandPrefab = Engine.Prefab("Roadblock");
+            factory.SosMotorPrefab = Helper("SosMotor");
+            factory.SosCopPrefab = Engine.Prefab("Copter");
+            factory.SosCopPrefab.AddComponent<CopterAI>();
+            factory.SosCopPrefab.AddComponent<CopterTargetFinder>();
+            new GameObject("Seat").AddComponent<TargetFinder>().transform.SetParent(factory.SosCopPrefab.transform);
+            Fit(car, new CopItemsData(), 1, typeof(CopItemRahBand), typeof(CopItemSosCopter), typeof(CopItemSosMotor), typeof(CopItemSosVenus));
+        });
+        Drive(20, 5);
+        Transform enemy = GameObject.FindWithTag("Enemy").transform;
+        Place(enemy.gameObject, 30);
+        Camera.main.transform.position = new Vector3(0, 5, player.transform.position.z - 10);
+
+        Press(() => GameObject.Find("Roadblock(Clone)").transform.position.z == enemy.position.z + 100,
+            () => GameObject.Find("Copter(Clone)").GetComponent<CopterAI>().Target == enemy,
+            () => GameObject.Find("SosMotor(Clone)").GetComponent<DozdMoveMentAI>().Target == enemy,
+            () => GameObject.Find("Venus(Clone)").GetComponent<DozdMoveMentAI>().Target == enemy);
+
+        // The helper motor shows its health and, off screen, where it is.
+        GameObject motor = GameObject.Find("SosMotor(Clone)");
+        motor.GetComponent<EnemyHealth>().ModifyHealth(30);
+        Frames(2);
+        Assert.Equal(0.7f, motor.GetComponentInChildren<UnityEngine.UI.Slider>().value, 2);
+        PosIndicator pointer = Array.Find(UnityEngine.Object.FindObjectsOfType<PosIndicator>(), p => p.Me == motor.transform);
+        Assert.Equal("8", pointer.GetComponentInChildren<UILabel>().text);
     }
 
     void Place(GameObject car, float ahead)
