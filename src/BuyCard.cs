@@ -120,13 +120,13 @@ public class BuyCard : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A missing "Career", "Packs" or ServerDataKey entry throws here and the rest of Start does
-	/// not run.
+	/// Where the list has no "Career", "Packs" or ServerDataKey entry, the inspector price is kept.
 	/// </summary>
 	void UpdateFromServer(){
-		Price = ShopPrices.PriceList ["Career"] ["Packs"] [ServerDataKey].Price.ToString();
-		discountedPrice = ShopPrices.PriceList ["Career"] ["Packs"] [ServerDataKey].PriceAfterDiscount;
-		Discount = ShopPrices.PriceList ["Career"]["Packs"] [ServerDataKey].Discount;
+		ShopPrices.ItemPrices prices = ShopPrices.Get ("Career", "Packs", ServerDataKey, float.Parse (Price), ItemID);
+		Price = prices.Price.ToString();
+		discountedPrice = prices.PriceAfterDiscount;
+		Discount = prices.Discount;
 	
 	}
 

@@ -38,7 +38,7 @@ public class ChallengeInGame : MonoBehaviour
 
     private void Start()
     {
-        if (GameManager.Instance.currentMatch == null)
+        if (GameManager.Instance.currentMatch == null || GameManager.Instance.gameMode != GameMode.FriendPlay)
         {
             enabled = false;
             return;

@@ -18,15 +18,18 @@ public class EngineSoundFromRPM : MonoBehaviour
     List<int> CurrentSounds = new List<int>();
     List<int> FadingOut = new List<int>();
     private int midSound;
+    private CarMove car;
 
     void Start()
     {
-
+        // The loops follow the revs of the car they sit on.
+        car = GetComponentInParent<CarMove>();
     }
 
     // Update is called once per frame
     void Update()
     {
+        RPM = car.GearInfo.CurrentGearPercent;
 
         // RPM is treated as 0..1; clamping keeps midSound a valid index. With 5 sounds and RPM
         // 0.6, midSound = round(4 * 0.6) = 2.

@@ -59,7 +59,8 @@ public class GameManager
 
     /// <summary>
     /// A classic run ends on the video ad menu (double the money), which goes on to the final
-    /// score menu; a knockout run on the level that waits for the match's result.
+    /// score menu; a knockout run on the level that waits for the match's result; a challenge run
+    /// on the challenge's end screen.
     /// </summary>
     public void EndGame()
     {
@@ -73,6 +74,8 @@ public class GameManager
             ScoreManager.Instance.SaveAndResetClassicParams();
             LevelChange.LoadLevelAsync("KnockoutWaitForNextRun", true);
         }
+        else if (gameMode == GameMode.FriendPlay)
+            MenuManager.Instance.Menus["ChallengeEndUI"].GetComponentInChildren<ChallengeEndUI>(true).OnGameEnd();
         if (OnGameEnded != null)
             OnGameEnded();
     }

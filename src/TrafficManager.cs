@@ -169,10 +169,10 @@ public class TrafficManager : MonoBehaviour
         CarsToPlace.RemoveRange(0, Mathf.Min(CarsToPlace.Count, numberOfCarsPerTracks));
 
 
-        ResetPositionParamteres(area);
         // Waits a physics step before placing; the collider bounds used below come from the cars'
         // current positions.
         yield return new WaitForFixedUpdate();
+        ResetPositionParamteres(area);
 
         for (int i = 0; i < ReservedCars.Count; i++)
         {

@@ -67,7 +67,7 @@ public class UserManager : IEzSaver
 
         // Each save stamps the current version and market into the profile.
         UpdateGameVersionInfo();
-        this.WriteToFile<UserProfile>(userProfile, "Profile.data", false);
+        this.WriteToFile<UserProfile>(userProfile, "Profile.data", isFast);
     }
 
     private void UpdateGameVersionInfo()

@@ -12,6 +12,12 @@ public class GoogleAnalyticsV4 : MonoBehaviour
     public string bundleVersion;
     public DebugMode logLevel;
 
+    // The plugin keeps its object for the whole session.
+    void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+
     public void SetUserIDOverride(string userId)
     {
         StandIn.Records.Analytics.Add("SetUserIDOverride " + userId);

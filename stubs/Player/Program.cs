@@ -7,8 +7,9 @@ using UnityEngine;
 public static class SplashScene
 {
     /// <summary>
-    /// The splash scene: SplashController with its AnimatedAlpha child, and the scripts that hold
-    /// the splash lock, with placeholder objects for VersionCheck's menu fields.
+    /// The splash scene: SplashController with its AnimatedAlpha child, the scripts that hold the
+    /// splash lock, with placeholder objects for VersionCheck's menu fields, the store's start-up
+    /// and the analytics object.
     /// </summary>
     public static VersionCheck Build()
     {
@@ -24,6 +25,10 @@ public static class SplashScene
         versionCheck.foreceUpdateMenu = new GameObject("ForceUpdateMenu");
         versionCheck.foreceUpdateMenu.SetActive(false);
         new GameObject("CheckForHasAccount").AddComponent<CheckForHasAccount>();
+        new GameObject("PaymentStartUp").AddComponent<PaymentStartUp>();
+        GameObject analytics = new GameObject("Analytics");
+        analytics.AddComponent<GoogleAnalyticsV4>();
+        analytics.AddComponent<UnityAnalyticsIntegration>();
         return versionCheck;
     }
 }
@@ -45,6 +50,8 @@ public static class Program
             Engine.Frame(1 / 30f);
             if (Application.loadedLevelName == "MainMenu")
             {
+                if (PaymentHelper.initialized)
+                    Debug.Log("Store started");
                 Debug.Log("Loaded level: MainMenu");
                 return 0;
             }

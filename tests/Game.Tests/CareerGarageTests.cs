@@ -189,15 +189,12 @@ public class CareerGarageTests : GameTest
         }
     }
 
-    // The store as the splash leaves it: items known, the splash's PaymentStartUp gone. The test's
-    // own call makes the build genuine, and a paid purchase carries the market's token.
+    // The store as the start leaves it. The test's own call makes the build genuine, and a paid
+    // purchase carries the market's token.
     static void Store(bool paid)
     {
         Engine.Genuine = true;
-        PaymentStartUp startUp = Widget<PaymentStartUp>("Payment");
-        Frames(1);
-        UnityEngine.Object.Destroy(startUp.gameObject);
-        Frames(1);
+        Started();
         StandIn.Store.NextPurchasePaid = paid;
         StandIn.Store.Extra = new Dictionary<string, string> { { "purchaseToken", "t" }, { "orderId", "t" } };
     }
@@ -214,14 +211,23 @@ public class CareerGarageTests : GameTest
         return market;
     }
 
-    // The additive level "CareerShop": its menu and one money pack card, priced by the server's list.
+    // The additive level "CareerShop": its menu and two money pack cards with their inspector prices.
     static ShopMenuManager Shop()
     {
-        ShopPrices.Get("Career", "Packs", "pack1", 9000);
         ShopMenuManager shop = Widget<ShopMenuManager>("CareerShop");
         shop.CreditLabel = Widget<UILabel>("Credit");
         shop.BoughtPopUp = Widget<PopUp>("Bought");
-        BuyCard card = Widget<BuyCard>("Pack1000");
+        PackCard(shop, "pack1", "9000", PaymentItems.CAREER_COP_MONEY_PACK1000_ID);
+        PackCard(shop, "pack2", "18000", PaymentItems.CAREER_COP_MONEY_PACK2100_ID);
+        return shop;
+    }
+
+    static void PackCard(ShopMenuManager shop, string key, string price, string copItemID)
+    {
+        BuyCard card = Widget<BuyCard>(key);
+        card.ServerDataKey = key;
+        card.Price = price;
+        card.CopItemID = copItemID;
         card.transform.SetParent(shop.transform);
         card.PriceLabel = Widget<UILabel>("Price");
         card.CountLabel = Widget<UILabel>("Count");
@@ -229,7 +235,6 @@ public class CareerGarageTests : GameTest
         card.DiscountAmountLabel = Widget<UILabel>("Discount");
         card.TakhfifObj = new GameObject("Takhfif");
         card.TomanLabel = Widget<UILabel>("Toman");
-        return shop;
     }
 
     [Fact]
@@ -486,10 +491,13 @@ public class CareerGarageTests : GameTest
 
         ShopMenuManager shop = Shop();
         Frames(2);
-        BuyCard card = shop.GetComponentInChildren<BuyCard>();
+        BuyCard[] cards = shop.GetComponentsInChildren<BuyCard>();
+        BuyCard card = cards[0];
         Assert.Equal("1000", shop.CreditLabel.text);
         Assert.Equal("9000", card.PriceLabel.text);
         Assert.Equal("1000", card.CountLabel.text);
+        Assert.Equal("18000", cards[1].PriceLabel.text);
+        Assert.Equal("2100", cards[1].CountLabel.text);
         card.SendMessage("OnClick");
         Frames(2);
         Assert.Equal(new[] { "cop_money_pack1000" }, StandIn.Store.Purchases);
@@ -510,12 +518,12 @@ public class CareerGarageTests : GameTest
         ShopMenuManager shop = Shop();
         Frames(2);
 
-        shop.GetComponentInChildren<BuyCard>().SendMessage("OnClick");
-        Assert.Equal("2000", shop.CreditLabel.text);
+        shop.GetComponentsInChildren<BuyCard>()[1].SendMessage("OnClick");
+        Assert.Equal("3100", shop.CreditLabel.text);
         Assert.True(shop.BoughtPopUp.gameObject.activeSelf);
-        Assert.True(RunUntil(() => (float)Saved().Money == 2000f));
+        Assert.True(RunUntil(() => (float)Saved().Money == 3100f));
         shop.BackButton();
-        Assert.Equal("2000", garage.Manager.MoneyLabel.text);
+        Assert.Equal("3100", garage.Manager.MoneyLabel.text);
     }
 
     [Fact]

@@ -232,10 +232,10 @@ public class ChallengeTests : GameTest
     }
 
     // The race level as a challenge race holds it: the classic race, the rivals' rows on its UI.
-    static RaceScene ChallengeRace(string match)
+    static RaceScene ChallengeRace(string match, GameMode mode = GameMode.FriendPlay)
     {
         Me(7);
-        GameManager.Instance.gameMode = GameMode.FriendPlay;
+        GameManager.Instance.gameMode = mode;
         GameManager.Instance.currentMatch = Newtonsoft.Json.JsonConvert.DeserializeObject<ChallengeMenu.MatchData>(match);
         GameManager.Instance.ChallengeId = GameManager.Instance.currentMatch.id;
         GameManager.Instance.TrafficDensity = 1;
@@ -521,12 +521,19 @@ public class ChallengeTests : GameTest
     }
 
     [Fact]
-    public void A_second_end_call_keeps_the_first_score()
+    public void A_crash_with_no_lives_ends_the_race_on_the_end_screen_and_a_later_end_keeps_the_first_score()
     {
         ChallengeEndUI end = EndScene(203, "{\"ok\":\"1\"}");
-        end.OnGameEnd();
-        end.OnGameEnd();
+        SaveMeMenu saveMe = Widget<SaveMeMenu>("SaveMeUI");
+        saveMe.TimeAnimation = Widget<UISprite>("Time", saveMe.gameObject);
+        saveMe.LifeCountLabel = Widget<UILabel>("Lives", saveMe.gameObject);
+        saveMe.LifeCountLabel.gameObject.AddComponent<UILocalize>();
+        saveMe.Show();
         Assert.True(RunUntil(() => end.MatchRootObj.activeSelf));
+        Assert.Equal(0, Time.timeScale);
+        ScoreManager.Instance.currentClassicStat.TotalScore = 100;
+        end.OnGameEnd();
+        Frames(2);
         Assert.Equal("900", end.RecordLabel.text);
         Assert.Equal(1, Sent(MatchByIdRoute));
         Assert.Equal(1, Sent(SubmitRoute));
@@ -564,6 +571,13 @@ public class ChallengeTests : GameTest
         Assert.True(race.UI.CheerSource.isPlaying);
         Assert.Equal(8, Row(race, 0));
         Assert.Equal(7, Row(race, 1));
+    }
+
+    [Fact]
+    public void A_race_of_another_mode_after_a_challenge_shows_no_ranking()
+    {
+        RaceScene race = ChallengeRace(Match(303, 3600, 8, Player(8, 1, 1000), Player(7, 1, 500)), GameMode.KnockOut);
+        Assert.Equal(0, race.UI.ChallengeGrid.transform.childCount);
     }
 
     [Fact]

@@ -105,17 +105,15 @@ public class EffectsTests : GameTest
         Transform cam = Camera.main.transform;
         Frames(1);
         Assert.Equal(race.Car.transform.position.z - 9.9f, cam.position.z, 3);
-        // The engine loops' RPM is an inspector value: nothing in the game's code sets it.
-        engine.RPM = 0.2f;
-        race.Drive(2);
-        float lowPitch = engine.sounds[0].pitch;
+        // The engine loops' pitch follows the car's revs.
+        float lowPitch = engine.sounds[2].pitch;
+        Assert.True(lowPitch > 1);
         race.Drive(200);
         Assert.True(race.Car.Speed > 100);
         Assert.True(sounds.GearChaneSound.Source.isPlaying);
         Frames(1);
         Assert.Equal(race.Car.transform.position.z - 9.9f, cam.position.z, 3);
-        engine.RPM = 0.9f;
-        race.Drive(2);
+        Assert.Equal(race.Car.GearInfo.CurrentGearPercent, engine.RPM);
         Assert.True(engine.sounds[2].pitch > lowPitch);
 
         race.UI.CameraButton();

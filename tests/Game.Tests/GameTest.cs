@@ -66,6 +66,14 @@ public abstract class GameTest : IDisposable
         }
     }
 
+    // The game's start: the splash scene runs until the main menu is loaded, the store started and
+    // the analytics object kept.
+    protected static void Started()
+    {
+        SplashScene.Build();
+        Assert.True(RunUntil(() => Application.loadedLevelName == "MainMenu"));
+    }
+
     protected static void Frames(int count, float seconds = 1 / 30f)
     {
         for (int i = 0; i < count; i++)

@@ -214,7 +214,7 @@ public class GarageTests : GameTest
     public void A_real_money_car_goes_to_billing_and_stays_unowned_when_unpaid()
     {
         Engine.Genuine = true;
-        PaymentStartUp.InitItems();
+        Started();
         CarData soren = Car("Soren", 90000);
         soren.PayType = CarData.PriceType.RealMoney;
         soren.StoreID = PaymentItems.CLASSIC_CAR_SOREN_ID;

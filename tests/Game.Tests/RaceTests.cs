@@ -137,7 +137,8 @@ public class RaceTests : GameTest
         Frames(2);
 
         TrafficAI[] cars = Object.FindObjectsOfType<TrafficAI>();
-        Assert.NotEmpty(Array.FindAll(cars, c => c.transform.position.z > 0));
+        for (int piece = 0; piece < 4; piece++)
+            Assert.Equal(3, Array.FindAll(cars, c => c.transform.position.z >= piece * race.Track.TracksLen && c.transform.position.z < (piece + 1) * race.Track.TracksLen).Length);
         foreach (TrafficAI car in cars)
         {
             Vector3 place = car.transform.position;
@@ -393,15 +394,11 @@ public class RaceTests : GameTest
     public void Race_video_ad_doubles_the_money_only_when_an_ad_is_watched(bool adWatched)
     {
         Ads.VideoAvailable = adWatched;
+        Started();
         float cash = ScoreManager.Instance.userTotalClassicCash;
         RaceScene race = RaceScene.Build();
         Device.axes["Vertical"] = 1;
         race.Drive(200);
-        GameObject analytics = new GameObject("Analytics");
-        analytics.SetActive(false);
-        analytics.AddComponent<GoogleAnalyticsV4>();
-        analytics.AddComponent<UnityAnalyticsIntegration>();
-        analytics.SetActive(true);
         GameManager.Instance.EndGame();
         float money = ScoreManager.Instance.currentClassicStat.TotalMoney;
 

@@ -48,19 +48,10 @@ public class ServiceStoreTests : GameTest
         return new Dictionary<string, string> { { "purchaseToken", token }, { "orderId", token } };
     }
 
-    // The start scene's store start-up, then a level load that leaves it.
-    static void StartStoreAndLeave()
-    {
-        new GameObject("PaymentStartUp").AddComponent<PaymentStartUp>();
-        Frames(1);
-        Application.LoadLevel("MainMenu");
-        Frames(1);
-    }
-
     [Fact]
     public void The_store_starts_and_a_purchase_stops_at_the_genuine_check_then_comes_back_cancelled()
     {
-        new GameObject("PaymentStartUp").AddComponent<PaymentStartUp>();
+        Started();
         ClassicShopBuyPopupMenu popup;
         ClassicShopCoinPackCardLogic card = Shop(out popup);
         Frames(1);
@@ -86,10 +77,9 @@ public class ServiceStoreTests : GameTest
     [Fact]
     public void A_paid_purchase_that_passes_the_checks_is_credited_and_reported_once()
     {
-        StartStoreAndLeave();
+        Started();
         ClassicShopBuyPopupMenu popup;
         ClassicShopCoinPackCardLogic card = Shop(out popup);
-        ServiceTests.Analytics();
         Achievements achievements = ServiceAchievementTests.Build();
         float cash = ScoreManager.Instance.userTotalClassicCash;
 
@@ -119,7 +109,7 @@ public class ServiceStoreTests : GameTest
         Assert.Empty(Store.Purchases);
         Assert.Contains(Android.Calls, c => c.Method == "Toast");
 
-        StartStoreAndLeave();
+        Started();
         Store.NextPurchasePaid = true;
         Store.Payload = "someone-else" + Pack;
         Store.Extra = Token("T1");
@@ -140,8 +130,7 @@ public class ServiceStoreTests : GameTest
     [Fact]
     public void A_purchase_recovered_at_the_store_start_is_credited_by_its_recovery_handlers_and_reported_once()
     {
-        ServiceTests.Analytics();
-        new GameObject("PaymentStartUp").AddComponent<PaymentStartUp>();
+        SplashScene.Build();
         Frames(1);
         float cash = ScoreManager.Instance.userTotalClassicCash;
 
@@ -398,20 +387,10 @@ public class ServiceTests : GameTest
         Assert.Equal(0, Ads.Shown);
     }
 
-    // The analytics object, kept across levels as the game's service objects are.
-    internal static UnityAnalyticsIntegration Analytics()
-    {
-        GameObject analytics = new GameObject("Analytics");
-        analytics.AddComponent<GoogleAnalyticsV4>();
-        Object.DontDestroyOnLoad(analytics);
-        return analytics.AddComponent<UnityAnalyticsIntegration>();
-    }
-
     [Fact]
     public void Ad_rewards_play_time_per_mode_and_career_progress_reach_analytics()
     {
-        UnityAnalyticsIntegration analytics = Analytics();
-        Frames(1);
+        Started();
         Ads.VideoAvailable = true;
         AdvertiseController.ShowVideoAdd((connected, completed, award) => { });
         Assert.Contains("Transaction TapsellVideoAd 100 IRR", Records.Analytics);
@@ -429,7 +408,7 @@ public class ServiceTests : GameTest
 
         GameManager.Instance.careerGameMode = CareerGameMode.wanted;
         GameManager.Instance.CareerModeWaveIndex = 2;
-        analytics.ReportCareerProgress();
+        UnityAnalyticsIntegration.UnityInstance.ReportCareerProgress();
         Assert.Contains("CustomEvent Wanted_Complete3 completed=True", Records.Analytics);
     }
 

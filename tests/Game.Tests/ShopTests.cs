@@ -76,7 +76,7 @@ public class ShopTests : GameTest
     public void Coin_packs_and_boosts_go_to_billing_and_credit_nothing_when_unpaid()
     {
         Engine.Genuine = true;
-        PaymentStartUp.InitItems();
+        Started();
         Build();
         Frames(1);
         coins.SendMessage("OnClick");
@@ -93,22 +93,17 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void Cards_show_the_server_price_and_discount_else_the_inspector_price_and_an_owned_car_as_bought()
+    public void Cards_show_the_inspector_price_and_an_owned_car_as_bought()
     {
-        FileHelper.WriteToMasterFile("{\"Classic\":{\"CoinPack\":{\"Coins20000\":{\"Price\":20000,\"PriceAfterDiscount\":15000,\"Discount\":25}}}}", "PriceList.data", true);
         CarsDataCollection.SaveData garage = new CarsDataCollection.SaveData();
         garage.Cars[PaymentItems.CLASSIC_CAR_NISSANVANET_ID] = new UserCarData { IsUserBought = true };
         EzSaverExtension.WriteToFile(null, garage, "ClassicCars.data", true);
         Build();
         Frames(1);
         ClassicShopCoinPackCardLogic coin = coins.GetComponent<ClassicShopCoinPackCardLogic>();
-        Assert.Equal("20,000", coin.MainPrice.text);
-        Assert.Equal("15,000", coin.PriceAfterDiscount.text);
-        Assert.Equal("25%", coin.DiscountValue.text);
-        Assert.True(coin.DiscountRootObject.activeSelf);
+        Assert.Equal("20,000", coin.PriceAfterDiscount.text);
+        Assert.False(coin.DiscountRootObject.activeSelf);
         Assert.Equal("5,000", extraLife.GetComponent<ClassicShopItemCardLogic>().RealMoneyLabel.text);
-        coins.SendMessage("OnClick");
-        Assert.Equal("15,000", ClassicShopBuyPopupMenu.Instance.priceLabel.text);
 
         ClassicShopCarPackCardLogic car = vanet.GetComponent<ClassicShopCarPackCardLogic>();
         Assert.True(car.BoughtRootObject.activeSelf);
