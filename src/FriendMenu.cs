@@ -2,15 +2,11 @@ using Newtonsoft.Json;
 using UnityEngine;
 
 /// <summary>
-/// The friends screen: shows the user asked for (friends/search with UserIdToSearch), or else the
-/// player's friends (friends/getFriends), through SearchFriendManager; back returns to
-/// PreviousLevel.
+/// The friends screen: shows the player's friends (friends/getFriends) through
+/// SearchFriendManager; back returns to PreviousLevel.
 /// </summary>
 public class FriendMenu : MonoBehaviour
 {
-    /// <summary>
-    /// -1 means no user to search for.
-    /// </summary>
     public static long UserIdToSearch = -1;
     public static string PreviousLevel = "MainMenu";
 
@@ -40,14 +36,7 @@ public class FriendMenu : MonoBehaviour
 
     void Start()
     {
-        if (UserIdToSearch != -1)
-        {
-            HttpWebRequestSender.Instance.SendPostRequest("friends/search", "userId=" + UserIdToSearch, OnResponse, false, false, 5000);
-        }
-        else
-        {
-            HttpWebRequestSender.Instance.SendPostRequest("friends/getFriends", "userId=" + GameManager.Instance.UserName, OnResponse, false, false, 5000);
-        }
+        HttpWebRequestSender.Instance.SendPostRequest("friends/getFriends", "userId=" + GameManager.Instance.UserName, OnResponse, false, false, 5000);
     }
 
     void OnResponse(HttpPostResponseData response)

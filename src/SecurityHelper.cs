@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 /// </summary>
 public static class SecurityHelper
 {
-    static readonly byte[] Salt = Encoding.UTF8.GetBytes("HighwayRacer2911");
+    static readonly byte[] Salt = Encoding.UTF8.GetBytes("k7Qm2Vx9Lp4Tz8Rw");
 
     /// <summary>
     /// The text of an encrypted request: {"user","counter","iv","enc"}, enc being the body in

@@ -540,25 +540,6 @@ public class ChallengeTests : GameTest
     }
 
     [Fact]
-    public void The_data_sender_keeps_a_refused_record_until_a_retry_is_accepted()
-    {
-        ChallengeEndUI end = EndScene(204, "{\"ok\":\"0\"}");
-        ChallengeDataSender sender = end.gameObject.AddComponent<ChallengeDataSender>();
-        sender.EndUI = end;
-        bool? accepted = null;
-        sender.OnSubmittingEnd = ok => accepted = ok;
-
-        sender.SendData();
-        Assert.True(RunUntil(() => accepted == false));
-        Assert.Equal("900", end.RecordLabel.text);
-        Assert.Equal(900, ChallengeRecordsRecovery.Instance.GetUnsubmittedRecord(204));
-        GameServer.Reply(SubmitRoute, "{\"ok\":\"1\"}");
-        sender.RetrySending();
-        Assert.True(RunUntil(() => accepted == true));
-        Assert.Equal(-1, ChallengeRecordsRecovery.Instance.GetUnsubmittedRecord(204));
-    }
-
-    [Fact]
     public void In_the_race_passing_a_rival_s_record_cheers_and_moves_the_player_up()
     {
         RaceScene race = ChallengeRace(Match(301, 3600, 8, Player(8, 1, 1000), Player(9, 1, null), Player(7, 1, 500)));

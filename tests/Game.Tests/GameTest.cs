@@ -36,6 +36,7 @@ public abstract class GameTest : IDisposable
         GameServer.Clear();
         Device.Reset();
         Android.Clear();
+        Android.Answers.Clear();
         Store.Reset();
         Ads.Reset();
         GooglePlay.Reset();

@@ -166,16 +166,4 @@ public class LeaderboardTests : GameTest
         UnityEngine.Object.FindObjectOfType<FriendMenu>().BackButton();
         Assert.True(RunUntil(() => Application.loadedLevelName == "MainMenu"));
     }
-
-    [Fact]
-    public void A_user_to_search_for_is_asked_for_by_id()
-    {
-        FriendMenu.UserIdToSearch = 42;
-        GameServer.Reply("friends/search", "{\"status\":\"success\",\"data\":[{\"id\":42,\"nickname\":\"Ali\",\"avatar\":\"1\"}]}");
-        SearchFriendManager manager = FriendLevel();
-
-        Assert.True(RunUntil(() => manager.Grid.transform.childCount == 1));
-        Assert.Equal("userId=42", GameServer.Requests.Single(r => r.Route == "friends/search").Body);
-        Assert.Equal(0, Sent("friends/getFriends"));
-    }
 }

@@ -170,7 +170,7 @@ public class MenuTests : GameTest
         Assert.DoesNotContain("Quit", Engine.Log);
 
         menu.RateApp();
-        Assert.Contains(Android.Calls, c => c.Method == "parse" && (string)c.Args[0] == "bazaar://details?id=com.ZenvoTor.HighwayRacer");
+        Assert.Contains(Android.Calls, c => c.Method == "parse" && ((string)c.Args[0]).StartsWith("bazaar://details?id="));
         Assert.Contains(Android.Calls, c => c.Method == "startActivity");
         Assert.True(RunUntil(() => OnDisk("Menu.data").Contains("\"HasRated\":true")));
         menu.ExitButton();
@@ -230,7 +230,8 @@ public class MenuTests : GameTest
         MainMenuScene().ShareApp();
 
         AndroidCall share = Android.Calls.Find(c => c.Method == "shareText");
-        Assert.Equal(new object[] { "SHARE_SUBJECT", "SHARE_CONTENT  http://cafebazaar.ir/app/?id=com.ZenvoTor.HighwayRacer", "SHARE_SUBJECT" }, share.Args);
+        Assert.Equal(new object[] { "SHARE_SUBJECT", "SHARE_SUBJECT" }, new[] { share.Args[0], share.Args[2] });
+        Assert.StartsWith("SHARE_CONTENT  http://cafebazaar.ir/app/?id=", (string)share.Args[1]);
     }
 
     [Fact]

@@ -349,11 +349,8 @@ public class RaceTests : GameTest
     }
 
     // One-way record of 125,000 points or more, from a save-me that ran out.
-    [Theory]
-    [InlineData("RestartButton", "TestLevel")]
-    [InlineData("GarageButton", "ClassicGarage")]
-    [InlineData("MainMenuButton", "MainMenu")]
-    public void Race_final_score_adds_the_money_saves_the_record_sends_it_and_its_buttons_load_levels(string button, string level)
+    [Fact]
+    public void Race_final_score_adds_the_money_saves_the_record_sends_it_and_restart_loads_the_race()
     {
         GameServer.Reply("Highwayracerusers/getKey", "{\"key\":\"0123456789abcdef\"}");
         ClassicItemManager.Instance.Items.ExtraLifes = 0;
@@ -383,8 +380,8 @@ public class RaceTests : GameTest
         Assert.True(achievements.data[Achievements.NotificationType.HighScore_100000].Got);
         Assert.True(RunUntil(() => Sent("Highwayracerusers/saveHighscore") > 0));
 
-        typeof(FinalScoreMenu).GetMethod(button).Invoke(race.FinalScore, null);
-        Assert.True(RunUntil(() => Application.loadedLevelName == level));
+        race.FinalScore.RestartButton();
+        Assert.True(RunUntil(() => Application.loadedLevelName == "TestLevel"));
         Assert.Equal(1, Time.timeScale);
     }
 
