@@ -102,16 +102,6 @@ public struct safeFloat
         return new safeFloat(a);
     }
 
-    public static safeFloat operator ++(safeFloat a)
-    {
-        return a.Value + 1;
-    }
-
-    public static safeFloat operator --(safeFloat a)
-    {
-        return a.Value - 1;
-    }
-
     public static bool TryParse(string s, out safeFloat result)
     {
         float value;

@@ -74,9 +74,6 @@ namespace SimpleJSON
             set { Value = value ? "true" : "false"; }
         }
 
-        public virtual JSONArray AsArray { get { return this as JSONArray; } }
-        public virtual JSONClass AsObject { get { return this as JSONClass; } }
-
         public static implicit operator JSONNode(string s)
         {
             return new JSONData(s);
@@ -224,34 +221,10 @@ namespace SimpleJSON
     {
         private List<JSONNode> m_List = new List<JSONNode>();
 
-        public override JSONNode this[int aIndex]
-        {
-            get { return aIndex < 0 || aIndex >= m_List.Count ? null : m_List[aIndex]; }
-            set { if (aIndex >= 0 && aIndex < m_List.Count) m_List[aIndex] = value; }
-        }
-
-        public override int Count { get { return m_List.Count; } }
-
         public override void Add(string aKey, JSONNode aItem)
         {
             m_List.Add(aItem);
         }
-
-        public override JSONNode Remove(int aIndex)
-        {
-            JSONNode tmp = this[aIndex];
-            if (tmp != null)
-                m_List.RemoveAt(aIndex);
-            return tmp;
-        }
-
-        public override JSONNode Remove(JSONNode aNode)
-        {
-            m_List.Remove(aNode);
-            return aNode;
-        }
-
-        public override IEnumerable<JSONNode> Childs { get { return m_List; } }
 
         public override string ToString()
         {

@@ -69,24 +69,6 @@ public class EventDelegate
             if (d != null) d.Execute();
         }
     }
-
-    public static EventDelegate Add(List<EventDelegate> list, Callback callback)
-    {
-        EventDelegate d = new EventDelegate(callback);
-        if (!list.Contains(d)) list.Add(d);
-        return d;
-    }
-
-    public static void Set(List<EventDelegate> list, Callback callback)
-    {
-        list.Clear();
-        list.Add(new EventDelegate(callback));
-    }
-
-    public static bool Remove(List<EventDelegate> list, Callback callback)
-    {
-        return list.Remove(new EventDelegate(callback));
-    }
 }
 
 public class UIButtonColor : MonoBehaviour

@@ -44,11 +44,6 @@ public static class Localization
         return key != null && dictionary.TryGetValue(key, out values) && mIndex < values.Length ? values[mIndex] : key;
     }
 
-    public static bool Exists(string key)
-    {
-        return dictionary.ContainsKey(key);
-    }
-
     static void Load()
     {
         if (mDictionary != null) return;

@@ -89,28 +89,6 @@ public abstract class UITweener : MonoBehaviour
         mFactor = mSign > 0f ? 0f : 1f;
         OnUpdate(mFactor, false);
     }
-
-    public void SetOnFinished(EventDelegate.Callback del)
-    {
-        EventDelegate.Set(onFinished, del);
-    }
-
-    public void AddOnFinished(EventDelegate.Callback del)
-    {
-        EventDelegate.Add(onFinished, del);
-    }
-
-    public static T Begin<T>(GameObject go, float duration) where T : UITweener
-    {
-        T t = go.GetComponent<T>();
-        if (t == null) t = go.AddComponent<T>();
-        t.duration = duration;
-        t.mSign = 1f;
-        t.mFactor = 0f;
-        t.mStarted = false;
-        t.enabled = true;
-        return t;
-    }
 }
 
 public class TweenPosition : UITweener
@@ -122,14 +100,6 @@ public class TweenPosition : UITweener
     {
         transform.localPosition = Vector3.Lerp(from, to, factor);
     }
-
-    public static TweenPosition Begin(GameObject go, float duration, Vector3 pos)
-    {
-        TweenPosition t = Begin<TweenPosition>(go, duration);
-        t.from = go.transform.localPosition;
-        t.to = pos;
-        return t;
-    }
 }
 
 public class TweenScale : UITweener
@@ -140,14 +110,6 @@ public class TweenScale : UITweener
     protected override void OnUpdate(float factor, bool isFinished)
     {
         transform.localScale = Vector3.Lerp(from, to, factor);
-    }
-
-    public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
-    {
-        TweenScale t = Begin<TweenScale>(go, duration);
-        t.from = go.transform.localScale;
-        t.to = scale;
-        return t;
     }
 }
 
@@ -162,15 +124,6 @@ public class TweenAlpha : UITweener
         UIRect rect = GetComponent<UIRect>();
         if (rect != null) rect.alpha = Mathf.Lerp(from, to, factor);
     }
-
-    public static TweenAlpha Begin(GameObject go, float duration, float alpha)
-    {
-        TweenAlpha t = Begin<TweenAlpha>(go, duration);
-        UIRect rect = go.GetComponent<UIRect>();
-        t.from = rect != null ? rect.alpha : 1f;
-        t.to = alpha;
-        return t;
-    }
 }
 
 public class TweenColor : UITweener
@@ -182,15 +135,6 @@ public class TweenColor : UITweener
     {
         UIWidget w = GetComponent<UIWidget>();
         if (w != null) w.color = Color.Lerp(from, to, factor);
-    }
-
-    public static TweenColor Begin(GameObject go, float duration, Color color)
-    {
-        TweenColor t = Begin<TweenColor>(go, duration);
-        UIWidget w = go.GetComponent<UIWidget>();
-        t.from = w != null ? w.color : Color.white;
-        t.to = color;
-        return t;
     }
 }
 

@@ -103,11 +103,9 @@ namespace Soomla.Store
 
     public interface IStoreAssets
     {
-        int GetVersion();
         VirtualCurrency[] GetCurrencies();
         VirtualCurrencyPack[] GetCurrencyPacks();
         VirtualGood[] GetGoods();
-        VirtualCategory[] GetCategories();
     }
 
     public class VirtualItemNotFoundException : Exception

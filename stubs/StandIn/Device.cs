@@ -14,10 +14,6 @@ namespace StandIn
         // Held keys and mouse buttons (KeyCode.Mouse0...) with the frame in which they count as gone down.
         static Dictionary<KeyCode, int> held = new Dictionary<KeyCode, int>();
 
-        // GetKeyDown is true during the next frame, GetKey until Release.
-        public static void Press(KeyCode key) { held[key] = Time.frameCount + 1; }
-        public static void Release(KeyCode key) { held.Remove(key); }
-
         // Back to no input (tests call it between cases).
         public static void Reset()
         {

@@ -97,7 +97,6 @@ namespace UnityEngine
         public static float fixedDeltaTime
         {
             get { return Engine.fixedDeltaTime; }
-            set { Engine.fixedDeltaTime = value; }
         }
     }
 

@@ -12,11 +12,6 @@ namespace UnityEngine
         {
         }
 
-        public TextAsset(string text)
-        {
-            bytes = Encoding.UTF8.GetBytes(text);
-        }
-
         public byte[] bytes { get; internal set; } = new byte[0];
         public string text => Encoding.UTF8.GetString(bytes);
     }

@@ -54,8 +54,6 @@ namespace UnityEngine
 
         public Vector3 lossyScale => parentTransform is null ? localScale : Mul(parentTransform.lossyScale, localScale);
         public Vector3 forward => rotation * new Vector3(0, 0, 1);
-        public Vector3 right => rotation * new Vector3(1, 0, 0);
-        public Vector3 up => rotation * new Vector3(0, 1, 0);
         public Matrix4x4 localToWorldMatrix => Matrix4x4.TRS(position, rotation, lossyScale);
         public Matrix4x4 worldToLocalMatrix
         {
