@@ -74,11 +74,6 @@ namespace SimpleJSON
             set { Value = value ? "true" : "false"; }
         }
 
-        public static implicit operator JSONNode(string s)
-        {
-            return new JSONData(s);
-        }
-
         // A missing key (a lazy creator) reads as null.
         public static implicit operator string(JSONNode d)
         {
@@ -230,35 +225,20 @@ namespace SimpleJSON
         {
             return "[" + string.Join(", ", m_List) + "]";
         }
-
-        public override void Serialize(BinaryWriter aWriter)
-        {
-            aWriter.Write((byte)JSONBinaryTag.Array);
-            aWriter.Write(m_List.Count);
-            foreach (JSONNode N in m_List)
-                N.Serialize(aWriter);
-        }
     }
 
     /// <summary>
-    /// What a missing key of a JSONClass returns: equal to null, and added to its parent once a
-    /// value is set on it.
+    /// What a missing key of a JSONClass returns: equal to null.
     /// </summary>
     public class JSONLazyCreator : JSONNode
     {
-        private JSONNode m_Node;
-        private string m_Key;
-
         public JSONLazyCreator(JSONNode aNode, string aKey)
         {
-            m_Node = aNode;
-            m_Key = aKey;
         }
 
         public override string Value
         {
             get { return ""; }
-            set { m_Node.Add(m_Key, new JSONData(value)); }
         }
 
         public override string ToString()
