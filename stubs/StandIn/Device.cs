@@ -1,4 +1,4 @@
-// The host's side of the device (for UnityEngine.Input, Ping): keys, touches, tilt, mouse and axes that the host sets.
+// The host's side of the device (for UnityEngine.Input, Ping): touches, tilt, mouse and axes that the host sets.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,25 +11,14 @@ namespace StandIn
         public static Dictionary<string, float> axes = new Dictionary<string, float>();
         // Reply time of every Ping in ms; -1 means no reply.
         public static int pingTime = 1;
-        // Held keys and mouse buttons (KeyCode.Mouse0...) with the frame in which they count as gone down.
-        static Dictionary<KeyCode, int> held = new Dictionary<KeyCode, int>();
 
         // Back to no input (tests call it between cases).
         public static void Reset()
         {
             touches.Clear();
             axes.Clear();
-            held.Clear();
             acceleration = mousePosition = Vector3.zero;
             pingTime = 1;
-        }
-
-        public static bool IsHeld(KeyCode key) { return held.ContainsKey(key); }
-
-        public static bool WentDown(KeyCode key)
-        {
-            int frame;
-            return held.TryGetValue(key, out frame) && frame == Time.frameCount;
         }
 
         public static float Axis(string name)

@@ -42,10 +42,11 @@ namespace UnityEngine
         public static Touch GetTouch(int index) { return Device.touches[index]; }
         public static float GetAxis(string axisName) { return Device.Axis(axisName); }
         public static float GetAxisRaw(string axisName) { return Device.Axis(axisName); }
-        public static bool GetKey(KeyCode key) { return Device.IsHeld(key); }
-        public static bool GetKeyDown(KeyCode key) { return Device.WentDown(key); }
-        public static bool GetMouseButton(int button) { return Device.IsHeld(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonDown(int button) { return Device.WentDown(KeyCode.Mouse0 + button); }
+        // The host presses no keys or mouse buttons.
+        public static bool GetKey(KeyCode key) { return false; }
+        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetMouseButton(int button) { return false; }
+        public static bool GetMouseButtonDown(int button) { return false; }
     }
 
     public static class SleepTimeout
