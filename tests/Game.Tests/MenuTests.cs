@@ -344,6 +344,36 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void Menu_typing_into_a_ugui_field_follows_each_keystroke_in_the_ngui_input_and_ending_the_edit_submits_it()
+    {
+        UnityInputToNguiInput bridge = new GameObject("InputBridge").AddComponent<UnityInputToNguiInput>();
+        bridge.UnityInput = Widget<UnityEngine.UI.InputField>("Field");
+        bridge.NguiInput = Widget<UIInput>("Input");
+        InputHint hint = bridge.NguiInput.gameObject.AddComponent<InputHint>();
+        hint.HintLabel = Widget<UILabel>("Hint");
+        bridge.NguiInput.onChange.Add(new EventDelegate(hint, "OnInputChangeValue"));
+        List<string> submitted = new List<string>();
+        bridge.NguiInput.onSubmit.Add(new EventDelegate(() => submitted.Add(UIInput.current.value)));
+        Frames(1);
+
+        foreach (string typed in new[] { "S", "Sa", "Sar", "Sara" })
+        {
+            bridge.UnityInput.text = typed;
+            Assert.Equal(typed, bridge.NguiInput.value);
+        }
+        Assert.False(hint.HintLabel.enabled);
+        Assert.Empty(submitted);
+        bridge.UnityInput.onEndEdit.Invoke(bridge.UnityInput.text);
+        Assert.Equal(new[] { "Sara" }, submitted);
+
+        bridge.UnityInput.text = "";
+        bridge.UnityInput.onEndEdit.Invoke(bridge.UnityInput.text);
+        Assert.Equal("", bridge.NguiInput.value);
+        Assert.Equal(new[] { "Sara", "" }, submitted);
+        Assert.True(hint.HintLabel.enabled);
+    }
+
+    [Fact]
     public void Menu_game_mode_menu_gets_saves_and_shows_the_user_id_then_knockout_goes_on()
     {
         GameServer.Reply(GetUserId, "{\"userId\":42}");

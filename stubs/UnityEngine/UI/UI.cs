@@ -19,6 +19,11 @@ namespace UnityEngine.Events
         List<System.Action<T0>> listeners = new List<System.Action<T0>>();
 
         public void AddListener(System.Action<T0> call) { listeners.Add(call); }
+
+        public void Invoke(T0 arg)
+        {
+            foreach (System.Action<T0> a in listeners.ToArray()) a(arg);
+        }
     }
 }
 
@@ -32,6 +37,19 @@ namespace UnityEngine.UI
     public class InputField : MonoBehaviour
     {
         public UnityEvent<string> onValueChange = new UnityEvent<string>(), onEndEdit = new UnityEvent<string>();
+        string t = "";
+
+        // Setting the text (as typing would) raises onValueChange; the host raises onEndEdit when editing ends.
+        public string text
+        {
+            get { return t; }
+            set
+            {
+                if (value == t) return;
+                t = value;
+                onValueChange.Invoke(value);
+            }
+        }
     }
 
     public class Button : MonoBehaviour
