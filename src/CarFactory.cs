@@ -118,9 +118,9 @@ public class CarFactory : MonoBehaviour {
 		
 		if (!data.OnePiece && data.ModifyMaterial) {
 			
-			// Reuses the previous material only when this car has the same model name as the last
-			// car built, so repeated builds of one model share a single Material instead of
-			// allocating a new one each time.
+			// Reuses the previous material only when this car has the same model name, colour and
+			// vinyl as the last car built, so repeated builds of one look share a single Material
+			// instead of allocating a new one each time.
 			SetMaterialProperties (car.GetComponentsInChildren<Renderer> (), data.mat, data.color, data.Vinyl, lastCarMaterial.carName == data.CarModelName);
 			lastCarMaterial.carName = data.CarModelName;
 			
@@ -308,7 +308,7 @@ public class CarFactory : MonoBehaviour {
 
 		// When the shared material is reused, renderers are still matched by the reference
 		// material's name.
-		if (useLastMaterial) {
+		if (useLastMaterial && lastCarMaterial.mat != null && lastCarMaterial.mat.color.Equals (col) && lastCarMaterial.mat.mainTexture == tex) {
 
 			newMaterial = this.lastCarMaterial.mat;
 
@@ -323,8 +323,8 @@ public class CarFactory : MonoBehaviour {
 
 			if (newMaterial == null) {
 				// The first matching renderer's material is copied once and shared by every later
-				// match and the next car of the same model.
-				newMaterial = new Material (renderers [i].material);
+				// match and the next car of the same model, colour and vinyl.
+				newMaterial = new Material (renderers [i].sharedMaterial);
 				newMaterial.color = col;
 				newMaterial.mainTexture = tex;
 				lastCarMaterial.mat = newMaterial;

@@ -460,6 +460,27 @@ public class CareerGarageTests : GameTest
     }
 
     [Fact]
+    public void Two_cars_of_one_model_built_in_turn_each_wear_their_own_paint()
+    {
+        CarFactory factory = Widget<CarFactory>("CarFactory");
+        Material paint = new Material { name = "Paint" };
+        Renderer[] bodies = new Renderer[2];
+        Color[] colours = { Color.red, Color.green };
+        for (int i = 0; i < 2; i++)
+        {
+            CareerCarData car = PlayerCar();
+            car.Prefab.transform.Find("Body/body").gameObject.AddComponent<MeshRenderer>().sharedMaterial = paint;
+            car.ModifyMaterial = true;
+            car.mat = paint;
+            car.color = colours[i];
+            bodies[i] = factory.CreateCar(car).transform.Find("Body/body").GetComponent<Renderer>();
+        }
+        Assert.Equal(Color.red, bodies[0].sharedMaterial.color);
+        Assert.Equal(Color.green, bodies[1].sharedMaterial.color);
+        Assert.Equal(Color.white, paint.color);
+    }
+
+    [Fact]
     public void A_mission_that_recommends_items_warns_before_the_race_unless_forced()
     {
         SavedMoney(1000);
