@@ -333,9 +333,9 @@ public class ClassicGarageMenu : MonoBehaviour
         // SupportedBodyKit; there is no empty body kit.
         CurrentBodykitObject = (GameObject)Instantiate((GameObject)current.SupportedBodyKit[current.userCarData.BodyKitIndex].Prefab);
 
-        // The path relies on the car prefab having a child named Body; the car object is found by
-        // its name, so another object with the same name could be picked instead.
-        CurrentBodykitObject.transform.parent = GameObject.Find(CurrentCarObject.name + "/Body").transform;
+        // The path relies on the car prefab having a child named Body; it is looked up under this
+        // car itself, so another car of the same name is never picked instead.
+        CurrentBodykitObject.transform.parent = CurrentCarObject.transform.Find("Body");
         CurrentBodykitObject.transform.localPosition = Vector3.zero;
         CurrentBodykitObject.transform.localRotation = Quaternion.identity;
         
@@ -369,8 +369,8 @@ public class ClassicGarageMenu : MonoBehaviour
 
         CurrentSpoilerObject = (GameObject)Instantiate((GameObject)current.SupportedSpoilers[current.userCarData.SpoilerIndex].Prefab);
 
-        CurrentSpoilerObject.transform.parent = GameObject.Find(CurrentCarObject.name + "/Body").transform;
-        CurrentSpoilerObject.transform.position = GameObject.Find(CurrentCarObject.name + "/Body/SpoilerDummy").transform.position;
+        CurrentSpoilerObject.transform.parent = CurrentCarObject.transform.Find("Body");
+        CurrentSpoilerObject.transform.position = CurrentCarObject.transform.Find("Body/SpoilerDummy").position;
         CurrentSpoilerObject.transform.localRotation = Quaternion.identity;
 
         // The fixed name also keeps later lookups by path independent of the instance suffix.
@@ -379,7 +379,7 @@ public class ClassicGarageMenu : MonoBehaviour
 
     private void CreateRims(CarData data)
     {
-        CarMotionVisualEffect visualEffect = GameObject.Find(CurrentCarObject.name).GetComponent<CarMotionVisualEffect>();
+        CarMotionVisualEffect visualEffect = CurrentCarObject.GetComponent<CarMotionVisualEffect>();
         // Suspension is reset to the middle before the wheels move to the dummies, then set back
         // to the saved value at the end.
         visualEffect.SuspensionDistancePersent = 0.5f;
@@ -404,23 +404,23 @@ public class ClassicGarageMenu : MonoBehaviour
         CurrentRims[0].transform.parent = CurrentCarObject.transform;
         // The rim dummies are found by a path through the body kit name, so the body kit must not
         // be renamed between creation and this lookup.
-        CurrentRims[0].transform.position = GameObject.Find(CurrentCarObject.name + "/Body/" + CurrentBodykitObject.name + "/RimsDummyFL").transform.position;
+        CurrentRims[0].transform.position = CurrentCarObject.transform.Find("Body/" + CurrentBodykitObject.name + "/RimsDummyFL").position;
         // Left side rims are turned 180 degrees around Y so their face points outwards; the right
         // side ones keep the prefab rotation.
         CurrentRims[0].transform.eulerAngles = new Vector3(0, 180, 0);
 
         CurrentRims[1] = (GameObject)Instantiate((GameObject)rimsobj);
         CurrentRims[1].transform.parent = CurrentCarObject.transform;
-        CurrentRims[1].transform.position = GameObject.Find(CurrentCarObject.name + "/Body/" + CurrentBodykitObject.name + "/RimsDummyFR").transform.position;
+        CurrentRims[1].transform.position = CurrentCarObject.transform.Find("Body/" + CurrentBodykitObject.name + "/RimsDummyFR").position;
 
         CurrentRims[2] = (GameObject)Instantiate((GameObject)rimsobj);
         CurrentRims[2].transform.parent = CurrentCarObject.transform;
-        CurrentRims[2].transform.position = GameObject.Find(CurrentCarObject.name + "/Body/" + CurrentBodykitObject.name + "/RimsDummyRL").transform.position;
+        CurrentRims[2].transform.position = CurrentCarObject.transform.Find("Body/" + CurrentBodykitObject.name + "/RimsDummyRL").position;
         CurrentRims[2].transform.eulerAngles = new Vector3(0, 180, 0);
 
         CurrentRims[3] = (GameObject)Instantiate((GameObject)rimsobj);
         CurrentRims[3].transform.parent = CurrentCarObject.transform;
-        CurrentRims[3].transform.position = GameObject.Find(CurrentCarObject.name + "/Body/" + CurrentBodykitObject.name + "/RimsDummyRR").transform.position;
+        CurrentRims[3].transform.position = CurrentCarObject.transform.Find("Body/" + CurrentBodykitObject.name + "/RimsDummyRR").position;
 
         for (int i = 0; i < CurrentRims.Length; i++)
         {
@@ -457,22 +457,22 @@ public class ClassicGarageMenu : MonoBehaviour
 
             CurrentDisks[0] = (GameObject)Instantiate(diskobj);
             CurrentDisks[0].transform.parent = CurrentCarObject.transform;
-            CurrentDisks[0].transform.position = GameObject.Find(CurrentCarObject.name + "/Body/" + CurrentBodykitObject.name + "/RimsDummyFL").transform.position;
+            CurrentDisks[0].transform.position = CurrentCarObject.transform.Find("Body/" + CurrentBodykitObject.name + "/RimsDummyFL").position;
             CurrentDisks[0].transform.localEulerAngles = new Vector3(0f, 0f, 180f);
 
             CurrentDisks[1] = (GameObject)Instantiate(diskobj);
             CurrentDisks[1].transform.parent = CurrentCarObject.transform;
-            CurrentDisks[1].transform.position = GameObject.Find(CurrentCarObject.name + "/Body/" + CurrentBodykitObject.name + "/RimsDummyFR").transform.position;
+            CurrentDisks[1].transform.position = CurrentCarObject.transform.Find("Body/" + CurrentBodykitObject.name + "/RimsDummyFR").position;
             CurrentDisks[1].transform.localEulerAngles = new Vector3(180f, 180f, 180f);
 
             CurrentDisks[2] = (GameObject)Instantiate(diskobj);
             CurrentDisks[2].transform.parent = CurrentCarObject.transform;
-            CurrentDisks[2].transform.position = GameObject.Find(CurrentCarObject.name + "/Body/" + CurrentBodykitObject.name + "/RimsDummyRL").transform.position;
+            CurrentDisks[2].transform.position = CurrentCarObject.transform.Find("Body/" + CurrentBodykitObject.name + "/RimsDummyRL").position;
             CurrentDisks[2].transform.localEulerAngles = new Vector3(0f, 180f, 0f);
 
             CurrentDisks[3] = (GameObject)Instantiate(diskobj);
             CurrentDisks[3].transform.parent = CurrentCarObject.transform;
-            CurrentDisks[3].transform.position = GameObject.Find(CurrentCarObject.name + "/Body/" + CurrentBodykitObject.name + "/RimsDummyRR").transform.position;
+            CurrentDisks[3].transform.position = CurrentCarObject.transform.Find("Body/" + CurrentBodykitObject.name + "/RimsDummyRR").position;
             CurrentDisks[3].transform.localEulerAngles = new Vector3(180f, 0f, 0f);
 
             for (int i = 0; i < CurrentDisks.Length; i++)
@@ -593,6 +593,10 @@ public class ClassicGarageMenu : MonoBehaviour
             // Choosing a colour removes the vinyl, so the plain colour shows after the fade.
             currrentCar.userCarData.VinlyIndex = -1;
             currrentCar.userCarData.Color = MathHelper.ColorToInt(color);
+            // A vinyl still loading is stopped so its late callback cannot put the texture back.
+            CarVinyData.StopLoadings();
+            if (this.LoadingPanel != null)
+                this.LoadingPanel.Close();
             StopCoroutine("LerpColor");
             // Started by name so StopCoroutine("LerpColor") can stop it; a second pick stops the
             // first fade.

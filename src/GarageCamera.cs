@@ -306,7 +306,7 @@ public class GarageCamera : MonoBehaviour {
 			{
 				if (canRotateInLocked)
 				{
-					// Mouse x and y are swapped to become yaw and pitch.
+					// Mouse and touch x and y are swapped to become yaw and pitch.
 					currntMousePositionForRotation.x = -Input.mousePosition.y;
 					currntMousePositionForRotation.y = Input.mousePosition.x;
 
@@ -315,7 +315,7 @@ public class GarageCamera : MonoBehaviour {
 						myTransform.rotation = Quaternion.Lerp(myTransform.rotation, Quaternion.Euler(myTransform.rotation.eulerAngles + (currntMousePositionForRotation - lastMousePosition) * 0.5f), Time.deltaTime * 8);
 
 						if (Input.touchCount > 0)
-							myTransform.rotation = Quaternion.Lerp(myTransform.rotation, Quaternion.Euler(myTransform.rotation.eulerAngles + new Vector3(Input.touches[0].deltaPosition.x * 0.5f, Input.touches[0].deltaPosition.y * 0.5f)), Time.deltaTime * 8);
+							myTransform.rotation = Quaternion.Lerp(myTransform.rotation, Quaternion.Euler(myTransform.rotation.eulerAngles + new Vector3(-Input.touches[0].deltaPosition.y * 0.5f, Input.touches[0].deltaPosition.x * 0.5f)), Time.deltaTime * 8);
 
 						// Roll is pinned to the preset's own roll so free looking never tilts the
 						// horizon.

@@ -273,6 +273,33 @@ public class GarageTests : GameTest
     }
 
     [Fact]
+    public void An_opponent_of_the_players_model_gets_its_parts_on_its_own_body()
+    {
+        Build(Car("Peykan", 0));
+        Frames(1);
+        Transform player = GameObject.Find("Peykan(Clone)").transform;
+        GameObject opponent = menu.CreateOpponentFullCar(cars.CarsData[0]);
+        Assert.Equal(2, opponent.transform.Find("Body").childCount);
+        Assert.Equal(2, player.Find("Body").childCount);
+    }
+
+    [Fact]
+    public void In_a_menu_view_a_sideways_finger_drag_turns_the_camera_sideways_as_the_mouse_does()
+    {
+        GarageCamera cam = new GameObject("Camera").AddComponent<Camera>().gameObject.AddComponent<GarageCamera>();
+        cam.target = new GameObject("Car").transform;
+        Transform view = new GameObject("View").transform;
+        view.position = new Vector3(0, 2, 5);
+        Frames(1);
+        cam.SetTarget(view, null);
+        Frames(60);
+        Device.touches.Add(new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(20, 0) });
+        Frames(1);
+        Assert.True(cam.transform.eulerAngles.y > 1);
+        Assert.InRange(Mathf.DeltaAngle(0, cam.transform.eulerAngles.x), -0.01f, 0.01f);
+    }
+
+    [Fact]
     public void A_part_purchase_said_no_to_takes_the_preview_off_and_keeps_the_cash()
     {
         Build(Car("Peykan", 0));
