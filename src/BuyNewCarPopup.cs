@@ -28,7 +28,7 @@ public class BuyNewCarPopup : MonoBehaviour
         else
         {
             Debug.LogWarning("There are tow or more NewCarPopup in this scene");
-            GameObject.Destroy(this);
+            GameObject.Destroy(gameObject);
             return;
         }
         Close();
