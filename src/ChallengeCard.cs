@@ -237,7 +237,7 @@ public class ChallengeCard : MonoBehaviour
         // so a failed send leaves the button available.
         HttpWebRequestSender.Instance.SendPostRequest("Matchrecords/submitrecord",
             "match_id=" + data.id + "&record=" + UnsubmittedRecord + "&nickName=" +
-            UserManager.Instance.userProfile.NickName, OSubmitResult);
+            Uri.EscapeDataString(UserManager.Instance.userProfile.NickName), OSubmitResult);
     }
 
     public void OnRematchButton()

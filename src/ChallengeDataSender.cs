@@ -33,10 +33,9 @@ public class ChallengeDataSender : MonoBehaviour
 
     private void SendRequest()
     {
-        // Values are joined into the body without encoding, so a nickname containing '&' or '='
-        // changes the fields.
+        // The nickname is URL-encoded, so a '&' or '=' in it stays within its field.
         HttpWebRequestSender.Instance.SendPostRequest("Matchrecords/submitrecord",
-            "match_id=" + GameManager.Instance.ChallengeId + "&record=" + Score + "&nickName=" + UserManager.Instance.userProfile.NickName,
+            "match_id=" + GameManager.Instance.ChallengeId + "&record=" + Score + "&nickName=" + Uri.EscapeDataString(UserManager.Instance.userProfile.NickName),
             OnRequestResponse, true, true, 5000);
     }
 

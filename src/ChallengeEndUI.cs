@@ -159,6 +159,7 @@ public class ChallengeEndUI : MonoBehaviour
 	{
 		if(!LevelChange.isLoadingLevel)
 		{
+			GameManager.Instance.Resume();
             LevelChange.LoadLevelAsync("TestLevel", true);
 		}
 	}
@@ -209,7 +210,7 @@ public class ChallengeEndUI : MonoBehaviour
 
         if (NewRecord)
         {
-            HttpWebRequestSender.Instance.SendPostRequest("Matchrecords/submitrecord", "match_id=" + GameManager.Instance.ChallengeId + "&record=" + Score + "&nickName=" + UserManager.Instance.userProfile.NickName, OnSubmitRecord, true, true, 5000);
+            HttpWebRequestSender.Instance.SendPostRequest("Matchrecords/submitrecord", "match_id=" + GameManager.Instance.ChallengeId + "&record=" + Score + "&nickName=" + Uri.EscapeDataString(UserManager.Instance.userProfile.NickName), OnSubmitRecord, true, true, 5000);
         }else
 		{
 			ChallengeRecordsRecovery.Instance.DeleteRecord(GameManager.Instance.ChallengeId);
@@ -293,9 +294,9 @@ public class ChallengeEndUI : MonoBehaviour
         if (response.StatusCode == System.Net.HttpStatusCode.OK)
         {
             Dictionary<string, string> data = JsonConvert.DeserializeObject<Dictionary<string, string>>(response.Response);
-            HasSubmittedRecord = true;
             if (data.ContainsKey("ok") && data["ok"].ToLower() == "1")
             {
+                HasSubmittedRecord = true;
             	ChallengeRecordsRecovery.Instance.DeleteRecord(GameManager.Instance.ChallengeId);
 
             	if(data.ContainsKey("timepass") && data["timepass"] == "1")

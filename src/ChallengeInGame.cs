@@ -214,7 +214,7 @@ public class ChallengeInGame : MonoBehaviour
                 OnHittedSomeOneScore();
             }
         }
-        var score = (float)Me.highestrecord;
+        var score = Me.highestrecord ?? -10f;
 
         MyView.Init(Me, avatarDB, false);
         higherScoreThanUs = null;

@@ -33,7 +33,6 @@ public class HttpWebRequestSender : MonoBehaviour
 
     public static int RetryCount = 3;
     string BaseUrl = "http://www.game-server.example/";
-    float StartTime;
 
     void Awake()
     {
@@ -58,7 +57,8 @@ public class HttpWebRequestSender : MonoBehaviour
     public void SendPostRequest(string URL, string PostData, OnHttpWebRequestComplete OnComplete, bool silent = false, bool shallEncrypt = true, int timeOut = DefaultTimeOut)
     {
         UserRegister.getKey();
-        HttpPostRequestData data = new HttpPostRequestData(BaseUrl + URL, Encoding.UTF8.GetBytes(PostData), OnComplete, silent, shallEncrypt, timeOut);
+        // A request without a callback still runs to its end, so its connecting UI goes.
+        HttpPostRequestData data = new HttpPostRequestData(BaseUrl + URL, Encoding.UTF8.GetBytes(PostData), OnComplete ?? delegate { }, silent, shallEncrypt, timeOut);
         StartCoroutine(SendRequest(data));
     }
 
@@ -87,7 +87,7 @@ public class HttpWebRequestSender : MonoBehaviour
                 w = new WWW(data.URL, data.PostData,null);
             }
 
-            StartTime = UnityEngine.Time.unscaledTime;
+            float StartTime = UnityEngine.Time.unscaledTime;
             while (true)
             {
                 yield return null;

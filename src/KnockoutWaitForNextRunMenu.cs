@@ -104,6 +104,9 @@ public class KnockoutWaitForNextRunMenu : MonoBehaviour
 				// Runs after the result is shown so the time-passed popup appears on top of it.
 				CheckForLateScoreSent();
 			}
+		} else {
+			// A failed poll is followed by another, as an unfinished match is.
+			StartCoroutine (GetOtherUserDataAgain ());
 		}
 	}
 

@@ -100,7 +100,6 @@ public class LeaderBoardListLogic : MonoBehaviour
 
     private string selectedMode;
     private string selectedSpan;
-    private GameObject Loading;
 
     private bool sending;
 
@@ -111,15 +110,14 @@ public class LeaderBoardListLogic : MonoBehaviour
         Mes = new ScoreData();
     }
 
-    public void fillData(HttpPostResponseData Data)
+    public void fillData(HttpPostResponseData Data, string span, GameObject loading)
     {
-        // Loading is removed even when the request failed.
-        Destroy(Loading);
+        // The request's own loading is removed even when the request failed.
+        Destroy(loading);
         if (Data.StatusCode == System.Net.HttpStatusCode.OK)
         {
-            // Stores the response under the span selected now, which may differ from the span
-            // requested if the user switched meanwhile.
-            Mes.GetType().GetField(this.selectedSpan).SetValue(Mes, JsonConvert.DeserializeObject<ScoreList>(Data.Response));
+            // Stores the response under the span requested; the span selected now is redrawn.
+            Mes.GetType().GetField(span).SetValue(Mes, JsonConvert.DeserializeObject<ScoreList>(Data.Response));
             showCards(this.selectedMode, this.selectedSpan);
         }
     }
@@ -129,8 +127,8 @@ public class LeaderBoardListLogic : MonoBehaviour
         // Only fetches a span not cached yet; cached spans are redrawn directly.
         if (this.Mes == null || this.Mes.GetType().GetField(span).GetValue(this.Mes) == null)
         {
-            this.Loading = (GameObject)Instantiate(Resources.Load("Prefabs/ConnectingUI"));
-            HttpWebRequestSender.Instance.SendPostRequest("Highscores/get", "type=" + span + "&id=" + GameManager.Instance.UserName, fillData);
+            GameObject loading = (GameObject)Instantiate(Resources.Load("Prefabs/ConnectingUI"));
+            HttpWebRequestSender.Instance.SendPostRequest("Highscores/get", "type=" + span + "&id=" + GameManager.Instance.UserName, data => fillData(data, span, loading));
         }
         else
         {

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Text;
+using Newtonsoft.Json;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -537,6 +540,30 @@ public class ChallengeTests : GameTest
         Assert.Equal("900", end.RecordLabel.text);
         Assert.Equal(1, Sent(MatchByIdRoute));
         Assert.Equal(1, Sent(SubmitRoute));
+
+        end.RetryLevelButton();
+        Assert.True(RunUntil(() => Application.loadedLevelName == "TestLevel"));
+        Assert.Equal(1, Time.timeScale);
+    }
+
+    [Fact]
+    public void The_nickname_reaches_the_server_as_one_form_field_from_the_end_screen_and_the_record_sender()
+    {
+        ChallengeEndUI end = EndScene(204, "{\"ok\":\"1\"}");
+        UserManager.Instance.userProfile.NickName = "Tom & Jerry";
+        end.OnGameEnd();
+        Assert.True(RunUntil(() => Sent(SubmitRoute) == 1));
+        ChallengeDataSender sender = new GameObject("ChallengeDataSender").AddComponent<ChallengeDataSender>();
+        sender.EndUI = end;
+        sender.SendData();
+        Assert.True(RunUntil(() => Sent(SubmitRoute) == 2));
+
+        foreach (GameServer.Request request in GameServer.Requests.FindAll(r => r.Route == SubmitRoute))
+        {
+            Dictionary<string, string> sealedBody = JsonConvert.DeserializeObject<Dictionary<string, string>>(request.Body);
+            string form = Encoding.UTF8.GetString(SecurityHelper.Decrypt(Convert.FromBase64String(sealedBody["enc"]), Encoding.UTF8.GetBytes("0123456789abcdef"), Encoding.UTF8.GetBytes(sealedBody["iv"])));
+            Assert.Equal("Tom & Jerry", System.Web.HttpUtility.ParseQueryString(form)["nickName"]);
+        }
     }
 
     [Fact]
@@ -552,6 +579,19 @@ public class ChallengeTests : GameTest
         Assert.True(race.UI.CheerSource.isPlaying);
         Assert.Equal(8, Row(race, 0));
         Assert.Equal(7, Row(race, 1));
+    }
+
+    [Fact]
+    public void A_rival_s_record_arriving_before_the_player_has_one_is_ranked()
+    {
+        RaceScene race = ChallengeRace(Match(304, 3600, 8, Player(8, 1, 1000), Player(7, 1, null)));
+        GameServer.Reply(MatchByIdRoute, Match(304, 3600, 8, Player(8, 1, 1000), Player(9, 1, 500), Player(7, 1, null)));
+        UnityEngine.Object.FindObjectOfType<NotificationListener>().OnNotificationRecieved("record");
+        Assert.True(RunUntil(() => race.UI.ChallengeGrid.transform.childCount == 3));
+
+        Frames(2);
+        Assert.Equal(9, Row(race, 1));
+        Assert.Equal(8, Row(race, 2));
     }
 
     [Fact]

@@ -241,6 +241,20 @@ public class KnockoutTests : GameTest
         Assert.True(RunUntil(() => Application.loadedLevelName == "KnockoutTree"));
     }
 
+    [Fact]
+    public void A_failed_poll_is_followed_by_another_until_the_result_comes()
+    {
+        GameServer.Reply(LeagueRoute, Table(25, new Dictionary<int, string> { { 9, Match(Me, "Ali", "1234", "") } }));
+        KnockoutWaitForNextRunMenu menu = WaitLevel();
+        Assert.True(RunUntil(() => Sent(LeagueRoute) == 1));
+        Frames(10);
+        GameServer.Clear();
+
+        Assert.True(RunUntil(() => Sent(LeagueRoute) == 3, 1200));
+        GameServer.Reply(LeagueRoute, Table(25, new Dictionary<int, string> { { 9, Match(Me, "Ali", "1234", "900") } }));
+        Assert.True(RunUntil(() => menu.winUI.activeSelf));
+    }
+
     [Theory]
     [InlineData(9, true, "500", "400", "Win", 50, 0)]
     [InlineData(4, true, "500", "400", "Win", 100, 0)]

@@ -141,6 +141,28 @@ public class LeaderboardTests : GameTest
     }
 
     [Fact]
+    public void A_span_answered_after_another_is_chosen_is_kept_under_its_own_span_and_its_loading_goes()
+    {
+        GameManager.Instance.classicGameMode = ClassicGameMode.FreeRide;
+        int replies = 0;
+        GameServer.Reply("Highscores/get", body => replies++ == 0 ? "{\"OneWay\":[" + Row(1, "Ali") + "]}" : "{\"OneWay\":[" + Row(2, "Sara") + "," + Row(3, "Reza") + "]}");
+        LeaderBoardListLogic list = Leaderboard();
+        UIToggle daily = SpanToggle(list, "DAILY");
+        UIToggle weekly = SpanToggle(list, "WEEKLY");
+
+        daily.value = true;
+        weekly.value = true;
+        Assert.True(RunUntil(() => Sent("Highscores/get") == 2 && list.transform.childCount == 2));
+        Frames(5);
+        Assert.Equal(new[] { "Sara", "Reza" }, list.GetComponentsInChildren<LeaderBoardCardLogic>().Select(c => c.Name.text));
+        Assert.Null(GameObject.Find("ConnectingUI(Clone)"));
+        daily.value = true;
+        Frames(5);
+        Assert.Equal(new[] { "Ali" }, list.GetComponentsInChildren<LeaderBoardCardLogic>().Select(c => c.Name.text));
+        Assert.Equal(2, Sent("Highscores/get"));
+    }
+
+    [Fact]
     public void The_friends_button_lists_the_friends_as_rows_and_back_returns_to_the_level_it_came_from()
     {
         Application.LoadLevel("MainMenu");
