@@ -71,7 +71,7 @@ public class NewChallengeMenu : MonoBehaviour
         }
 
         // The local player's avatar is keyed by the current UserID, which may still be -1 at this
-        // point.
+        // point; OnGotUserID keys it again under the fetched id.
         avatarsMap.Add(UserManager.Instance.userProfile.UserID, UserManager.Instance.userProfile.Avatar);
 
         UpdateUI();
@@ -314,6 +314,7 @@ public class NewChallengeMenu : MonoBehaviour
             UserManager.Instance.userProfile.UserID = data.userId;
             UserManager.Instance.SaveToFile(false);
             challengeState.UserIds.Add(UserManager.Instance.userProfile.UserID);
+            avatarsMap[UserManager.Instance.userProfile.UserID] = UserManager.Instance.userProfile.Avatar;
 
             UpdateUI();
             UpdateStartButtonState();
@@ -337,6 +338,11 @@ public class NewChallengeMenu : MonoBehaviour
         if (response.StatusCode == System.Net.HttpStatusCode.OK)
         {
             var data = JsonConvert.DeserializeObject<ChallengeCreatedData> (response.Response);
+            // A refused creation comes without data: nothing is started or paid.
+            if (data.data == null)
+            {
+                return;
+            }
 
             GameManager.Instance.ChallengeId = data.data.matchId;
             GameManager.Instance.LocationName = challengeState.Location;

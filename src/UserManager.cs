@@ -53,9 +53,8 @@ public class UserManager : IEzSaver
                     System.Random rng = new System.Random();
 
                     byte[] hash = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(rng.Next(9000000).ToString()));
-                    // The MD5 bytes are turned into a string as UTF-8. Arbitrary bytes can change
-                    // during this step, so the ID is not a hex digest.
-                    userProfile.playThroughId = System.Text.Encoding.UTF8.GetString(hash);
+                    // The MD5 bytes are written as hex, so the ID keeps each byte and is plain text.
+                    userProfile.playThroughId = System.BitConverter.ToString(hash).Replace("-", "");
                 }
                 SaveToFile();
             }
