@@ -6,7 +6,7 @@ using Stopwatch = System.Diagnostics.Stopwatch;
 
 /// <summary>
 /// Merges every single-material renderer under a root into one mesh per material. Each merged mesh
-/// sits on the first renderer found with that material.
+/// sits on the first renderer found with that material and a mesh.
 /// </summary>
 public class MeshCombiner : MonoBehaviour
 {
@@ -47,19 +47,19 @@ public class MeshCombiner : MonoBehaviour
 
             if (item.sharedMaterial == null) continue;
 
-            // The first renderer per material becomes the head, and all others are expressed in
-            // its local space. It stays the head even if its MeshFilter is missing.
-            if (!list.ContainsKey(item.sharedMaterial))
-            {
-                list.Add(item.sharedMaterial, new MeshDataHolder() { head = item.transform});
-            }
-
             var mesh = item.GetComponent<MeshFilter>();
 
             if (mesh == null || mesh.mesh == null)
             {
                 Debug.LogWarning(item.name + " has no meshfilter or mesh is null");
                 continue;
+            }
+
+            // The first renderer with a mesh per material becomes the head, and all others are
+            // expressed in its local space.
+            if (!list.ContainsKey(item.sharedMaterial))
+            {
+                list.Add(item.sharedMaterial, new MeshDataHolder() { head = item.transform});
             }
 
             // The implicit conversion to MeshData copies the mesh arrays, so it must run before

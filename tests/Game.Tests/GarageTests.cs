@@ -166,6 +166,29 @@ public class GarageTests : GameTest
     }
 
     [Fact]
+    public void Racing_merges_the_car_parts_of_one_paint_onto_a_part_that_has_a_mesh()
+    {
+        CarData peykan = Car("Peykan", 0);
+        GameObject body = Resources.Load<GameObject>("Cars/Peykan").transform.Find("Body").gameObject;
+        Material paint = new Material();
+        Child(body, "Badge").AddComponent<MeshRenderer>().sharedMaterial = paint;
+        foreach (string name in new[] { "Hood", "Roof" })
+        {
+            GameObject part = Child(body, name);
+            part.AddComponent<MeshRenderer>().sharedMaterial = paint;
+            part.AddComponent<MeshFilter>().mesh.vertices = new[] { Vector3.zero };
+        }
+        Build(peykan);
+        Frames(1);
+
+        menu.RaceButton();
+        Transform car = UnityEngine.Object.FindObjectOfType<CarMove>().transform;
+        Assert.Equal(2, car.Find("Body/Hood").GetComponent<MeshFilter>().mesh.vertexCount);
+        Assert.Same(paint, car.Find("Body/Hood").GetComponent<MeshRenderer>().sharedMaterial);
+        Assert.True(RunUntil(() => Application.loadedLevelName == "ClassicGameMode"));
+    }
+
+    [Fact]
     public void A_car_stays_locked_until_enough_earlier_cars_are_owned()
     {
         Build(Car("Peykan", 0), Car("Pride", 20000), Car("Samand", 30000, 2));

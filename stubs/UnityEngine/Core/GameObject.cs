@@ -66,6 +66,9 @@ namespace UnityEngine
             {
                 if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             }
+            // As in Unity, an object holds one renderer and one mesh filter: a second is refused.
+            Type single = typeof(Renderer).IsAssignableFrom(type) ? typeof(Renderer) : type == typeof(MeshFilter) ? type : null;
+            if (single != null && GetComponent(single) != null) return null;
             var c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
             components.Add(c);
