@@ -42,9 +42,9 @@ namespace UIExtensions
                 point = BasePos.y;
             }
 
-            // Shifts the target point to where the current momentum would come to rest, computed
-            // by GetMomentumDist.
-            point += GetMomentumDist(view.currentMomentum.magnitude, view.momentumAmount);
+            // Shifts the target point against the distance the current momentum still carries the
+            // pages along the panel's axis (GetMomentumDist), to the page that will come to rest.
+            point -= GetMomentumDist(type == Grid.Type.Horizontal ? view.currentMomentum.x : view.currentMomentum.y, view.momentumAmount);
 
 
             for (int i = 0; i < Pages.Count; i++)

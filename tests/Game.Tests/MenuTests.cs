@@ -490,6 +490,25 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void Menu_news_flung_either_way_arrange_on_the_page_the_fling_stops_at()
+    {
+        GetNewsUpdate.LastNews = new GetNewsUpdate.newsContent { NEWS = new[] { News(1, "Cup", "Race"), News(2, "Car", "New car"), News(3, "Rim", "New rim") } };
+        NewsMaster news = NewsScene();
+        news.dragPanel.SelectedColor = Color.red;
+        Frames(1);
+        Transform icons = news.dragPanel.PageIconsGrid.transform;
+        Assert.Equal(Color.red, icons.GetChild(0).GetComponent<UISprite>().color);
+
+        // A fling of 88 carries the pages about one page (110) further: left to the next page, right back.
+        foreach (int index in new[] { 1, 0 })
+        {
+            news.ScrollView.currentMomentum = new Vector3(index == 1 ? -88 : 88, 0, 0);
+            news.Grid.transform.GetChild(0).SendMessage("OnPress", false);
+            Assert.Equal(Color.red, icons.GetChild(index).GetComponent<UISprite>().color);
+        }
+    }
+
+    [Fact]
     public void Menu_cached_news_open_on_the_first_unseen_and_stay_closed_once_all_are_seen()
     {
         GetNewsUpdate.LastNews = new GetNewsUpdate.newsContent { NEWS = new[] { News(1, "Cup", "Race"), News(2, "Car", "New car") } };
