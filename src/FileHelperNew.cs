@@ -148,6 +148,7 @@ public class FileHelperNew
         lock (MasterFileLock)
         {
             File.Delete(Path.Combine(DataPath, MasterFileName));
+            SubFiles = new SafeDictionary<string, string>();
         }
     }
 }

@@ -4,7 +4,8 @@ using System;
 public static class LightHelper
 {
     /// <summary>
-    /// Spot and point lights both get a cube whose side equals range. Directional lights throw.
+    /// A spot light gets a cube whose side equals range, a point light one whose side is twice the
+    /// range. Directional lights throw.
     /// </summary>
     public static Bounds GetBounds(this Light light)
     {
@@ -14,7 +15,7 @@ public static class LightHelper
         }
         else if (light.type == LightType.Point)
         {
-            return new Bounds(light.transform.position, light.range * Vector3.one);
+            return new Bounds(light.transform.position, light.range * 2 * Vector3.one);
         }
         else throw new NotImplementedException("Bound for directional light is not implemented");
     }

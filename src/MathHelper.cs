@@ -86,7 +86,7 @@ public static class MathHelper
 
         length = colors.Length;
 
-        return new Color32((byte)(r / length), (byte)(g / length), (byte)(b / length), 0);
+        return new Color(r / length, g / length, b / length, 0);
     }
 
     /// <summary>
