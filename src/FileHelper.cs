@@ -198,6 +198,7 @@ public class FileHelper
         {
             lock (MasterFileLock)
             {
+                if (SubFiles != null) return;
                 if (FileExists(MasterFileName))
                 {
                     byte[] buffer = ReadFromFile(MasterFileName);

@@ -76,7 +76,8 @@ public class FileHelperNew
     }
 
     /// <summary>
-    /// Runs on the queue; Result is set to true even when the write failed and was only logged.
+    /// Runs on the queue; Result is true once the write succeeded, false when it failed and was
+    /// only logged.
     /// </summary>
     public static void WriteToMasterFile(object data)
     {
@@ -97,6 +98,8 @@ public class FileHelperNew
             catch (System.Exception ex)
             {
                 Debug.LogError("new save:" + ex.Message);
+                arg.Result = false;
+                return;
             }
         }
         arg.Result = true;
@@ -112,6 +115,7 @@ public class FileHelperNew
         {
             lock (MasterFileLock)
             {
+                if (SubFiles != null) return;
                 try
                 {
                 if (FileExists(MasterFileName))

@@ -45,7 +45,7 @@ public class MessageOnVisible : MonoBehaviour {
 		visibleParts++;
 		if (visibleParts > partCount)
 			visibleParts = partCount;
-		if (visibleParts > 0) {
+		if (visibleParts > 0 && !IsVisible) {
 			IsVisible = true;
 			OnVisibleChange (true);
 		}

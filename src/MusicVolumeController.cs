@@ -36,7 +36,10 @@ public abstract class AudioVolumeControllerBase : MonoBehaviour
 	public abstract void SetVolume( float value) ;
 	protected virtual void Awake()
 	{
-		// Pause silences only Sound sources; music keeps playing.
+		// Pause silences only Sound sources; music keeps playing. Removed first, so a second call
+		// does not add them twice.
+		GameManager.Instance.OnPause -= OnPause;
+		GameManager.Instance.OnResume -= OnResume;
 		GameManager.Instance.OnPause += OnPause;
 		GameManager.Instance.OnResume += OnResume;
 	}
@@ -87,8 +90,7 @@ public class AudioVolumeControllerManualSource : AudioVolumeControllerBase
 		else
 			SetVolume(GameSettings.Instance.data.MusicLevel) ;
 		
-		// Registers the pause events on every Init. If Init is called more than once, the handlers
-		// are added again each time.
+		// Registers the pause events on every Init; Awake removes them first, so they are held once.
 		base.Awake()	;
 	}
 	

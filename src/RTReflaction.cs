@@ -74,7 +74,8 @@ public class RTReflaction : MonoBehaviour {
 	void OnDisable()
 	{
 		// The objects are hidden and never saved, so they have to be destroyed by hand.
-		DestroyImmediate (cam);
+		if (cam)
+			DestroyImmediate (cam.gameObject);
 		DestroyImmediate (rtex);
 	}
 }

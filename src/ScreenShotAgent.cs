@@ -179,6 +179,7 @@ public class ScreenShotAgent : MonoBehaviour
 		data.userCarData.VinlyIndex=-1 ;
 		data.userCarData.SpoilerIndex=-1 ;
 		ToHide.SetActive(true)  ;
+		Destroy(CameraObj) ;
 
 		Time.timeScale=timescale ;
 		// Called only after all four passes have finished and time scale has been restored.

@@ -95,9 +95,8 @@ namespace UIExtensions
                     // out of line with widgets[i].
                     var tr = transform.GetChild(i);
                     var widget = widgets[i];
-                    // The horizontal step uses this widget's own bounds, but GetWidth uses the
-                    // bounds including its children, so the two can differ.
-                    var bounds = widget.CalculateBounds(transform);
+                    // The step uses the bounds including its children, as GetWidth does.
+                    var bounds = widget.GetWholeBounds(transform);
                     tr.localPosition = new Vector3(cur + bounds.extents.x, 0, 0);
 
                     cur += bounds.size.x + Spacing;
