@@ -54,9 +54,10 @@ public class EngineSoundFromRPM : MonoBehaviour
             if (midSound + i < sounds.Length)
             {
                 CurrentSounds.Add(midSound + i);
-                if (!sounds[midSound + i].isPlaying)
+                if (!sounds[midSound + i].isPlaying || FadingOut.Contains(midSound + i))
                 {
-                    sounds[midSound + i].Play();
+                    if (!sounds[midSound + i].isPlaying)
+                        sounds[midSound + i].Play();
                     // Neighbour volume falls with distance: i = 1 evaluates the curve at 1, i = 2
                     // at 0.5, and so on.
                     StartCoroutine(FadeIn(midSound + i, .2f, fallCurve.Evaluate(1.0f / i) * Mathf.Lerp(1, ValumeOverRPM, RPM)));
@@ -67,9 +68,10 @@ public class EngineSoundFromRPM : MonoBehaviour
             if (midSound - i > -1)
             {
                 CurrentSounds.Add(midSound - i);
-                if (!sounds[midSound - i].isPlaying)
+                if (!sounds[midSound - i].isPlaying || FadingOut.Contains(midSound - i))
                 {
-                    sounds[midSound - i].Play();
+                    if (!sounds[midSound - i].isPlaying)
+                        sounds[midSound - i].Play();
                     StartCoroutine(FadeIn(midSound - i, .2f, fallCurve.Evaluate(1.0f / i) * Mathf.Lerp(1, ValumeOverRPM, RPM)));
                 }
                 sounds[midSound - i].pitch = Mathf.Lerp(1, PitchMultiplyer, RPM);

@@ -144,9 +144,9 @@ public class Health : MonoBehaviour, IHealth {
 			// 0.5.
 			hitMag /= MaxVelDif;
 
-			if (other.collider.GetComponent <Rigidbody>() != null) {
+			if (other.collider.GetComponent <Rigidbody>() != null && other.collider.GetComponent <Rigidbody>().velocity.magnitude + mag > 0) {
 				// Against a moving body the share is that body's speed over the sum of both
-				// speeds: 30 against our 10 gives 0.75. Two stopped bodies divide zero by zero.
+				// speeds: 30 against our 10 gives 0.75. Two stopped bodies keep the impact share.
 				hitMag = other.collider.GetComponent <Rigidbody>().velocity.magnitude / (other.collider.GetComponent <Rigidbody>().velocity.magnitude + mag);
 			}
 

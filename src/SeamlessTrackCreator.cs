@@ -161,6 +161,9 @@ public class SeamlessTrackCreator : MonoBehaviour {
 						brightest.shadows=LightShadows.None ;
 						Lights[i].shadows=LightShadows.Hard ;
 						brightest=Lights[i] ;
+					}else
+					{
+						Lights[i].shadows=LightShadows.None ;
 					}
 				}else
 				{
@@ -299,9 +302,10 @@ public class SeamlessTrackCreator : MonoBehaviour {
             return ;
         }
 
-        foreach(Transform child in tr)
+        // Backwards, so a child detached here does not shift the index of the next one.
+        for(int i=tr.childCount-1 ; i >= 0 ; i--)
         {
-            ExcludeAnimatedParts(child)  ;
+            ExcludeAnimatedParts(tr.GetChild(i))  ;
         }
     }
 

@@ -59,7 +59,7 @@ public class ShadowControllerForTraffic : MonoBehaviour
     {
         if (GameSettings.Instance.data.qulityType == QualityType.Fantastic)
         {
-            shadow.GetComponent<Renderer>().enabled = false;
+            shadow.GetComponent<Renderer>().enabled = true;
             OnVisibleChange(IsVisible);
             // Unsubscribing before subscribing keeps the handler attached once, however often this
             // runs.

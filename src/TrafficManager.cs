@@ -180,9 +180,9 @@ public class TrafficManager : MonoBehaviour
             trafficList[ReservedCars[i]].transform.rotation = Quaternion.identity;
             trafficList[ReservedCars[i]].transform.position = FindEmptyPlace(trafficList[ReservedCars[i]].GetComponentInChildren<Collider>().bounds);
             // With two-way traffic, cars in the left lanes face the other way. This reads the
-            // Rigidbody position, which may still hold the position before the move.
+            // transform, which already holds the new place.
             if( HasOppositLines)
-                if (trafficList[ReservedCars[i]].GetComponent<Rigidbody>().position.x < 0) trafficList[ReservedCars[i]].transform.rotation = Quaternion.Euler(0, 180, 0);
+                if (trafficList[ReservedCars[i]].transform.position.x < 0) trafficList[ReservedCars[i]].transform.rotation = Quaternion.Euler(0, 180, 0);
 
 
             // Calls the AI's Awake by hand to reset it for the new spot.

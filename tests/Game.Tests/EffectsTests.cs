@@ -151,6 +151,34 @@ public class EffectsTests : GameTest
             typeof(QualityActiveObjects), typeof(CameraFixed), typeof(CameraController)));
     }
 
+    // Four engine loops, one neighbour each side: the second leaves the window at full revs and
+    // comes back before its fade-out ends.
+    [Fact]
+    public void Effects_an_engine_loop_back_in_the_rev_window_during_its_fade_out_fades_in_again()
+    {
+        GameObject car = new GameObject("Car");
+        car.SetActive(false);
+        car.AddComponent<Rigidbody>();
+        CarMove move = car.AddComponent<CarMove>();
+        move.speedCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+        move.enabled = false;
+        EngineSoundFromRPM engine = Part(car, "Engine").AddComponent<EngineSoundFromRPM>();
+        engine.sounds = new AudioSource[4];
+        for (int i = 0; i < 4; i++)
+            engine.sounds[i] = Part(car, "Loop" + i).AddComponent<AudioSource>();
+        engine.countForPlay = 1;
+        engine.fallCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+        car.SetActive(true);
+        Frames(10);
+        move.GearInfo.CurrentGearPercent = 1;
+        Frames(2);
+        Assert.True(engine.sounds[1].volume < 0.9f);
+        move.GearInfo.CurrentGearPercent = 0;
+        Frames(10);
+        Assert.True(engine.sounds[1].isPlaying);
+        Assert.Equal(1, engine.sounds[1].volume, 3);
+    }
+
     [Fact]
     public void Effects_screen_behaviours_follow_their_timer_the_career_side_and_the_language()
     {

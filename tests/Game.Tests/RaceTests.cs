@@ -348,6 +348,19 @@ public class RaceTests : GameTest
         Assert.Null(car.GetComponent<UserCarBlinkAndResetOnCrash>());
     }
 
+    // A stopped kinematic body touching the stopped car: the hit counts by its impact speed, 10 of 20.
+    [Fact]
+    public void Race_a_touch_between_two_stopped_bodies_costs_health_by_the_impact_speed()
+    {
+        GameObject car = new GameObject("Car");
+        car.AddComponent<Rigidbody>();
+        Health health = car.AddComponent<Health>();
+        Collider other = new GameObject("Kinematic").AddComponent<BoxCollider>();
+        other.gameObject.AddComponent<Rigidbody>();
+        car.SendMessage("OnCollisionEnter", new Collision(other, new Vector3(0, 0, 10)));
+        Assert.Equal(97, health.GetHealth(), 3);
+    }
+
     // One-way record of 125,000 points or more, from a save-me that ran out.
     [Fact]
     public void Race_final_score_adds_the_money_saves_the_record_sends_it_and_restart_loads_the_race()
