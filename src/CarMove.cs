@@ -83,7 +83,7 @@ public class CarMove : MonoBehaviour
         {
             value = Mathf.Clamp(value, -1, 1);
             float min = CurrentMinSpeed;
-            float max = maxSpeed;
+            float max = maxSpeed * 0.2778f;
 
             // Steer scaling reads rigidbody z velocity in m/s: 90% authority at minimum speed,
             // rising steeply (power 0.2) to 100% at maxSpeed.

@@ -14,6 +14,7 @@ public class LifeUIController : MonoBehaviour
     float alpha;
 
     float speed=1;
+    Coroutine showing;
 
     List<GameObject> lifes = new List<GameObject>();
     public List<UIWidget> widgets = new List<UIWidget>();
@@ -40,11 +41,11 @@ public class LifeUIController : MonoBehaviour
     {
         gameObject.SetActive(true);
         ShowTime = 3;
-        // StopCoroutine on a fresh enumerator does not stop a running instance, so overlapping
-        // fades stay possible.
-        agent.StopCoroutine(Showing());
-        agent.StopCoroutine(Hide());
-        agent.StartCoroutine(Showing());
+        // The running fades stop, so a second Show starts the three seconds again.
+        if (showing != null)
+            agent.StopCoroutine(showing);
+        StopCoroutine("Hide");
+        showing = agent.StartCoroutine(Showing());
     }
 
     void OnEnable()
@@ -113,7 +114,7 @@ public class LifeUIController : MonoBehaviour
             ShowTime -= Time.deltaTime;
             yield return null;
         }
-        StartCoroutine(Hide());
+        StartCoroutine("Hide");
     }
 
     IEnumerator Hide()

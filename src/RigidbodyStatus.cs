@@ -9,7 +9,7 @@ public class RigidbodyStatus : MonoBehaviour
 
 	/// <summary>
 	/// The body list is captured once, after 2 seconds. Bodies created later are never counted, and
-	/// a destroyed one throws on IsSleeping.
+	/// a destroyed one counts as asleep.
 	/// </summary>
 	IEnumerator Start()
 	{
@@ -20,7 +20,7 @@ public class RigidbodyStatus : MonoBehaviour
 		{
 			// Count the number of alive rigidbodies
 			AliveCount = 0;
-			for (int i= 0; i < bodys.Length; i++) if (!bodys[i].IsSleeping()) { AliveCount++; }
+			for (int i= 0; i < bodys.Length; i++) if (bodys[i] != null && !bodys[i].IsSleeping()) { AliveCount++; }
 			// Shows awake bodies over total bodies, for example "3/10", refreshed every 5 seconds.
 			label.text = AliveCount + "/" + bodys.Length;
 			yield return new WaitForSeconds(5);

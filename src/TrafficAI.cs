@@ -156,14 +156,13 @@ public class TrafficAI : MonoBehaviour
 
         scanRay.direction = myTransform.forward;
 
-        // This reads the hit point left by the previous scan, because the raycast below refreshes
-        // scanInfo only after this line.
-        float distance = Mathf.Abs(scanInfo.point.z - myTransform.position.z);
-
         if (Physics.Raycast(scanRay, out scanInfo, rayDistance) &&
             scanInfo.collider.GetInstanceID() != GetComponent<Collider>().GetInstanceID() &&
             scanInfo.rigidbody != null)
         {
+            // The hit point of this scan.
+            float distance = Mathf.Abs(scanInfo.point.z - myTransform.position.z);
+
             otherAI = scanInfo.collider.GetComponent<TrafficAI>();
 
             if (otherAI != null)

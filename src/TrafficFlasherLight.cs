@@ -93,16 +93,16 @@ public class TrafficFlasherLight : MonoBehaviour
 		if(trafficMove.isBraking)
 		{
 			Color cBrake = BrakeLightLeft.material.GetColor("_TintColor");
-			// Runs every 0.2 s but uses the frame deltaTime, so each step is small. With 0.016 s
-			// and a 0.3 s fade, the alpha moves about 5% of the remaining gap per call.
-			cBrake.a = Mathf.Lerp(cBrake.a, maxAlpha, Time.deltaTime * (1 / FadeInTime));
+			// Runs every 0.2 s, so each step covers 0.2 s: with a 0.3 s fade, the alpha moves two
+			// thirds of the remaining gap per call.
+			cBrake.a = Mathf.Lerp(cBrake.a, maxAlpha, 0.2f * (1 / FadeInTime));
 			BrakeLightLeft.material.SetColor("_TintColor", cBrake);
 			BrakeLightRight.material.SetColor("_TintColor", cBrake);
 		}
 		else
 		{
 			Color cBreak = BrakeLightLeft.material.GetColor("_TintColor");
-			cBreak.a = Mathf.Lerp(cBreak.a, MinAlpha, Time.deltaTime * (1 / FadeOutTime));
+			cBreak.a = Mathf.Lerp(cBreak.a, MinAlpha, 0.2f * (1 / FadeOutTime));
 			BrakeLightLeft.material.SetColor("_TintColor", cBreak);
 			BrakeLightRight.material.SetColor("_TintColor", cBreak);
 		}
@@ -140,8 +140,8 @@ public class TrafficFlasherLight : MonoBehaviour
 		while (true)
 		{
 			// Fade speed uses fixedDeltaTime per rendered frame, so the real duration depends on
-			// frame rate. Fade-out also uses FadeInTime.
-			t += Time.fixedDeltaTime * (1 / FadeInTime);
+			// frame rate.
+			t += Time.fixedDeltaTime * (1 / (IsFadeIn ? FadeInTime : FadeOutTime));
 			Color color = leftFlasherLight1.material.GetColor("_TintColor");
 			
 			if(IsFadeIn)
@@ -171,7 +171,7 @@ public class TrafficFlasherLight : MonoBehaviour
 		float t = 0.0f;
 		while (true)
 		{
-			t += Time.fixedDeltaTime * (1 / FadeInTime);
+			t += Time.fixedDeltaTime * (1 / (IsFadeIn ? FadeInTime : FadeOutTime));
 			// Reads the color from the left light, so both sides share its RGB.
 			Color color = leftFlasherLight1.material.GetColor("_TintColor");
 			
