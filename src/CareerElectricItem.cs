@@ -79,6 +79,8 @@ public class CareerElectricItem : CareerItemBase,Iinitializable
         float MinDist = Range;
         for (int i = 0; i < Enemies.Length; i++)
         {
+            // An enemy destroyed since Start compares equal to null and is passed over.
+            if (Enemies[i] == null) continue;
             float currentDist = Vector3.Distance(transform.position, Enemies[i].transform.position);
             if (Enemies[i].GetComponent<ElectricJob>() == null && currentDist < MinDist)
             {

@@ -513,8 +513,8 @@ public class CareerFlowManager : MonoBehaviour
 
     bool CheckCopter()
     {
-        // Uses the highest copter count seen so far. Destroyed copters are counted as the drop
-        // from that peak.
+        // Copters spawned so far minus those alive now, so each destroyed copter counts even when
+        // it falls before the next one spawns.
         return (MaxHelicopterCount - CurrentCopterCount) >= data.HeliCopters;
     }
 
@@ -619,11 +619,15 @@ public class CareerFlowManager : MonoBehaviour
             // of the count.
             if (HeliHealths[i] == null) continue;
             CurrentCopterCount++;
+            if (HeliHealths[i].Health > 0)
+            {
+                EnemiesCount++;
+            }
             CurrentEnemyWholeHealth += Mathf.Max(HeliHealths[i].Health, 0f);
         }
         if (HeliHealths != null)
         {
-            MaxHelicopterCount = System.Math.Max(MaxHelicopterCount, CurrentCopterCount);
+            MaxHelicopterCount = HeliHealths.Count;
         }
         else CurrentCopterCount = 0;
 
@@ -882,6 +886,11 @@ public class CareerFlowManager : MonoBehaviour
     {
         GameObject copter = SpawnCopter(EnemyData.Obj);
         HeliHealths.Add(copter.GetComponent<EnemyHealth>());
+        if (!EnemyData.IsScort)
+        {
+            // This copter now counts through its live health, so its placeholder 100 is removed.
+            EnemyUntouched--;
+        }
 
         if (OnEnemySpawn != null)
         {

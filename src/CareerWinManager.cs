@@ -60,6 +60,7 @@ public class CareerWinManager : MonoBehaviour
     private float CurrentEnemyWholeHealth;
     int MaxHelicopterCount;
     int CurrentCopterCount;
+    int MotorsDestroyed;
 
     private List<EnemyHealth> HeliHealths = new List<EnemyHealth>();
 
@@ -287,8 +288,6 @@ public class CareerWinManager : MonoBehaviour
             index++;
         }
 
-        // Motors is never checked in UpdateStatues, so this goal can finish the mission only when
-        // it is -1.
         if (data.Motors == -1)
         {
             Wins[6] = true;
@@ -355,8 +354,8 @@ public class CareerWinManager : MonoBehaviour
 
     private bool CheckCopter()
     {
-        // Destroyed helicopters are the highest count seen at once minus the count alive now, so
-        // helicopters killed before others spawn may be undercounted.
+        // Destroyed helicopters are the count spawned so far minus the count alive now, so one
+        // killed before the next spawns still counts.
         return MaxHelicopterCount - CurrentCopterCount >= data.HeliCopters;
     }
 
@@ -423,11 +422,16 @@ public class CareerWinManager : MonoBehaviour
         CurrentEnemyWholeHealth = EnemyUntouched*100;
 
         MinDistWithEnemy = float.PositiveInfinity;
+        MotorsDestroyed = 0;
         for (int i = 0; i < enemies.Length; ++i)
         {
             if (enemies[i] == null)
                 continue;
             CarMove c = enemies[i].GetComponent<CarMove>();
+            // Motors are enemy cars whose AI type is Motor; one at zero health counts as destroyed.
+            DozdMoveMentAI ai = enemies[i].GetComponent<DozdMoveMentAI>();
+            if (ai != null && ai.type == EnemyVehichleData.Type.Motor && enemies[i].GetComponent<EnemyHealth>().Health <= 0)
+                MotorsDestroyed++;
             if (c == null || !c.enabled)
                 continue;
 
@@ -449,11 +453,12 @@ public class CareerWinManager : MonoBehaviour
                 continue;
             }
             CurrentCopterCount++;
+            EnemiesCount++;
             CurrentEnemyWholeHealth += Mathf.Max(HeliHealths[i].Health, 0);
         }
 
         if (HeliHealths != null)
-            MaxHelicopterCount = Math.Max(MaxHelicopterCount, CurrentCopterCount);
+            MaxHelicopterCount = HeliHealths.Count;
         else
             CurrentCopterCount = 0;
 
@@ -527,6 +532,17 @@ public class CareerWinManager : MonoBehaviour
                         {
                             int index = IndexToDuty[i];
                             SetCopterText(index);
+                            if (Wins[i])
+                                Duties[index].SetMarkState(true);
+                        }
+                        break;
+                    case 6:
+                        Wins[i] = MotorsDestroyed >= data.Motors;
+
+                        if (IndexToDuty.ContainsKey(i))
+                        {
+                            int index = IndexToDuty[i];
+                            Duties[index].SetText(string.Format("Destroy {0}/{1} Police Motors", MotorsDestroyed, data.Motors));
                             if (Wins[i])
                                 Duties[index].SetMarkState(true);
                         }
@@ -632,6 +648,8 @@ public class CareerWinManager : MonoBehaviour
         // Helicopters spawn at a fixed x, 40 units behind the player.
         obj.transform.position = new Vector3(2.1f, 0, Player.position.z - 40);
         HeliHealths.Add(obj.GetComponent<EnemyHealth>());
+        // It now counts through its live health, so its placeholder 100 is removed.
+        EnemyUntouched--;
         if (OnEnemySpawn != null)
             OnEnemySpawn();
     }

@@ -134,7 +134,7 @@ public class EnemyHealth : MonoBehaviour, IHealth {
         float mySpeed = GetComponent<Rigidbody>().velocity.magnitude;
 
         float hitRatio = mySpeed / MaxVelDif;
-        if (col.GetComponent<Rigidbody>() != null)
+        if (col.GetComponent<Rigidbody>() != null && col.GetComponent<Rigidbody>().velocity.magnitude + mySpeed > 0)
         {
             // Against a moving body the ratio is the other body's share of the combined speed,
             // e.g. 10 and 30 gives 0.75; traffic multiplies it by 3.4.

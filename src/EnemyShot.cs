@@ -196,10 +196,10 @@ public class EnemyShot : MonoBehaviour {
             return;
 
         
-        // Sorts by descending distance, so the farthest hit is handled first.
+        // Sorts by ascending distance, so the nearest hit is handled first.
         System.Array.Sort(hits, (RaycastHit a, RaycastHit b) =>
         {
-            return Vector3.Distance(transform.position, b.point).CompareTo(Vector3.Distance(transform.position, a.point));
+            return Vector3.Distance(transform.position, a.point).CompareTo(Vector3.Distance(transform.position, b.point));
         });
         
         for (int i = 0; i < hits.Length; i++)
@@ -232,7 +232,7 @@ public class EnemyShot : MonoBehaviour {
 
 		LookAtTarget();
 
-		if (Time.time - ShotTime > Delay) {
+		if (Time.time - ShotTime > Delay && !BehindSmoke()) {
             ShotTime = Time.time;
 			Shot();
 
@@ -264,7 +264,7 @@ public class EnemyShot : MonoBehaviour {
         ToFirstRotation();
 		if (Target == null)
 			return;
-		if (InRange () && InView ()) {
+		if (InRange () && InView () && !BehindSmoke ()) {
 			if (CurrentAmmo > 0)
 				Switch (ShootingState.Shooting);
 			else

@@ -13,6 +13,7 @@ public class Projectile : MonoBehaviour {
     public float MaxTime = 10;
     public string BaseTag;
     public GameObject ExploParticle;
+    bool Exploded;
     void DecreaseHealth()
     {
         if (BaseTag == "Player")
@@ -46,6 +47,10 @@ public class Projectile : MonoBehaviour {
 
     void Explode()
     {
+        // Destroy waits for the end of the frame, so later contacts in this frame are ignored.
+        if (Exploded)
+            return;
+        Exploded = true;
         Instantiate(ExploParticle, transform.position, Quaternion.identity);
         DecreaseHealth();
         Destroy(gameObject);

@@ -92,8 +92,9 @@ public class CareerMissionTests : GameTest
         return new EnemyVehichleData { ID = id, DistToActive = distToActive, type = EnemyVehichleData.Type.Car };
     }
 
-    // Builds the race level for mission m on the given side and runs its first frames.
-    void Race(CareerData m, CareerGameMode mode = CareerGameMode.wanted, Action<GameObject> garage = null)
+    // Builds the race level for mission m on the given side and runs its first frames; win runs
+    // the mission with a CareerWinManager in place of the CareerFlowManager.
+    void Race(CareerData m, CareerGameMode mode = CareerGameMode.wanted, Action<GameObject> garage = null, bool win = false)
     {
         data = m;
         GameManager.Instance.gameMode = GameMode.Career;
@@ -124,7 +125,10 @@ public class CareerMissionTests : GameTest
         traffic.SetActive(true);
         new GameObject("Countdown").AddComponent<UILabel>().gameObject.AddComponent<CountdownAnimation>();
         hud = Hud();
-        flow = new GameObject("CareerFlow").AddComponent<CareerFlowManager>();
+        if (win)
+            new GameObject("CareerFlow").AddComponent<CareerWinManager>();
+        else
+            flow = new GameObject("CareerFlow").AddComponent<CareerFlowManager>();
         Frames(2);
     }
 
@@ -215,13 +219,15 @@ public class CareerMissionTests : GameTest
         Assert.True(RunUntil(() => Application.loadedLevelName == "CareerWon", 120));
     }
 
-    [Fact]
-    public void A_motors_goal_is_met_when_the_motor_is_destroyed()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void A_motors_goal_is_met_when_the_motor_is_destroyed(bool win)
     {
         CareerData m = Mission();
         m.Motors = 1;
         m.Enemies = new[] { Enemy("bike", 10), Enemy("cop", 10) };
-        Race(m);
+        Race(m, win: win);
         Drive(20, 5);
         Assert.Equal("Destroy 0/1 Police Motors", hud.Duties[0].Label.text);
 
@@ -232,6 +238,35 @@ public class CareerMissionTests : GameTest
         Array.Find(GameObject.FindGameObjectsWithTag("Enemy"), e => e.GetComponent<DozdMoveMentAI>().type == EnemyVehichleData.Type.Motor).GetComponent<EnemyHealth>().ModifyHealth(200);
         Frames(5);
         Assert.Equal("Destroy 1/1 Police Motors", hud.Duties[0].Label.text);
+        Assert.True(CareerModeStats.Instance.GetStat(0));
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void Each_downed_copter_counts_and_a_spawned_copter_counts_by_its_live_health(bool win)
+    {
+        GameObject copter = Engine.Prefab("EnemyCopter");
+        copter.AddComponent<EnemyHealth>().finalJob = EnemyHealth.FinalJob.Destroy;
+        CareerData m = Mission();
+        m.WholeDamage = 25;
+        m.HeliCopters = 2;
+        m.Enemies = new[] { new EnemyVehichleData { DistToActive = 10, type = EnemyVehichleData.Type.Copter, Obj = copter },
+            new EnemyVehichleData { DistToActive = 200, type = EnemyVehichleData.Type.Copter, Obj = copter } };
+        Race(m, win: win);
+        Drive(20, 5);
+        EnemyHealth first = UnityEngine.Object.FindObjectOfType<EnemyHealth>();
+        first.ModifyHealth(60);
+        Frames(5);
+        Assert.True(hud.Duties[0].Mark.activeSelf);
+
+        first.ModifyHealth(60);
+        Frames(5);
+        Drive(200, 5);
+        UnityEngine.Object.FindObjectOfType<EnemyHealth>().ModifyHealth(200);
+        Frames(5);
+        Assert.Equal("COPTER_DEST_DUTY 2 2", hud.Duties[1].Label.text);
+        Assert.True(RunUntil(() => Application.loadedLevelName == "CareerWon", 120));
         Assert.True(CareerModeStats.Instance.GetStat(0));
     }
 
@@ -399,6 +434,64 @@ public class CareerMissionTests : GameTest
 
         GameObject.Find("PinsObj(Clone)").SendMessage("OnTriggerEnter", cop.GetComponent<Collider>());
         Assert.Equal(60, cop.GetComponent<EnemyHealth>().Health);
+    }
+
+    [Fact]
+    public void The_electric_item_passes_over_a_destroyed_enemy_for_a_live_one()
+    {
+        Engine.Prefab("lightning").AddComponent<LightningController>();
+        CareerData m = Mission();
+        m.Dist = 1000;
+        m.Enemies = new[] { Enemy("cop", 10), Enemy("cop", 10) };
+        Race(m, CareerGameMode.wanted, car => Fit(car, new WantedItemsData(), 1, typeof(CareerElectricItem)));
+        Drive(20, 30);
+        GameObject[] cops = GameObject.FindGameObjectsWithTag("Enemy");
+        Place(cops[0], 5);
+        Place(cops[1], 15);
+        cops[0].GetComponent<EnemyHealth>().finalJob = EnemyHealth.FinalJob.Destroy;
+        cops[0].GetComponent<EnemyHealth>().ModifyHealth(200);
+        Frames(1);
+
+        Press(() => cops[1].GetComponent<ElectricJob>() != null);
+    }
+
+    [Fact]
+    public void An_enemy_gunner_holds_fire_in_smoke_and_its_rocket_explodes_once()
+    {
+        CareerData m = Mission();
+        m.Dist = 1000;
+        m.Enemies = new[] { Enemy("gun", 10) };
+        Race(m, CareerGameMode.wanted, car => Fit(car, new WantedItemsData(), 1, typeof(CareerSmokeItem)));
+        Drive(20, 30);
+        GameObject enemy = GameObject.FindWithTag("Enemy");
+        Place(enemy, -15);
+        GameObject shot = null;
+        Assert.True(RunUntil(() => (shot = GameObject.Find("EnemyGunnerRocket(Clone)")) != null, 60));
+        shot.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
+        shot.SendMessage("OnTriggerEnter", new GameObject("Wall").AddComponent<BoxCollider>());
+        Frames(1);
+        Assert.Single(Array.FindAll(UnityEngine.Object.FindObjectsOfType<GameObject>(), o => o.name == "Blast(Clone)"));
+
+        Place(enemy, -15);
+        hud.Items[0].SendMessage("OnClick");
+        int rockets = UnityEngine.Object.FindObjectsOfType<Projectile>().Length;
+        Frames(30);
+        Assert.Equal(rockets, UnityEngine.Object.FindObjectsOfType<Projectile>().Length);
+    }
+
+    [Fact]
+    public void A_stopped_enemy_touching_a_resting_body_takes_the_least_hit()
+    {
+        CareerData m = Mission();
+        m.Cars = 1;
+        m.Enemies = new[] { Enemy("cop", 100) };
+        Race(m);
+        GameObject cop = GameObject.FindWithTag("Enemy");
+        Collider crate = new GameObject("Crate").AddComponent<BoxCollider>();
+        crate.gameObject.AddComponent<Rigidbody>();
+
+        cop.SendMessage("OnCollisionEnter", new Collision(crate, Vector3.zero));
+        Assert.Equal(99.2f, cop.GetComponent<EnemyHealth>().Health, 3);
     }
 
     // A helper the police call: its driver (an AI the SosController points at the nearest
