@@ -772,11 +772,7 @@ public class CareerWinManager : MonoBehaviour
         // The countdown only updates the label. Running out of time does not end the mission, and
         // the time left matters only for the bonus check.
         timer -= TimeSpan.FromSeconds(Time.deltaTime);
-        TimeLabel.text = timer.Minutes.ToString();
-        if (timer.Seconds >= 10)
-            TimeLabel.text += (":" + timer.Seconds.ToString());
-        else
-            TimeLabel.text += (":" + "0" + timer.Seconds.ToString());
+        TimeLabel.text = timer.ToMinutesString();
 
         ActivateEnemies();
         SetUpObstacles();

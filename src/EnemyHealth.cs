@@ -90,6 +90,7 @@ public class EnemyHealth : MonoBehaviour, IHealth {
         }
         else if (finalJob == FinalJob.Destroy)
         {
+            IsDead = true;
             Destroy(gameObject);
             return;
         }

@@ -21,7 +21,7 @@ public class PlaneInFall : MonoBehaviour {
 		}
 
 		// choose a random center to fall around
-		FallX = Random.Range(-3, 3);
+		FallX = Random.Range(-3f, 3f);
 
 		// unparent from target so it does not rotate and move with target
 		transform.SetParent(null);

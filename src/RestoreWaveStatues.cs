@@ -91,11 +91,12 @@ public class RestoreWaveStatues : MonoBehaviour, IEzSaver
             Card.SetData(StarsSpecific[i], Stars, Prev);
         }
 
-        // With no locked level, the view centers on the last card in the found array, which
-        // follows no index order.
-        if (!Centered)
+        // With no locked level, the view centers on the card of the highest level.
+        if (!Centered && cards.Length > 0)
         {
-            CopLevelCard Pass = cards[cards.Length - 1];
+            CopLevelCard Pass = cards[0];
+            foreach (CopLevelCard x in cards)
+                if (x.WaveIndex > Pass.WaveIndex) Pass = x;
             StartCoroutine("SetToCenter", Pass.gameObject);
             Centered = true;
         }
