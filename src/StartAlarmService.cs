@@ -11,11 +11,11 @@ public class StartAlarmService : MonoBehaviour {
 			// Keeps the built-in English text when the localization dictionary is not loaded.
 			if (Localization.dictionary !=null)
 			{
-				content = Localization.dictionary["DAILYAWARD"][Localization.languageIndex];
-				title = Localization.dictionary["DAILY_AWARD_CONTENT"][Localization.languageIndex];
+				content = Localization.dictionary["DAILY_AWARD_CONTENT"][Localization.languageIndex];
+				title = Localization.dictionary["DAILYAWARD"][Localization.languageIndex];
 			}
 
-			AndroidHelper.Instance.StartAlarm(content, title);
+			AndroidHelper.Instance.StartAlarm(title, content);
 		}
 		
 	}
