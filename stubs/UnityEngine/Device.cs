@@ -101,9 +101,9 @@ namespace UnityEngine
         public void Call(string methodName, params object[] args)
         {
             Android.Record(className, methodName, args);
-            if (methodName == "runOnUiThread" && args.Length > 0 && args[0] is AndroidJavaRunnable)
+            if (methodName == "runOnUiThread" && args.Length > 0 && args[0] is AndroidJavaRunnable runnable)
             {
-                ((AndroidJavaRunnable)args[0])();
+                runnable();
             }
         }
 

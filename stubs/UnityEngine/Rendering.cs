@@ -133,15 +133,15 @@ namespace UnityEngine
         // Merges positions and indices into one submesh (normals, uv and tangents are not merged).
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
         {
-            List<Vector3> v = new List<Vector3>();
-            List<int> t = new List<int>();
-            foreach (CombineInstance c in combine)
+            List<Vector3> mergedVertices = new List<Vector3>();
+            List<int> mergedIndices = new List<int>();
+            foreach (CombineInstance part in combine)
             {
-                foreach (int i in c.mesh.indices) t.Add(i + v.Count);
-                foreach (Vector3 p in c.mesh.vertices) v.Add(useMatrices ? c.transform.MultiplyPoint(p) : p);
+                foreach (int index in part.mesh.indices) mergedIndices.Add(index + mergedVertices.Count);
+                foreach (Vector3 point in part.mesh.vertices) mergedVertices.Add(useMatrices ? part.transform.MultiplyPoint(point) : point);
             }
-            vertices = v.ToArray();
-            indices = t.ToArray();
+            vertices = mergedVertices.ToArray();
+            indices = mergedIndices.ToArray();
             RecalculateBounds();
         }
     }
@@ -154,9 +154,9 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        Mesh m;
+        Mesh heldMesh;
 
-        public Mesh mesh { get { return m ?? (m = new Mesh()); } set { m = value; } }
+        public Mesh mesh { get { return heldMesh ?? (heldMesh = new Mesh()); } set { heldMesh = value; } }
     }
 
     public class Renderer : Component
@@ -218,15 +218,15 @@ namespace UnityEngine
 
         public Vector3 WorldToScreenPoint(Vector3 p)
         {
-            Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-            float f = FocalLength / l.z;
-            return new Vector3(Screen.width * 0.5f + l.x * f, Screen.height * 0.5f + l.y * f, l.z);
+            Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+            float pixelsPerUnit = FocalLength / local.z;
+            return new Vector3(Screen.width * 0.5f + local.x * pixelsPerUnit, Screen.height * 0.5f + local.y * pixelsPerUnit, local.z);
         }
 
         public Ray ScreenPointToRay(Vector3 s)
         {
-            Vector3 d = new Vector3(s.x - Screen.width * 0.5f, s.y - Screen.height * 0.5f, FocalLength);
-            return new Ray(transform.position, transform.rotation * d);
+            Vector3 direction = new Vector3(s.x - Screen.width * 0.5f, s.y - Screen.height * 0.5f, FocalLength);
+            return new Ray(transform.position, transform.rotation * direction);
         }
 
         public bool RenderToCubemap(RenderTexture cubemap, int faceMask) { return true; }

@@ -37,16 +37,16 @@ namespace UnityEngine.UI
     public class InputField : MonoBehaviour
     {
         public UnityEvent<string> onValueChange = new UnityEvent<string>(), onEndEdit = new UnityEvent<string>();
-        string t = "";
+        string currentText = "";
 
         // Setting the text (as typing would) raises onValueChange; the host raises onEndEdit when editing ends.
         public string text
         {
-            get { return t; }
+            get { return currentText; }
             set
             {
-                if (value == t) return;
-                t = value;
+                if (value == currentText) return;
+                currentText = value;
                 onValueChange.Invoke(value);
             }
         }
