@@ -489,18 +489,18 @@ namespace StandIn
             foreach (var c in source.components)
             {
                 if (c is Transform) continue;
-                var n = (Component)Activator.CreateInstance(c.GetType(), true);
-                n.gameObject = go;
-                if (n is Behaviour nb) nb.on = ((Behaviour)c).on;
-                go.components.Add(n);
-                map[c] = n;
+                var copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                copy.gameObject = go;
+                if (copy is Behaviour copiedBehaviour) copiedBehaviour.on = ((Behaviour)c).on;
+                go.components.Add(copy);
+                map[c] = copy;
                 pairs.Add(c);
             }
             foreach (var child in source.transform.children)
             {
-                var ct = Copy(child.gameObject, map, pairs).transform;
-                ct.parentTransform = go.transform;
-                go.transform.children.Add(ct);
+                var childCopy = Copy(child.gameObject, map, pairs).transform;
+                childCopy.parentTransform = go.transform;
+                go.transform.children.Add(childCopy);
             }
             return go;
         }
