@@ -65,8 +65,8 @@ public class UIScrollView : MonoBehaviour
     // Back to where the panel started, at rest.
     public void ResetPosition()
     {
-        SpringPanel sp = GetComponent<SpringPanel>();
-        if (sp != null) sp.enabled = false;
+        SpringPanel spring = GetComponent<SpringPanel>();
+        if (spring != null) spring.enabled = false;
         transform.localPosition = mStart;
         currentMomentum = Vector3.zero;
     }
@@ -86,11 +86,11 @@ public class UICenterOnChild : MonoBehaviour
     {
         UIPanel panel = NGUITools.FindInParents<UIPanel>(gameObject);
         if (panel == null || target == null) return;
-        Transform pt = panel.cachedTransform;
-        Vector3 pos = pt.localPosition - pt.InverseTransformPoint(target.position);
-        UIScrollView sv = panel.GetComponent<UIScrollView>();
-        if (sv != null && !sv.canMoveHorizontally) pos.x = pt.localPosition.x;
-        if (sv != null && !sv.canMoveVertically) pos.y = pt.localPosition.y;
+        Transform panelTransform = panel.cachedTransform;
+        Vector3 pos = panelTransform.localPosition - panelTransform.InverseTransformPoint(target.position);
+        UIScrollView scrollView = panel.GetComponent<UIScrollView>();
+        if (scrollView != null && !scrollView.canMoveHorizontally) pos.x = panelTransform.localPosition.x;
+        if (scrollView != null && !scrollView.canMoveVertically) pos.y = panelTransform.localPosition.y;
         SpringPanel.Begin(panel.cachedGameObject, pos, springStrength);
     }
 }
@@ -103,12 +103,12 @@ public class SpringPanel : MonoBehaviour
 
     public static SpringPanel Begin(GameObject go, Vector3 pos, float strength)
     {
-        SpringPanel sp = go.GetComponent<SpringPanel>();
-        if (sp == null) sp = go.AddComponent<SpringPanel>();
-        sp.target = pos;
-        sp.strength = strength;
-        sp.enabled = true;
-        return sp;
+        SpringPanel spring = go.GetComponent<SpringPanel>();
+        if (spring == null) spring = go.AddComponent<SpringPanel>();
+        spring.target = pos;
+        spring.strength = strength;
+        spring.enabled = true;
+        return spring;
     }
 
     void Update()
