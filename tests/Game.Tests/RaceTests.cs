@@ -114,15 +114,15 @@ public class RaceTests : GameTest
     {
         RaceScene race = RaceScene.Build();
         Rigidbody body = race.Car.GetComponent<Rigidbody>();
-        foreach (var step in new[] { (30f, 0), (60f, 1), (100f, 2), (45f, 1), (10f, 0) })
+        foreach (var (speedKmh, gear) in new[] { (30f, 0), (60f, 1), (100f, 2), (45f, 1), (10f, 0) })
         {
             for (int i = 0; i < 3; i++)
             {
                 Engine.Frame(1 / 30f);
-                body.position += Vector3.forward * step.Item1 / 3.6f * Time.fixedDeltaTime;
+                body.position += Vector3.forward * speedKmh / 3.6f * Time.fixedDeltaTime;
             }
             Engine.Frame(1 / 30f);
-            Assert.Equal(step.Item2, race.Car.GearInfo.currentGearIndex);
+            Assert.Equal(gear, race.Car.GearInfo.currentGearIndex);
         }
         Assert.True(race.Car.IsChangingGear);
     }
@@ -218,13 +218,13 @@ public class RaceTests : GameTest
     {
         RaceScene race = RaceScene.Build();
         Frames(100);
-        Collider a = TrafficCar(0), sameLane = TrafficCar(1), otherLane = TrafficCar(2);
-        sameLane.transform.position = a.transform.position + Vector3.forward * 30;
-        otherLane.transform.position = a.transform.position + new Vector3(3.4f, 0, 60);
+        Collider first = TrafficCar(0), sameLane = TrafficCar(1), otherLane = TrafficCar(2);
+        sameLane.transform.position = first.transform.position + Vector3.forward * 30;
+        otherLane.transform.position = first.transform.position + new Vector3(3.4f, 0, 60);
         CurrentClassicStat stat = ScoreManager.Instance.currentClassicStat;
-        Pass(race.OverTake, a);
+        Pass(race.OverTake, first);
         Frames(30);
-        Pass(race.OverTake, a);
+        Pass(race.OverTake, first);
         Pass(race.OverTake, sameLane);
         Assert.Equal(2, race.OverTake.CurrentComboCount);
         Assert.Equal(2, (int)stat.OverTakeAmount);
