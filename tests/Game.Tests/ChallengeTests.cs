@@ -156,26 +156,26 @@ public class ChallengeTests : GameTest
     static ChallengeMenu ListScene(params string[] matches)
     {
         GameServer.Reply(MatchesRoute, "[" + string.Join(",", matches) + "]");
-        GameObject card = Engine.Prefab("ChallengeCard");
-        ChallengeCard c = card.AddComponent<ChallengeCard>();
-        c.AcceptedRoot = Child(card, "Accepted");
-        c.WaitRoot = Child(card, "Wait");
-        c.TimeOverObject = Child(card, "TimeOver");
-        c.ClaimRoot = Child(card, "Claim");
-        c.RejectedRoot = Child(card, "Rejected");
-        c.NotSubmittedUI = Child(card, "NotSubmitted");
-        c.RematchObject = Child(card, "Rematch");
-        c.MinesObj = Child(card, "Close");
-        c.RejectButton = Child(card, "Reject");
-        c.FriendsGrid = Widget<UIGrid>("Friends", card);
-        c.TimeLabel = Widget<UILabel>("Time", card);
-        c.AwardLabel = Widget<UILabel>("Award", card);
-        c.StartMatchLabel = Widget<UILabel>("StartMatch", card);
-        Options(card);
+        GameObject prefab = Engine.Prefab("ChallengeCard");
+        ChallengeCard card = prefab.AddComponent<ChallengeCard>();
+        card.AcceptedRoot = Child(prefab, "Accepted");
+        card.WaitRoot = Child(prefab, "Wait");
+        card.TimeOverObject = Child(prefab, "TimeOver");
+        card.ClaimRoot = Child(prefab, "Claim");
+        card.RejectedRoot = Child(prefab, "Rejected");
+        card.NotSubmittedUI = Child(prefab, "NotSubmitted");
+        card.RematchObject = Child(prefab, "Rematch");
+        card.MinesObj = Child(prefab, "Close");
+        card.RejectButton = Child(prefab, "Reject");
+        card.FriendsGrid = Widget<UIGrid>("Friends", prefab);
+        card.TimeLabel = Widget<UILabel>("Time", prefab);
+        card.AwardLabel = Widget<UILabel>("Award", prefab);
+        card.StartMatchLabel = Widget<UILabel>("StartMatch", prefab);
+        Options(prefab);
 
         ChallengeMenu menu = Widget<ChallengeMenu>("ChallengeMenu");
         menu.CardsGrid = Widget<UIGrid>("Cards");
-        menu.CardPrefab = card;
+        menu.CardPrefab = prefab;
         menu.FriendPrefab = FriendViewPrefab();
         menu.avatarDB = Avatars();
         menu.notEnoughMoneyPopUp = MoneyPopup();
@@ -239,7 +239,7 @@ public class ChallengeTests : GameTest
     {
         Me(7);
         GameManager.Instance.gameMode = mode;
-        GameManager.Instance.currentMatch = Newtonsoft.Json.JsonConvert.DeserializeObject<ChallengeMenu.MatchData>(match);
+        GameManager.Instance.currentMatch = JsonConvert.DeserializeObject<ChallengeMenu.MatchData>(match);
         GameManager.Instance.ChallengeId = GameManager.Instance.currentMatch.id;
         GameManager.Instance.TrafficDensity = 1;
         GameManager.Instance.IsTowWayGame = true;
