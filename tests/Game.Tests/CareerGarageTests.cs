@@ -26,8 +26,8 @@ public class CareerGarageTests : GameTest
         CareerSaveData data = new CareerSaveData { Elements = new CareerSaveDataElement[20] };
         for (int i = 0; i < 20; i++)
         {
-            bool[] w = i < waves.Length ? waves[i] : new bool[3];
-            data.Elements[i] = new CareerSaveDataElement { TaskDone = w[0], Time = w[1], Health = w[2] };
+            bool[] wave = i < waves.Length ? waves[i] : new bool[3];
+            data.Elements[i] = new CareerSaveDataElement { TaskDone = wave[0], Time = wave[1], Health = wave[2] };
         }
         EzSaverExtension.WriteToFile(null, data, file, true);
     }

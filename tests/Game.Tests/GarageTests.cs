@@ -33,16 +33,16 @@ public class GarageTests : GameTest
     // Transform, or an object holding the field's widget or engine component.
     internal static T Fill<T>(T script) where T : Component
     {
-        foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
+        foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
         {
-            if (f.GetValue(script) != null || f.IsDefined(typeof(HideInInspector)))
+            if (field.GetValue(script) != null || field.IsDefined(typeof(HideInInspector)))
                 continue;
-            if (f.FieldType == typeof(GameObject))
-                f.SetValue(script, Child(script.gameObject, f.Name));
-            else if (f.FieldType == typeof(Transform))
-                f.SetValue(script, Child(script.gameObject, f.Name).AddComponent<UIGrid>().transform);
-            else if (typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == typeof(UILabel).Assembly)
-                f.SetValue(script, Child(script.gameObject, f.Name).AddComponent(f.FieldType));
+            if (field.FieldType == typeof(GameObject))
+                field.SetValue(script, Child(script.gameObject, field.Name));
+            else if (field.FieldType == typeof(Transform))
+                field.SetValue(script, Child(script.gameObject, field.Name).AddComponent<UIGrid>().transform);
+            else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly == typeof(UILabel).Assembly)
+                field.SetValue(script, Child(script.gameObject, field.Name).AddComponent(field.FieldType));
         }
         return script;
     }
