@@ -92,11 +92,11 @@ public class CareerMissionTests : GameTest
         return new EnemyVehichleData { ID = id, DistToActive = distToActive, type = EnemyVehichleData.Type.Car };
     }
 
-    // Builds the race level for mission m on the given side and runs its first frames; win runs
+    // Builds the race level for the mission on the given side and runs its first frames; win runs
     // the mission with a CareerWinManager in place of the CareerFlowManager.
-    void Race(CareerData m, CareerGameMode mode = CareerGameMode.wanted, Action<GameObject> garage = null, bool win = false)
+    void Race(CareerData mission, CareerGameMode mode = CareerGameMode.wanted, Action<GameObject> garage = null, bool win = false)
     {
-        data = m;
+        data = mission;
         GameManager.Instance.gameMode = GameMode.Career;
         GameManager.Instance.careerGameMode = mode;
         GameManager.Instance.CareerModeWaveIndex = 0;
@@ -108,10 +108,10 @@ public class CareerMissionTests : GameTest
         CareerEnemyCarData gunCar = Data(new CareerEnemyCarData { ID = "gun", CharacterFRResource = Gunner("EnemyGunner", 40) }, "GunCar", true);
         CareerEnemyCarData venus = Data(new CareerEnemyCarData { ID = "venus_police_sos" }, "Venus", true);
         factory.EnemyCarDatas = new[] { cop, bike, gunCar, venus };
-        new GameObject("CareerWin").AddComponent<CareerJobs>().datas = new[] { m };
+        new GameObject("CareerWin").AddComponent<CareerJobs>().datas = new[] { mission };
         Frames(1);
         UnityEngine.Object.FindObjectOfType<CareerJobs>().SetUpEnemies();
-        player = factory.CreateCar(factory.CarDatas[m.PlayerCarIndex]);
+        player = factory.CreateCar(factory.CarDatas[mission.PlayerCarIndex]);
         // The garage points the enemies' drivers at the player's car (SetUpPlayerCar).
         foreach (DozdMoveMentAI ai in UnityEngine.Object.FindObjectsOfType<DozdMoveMentAI>())
             ai.Target = player.transform;
@@ -191,11 +191,11 @@ public class CareerMissionTests : GameTest
     [Fact]
     public void A_mission_lists_its_goals_counts_them_and_is_won_into_CareerWon()
     {
-        CareerData m = Mission();
-        m.Dist = 1000;
-        m.Cars = 1;
-        m.Enemies = new[] { Enemy("cop", 100) };
-        Race(m);
+        CareerData mission = Mission();
+        mission.Dist = 1000;
+        mission.Cars = 1;
+        mission.Enemies = new[] { Enemy("cop", 100) };
+        Race(mission);
 
         Assert.True(hud.Duties[0].gameObject.activeSelf);
         Assert.True(hud.Duties[1].gameObject.activeSelf);
@@ -224,10 +224,10 @@ public class CareerMissionTests : GameTest
     [InlineData(true)]
     public void A_motors_goal_is_met_when_the_motor_is_destroyed(bool win)
     {
-        CareerData m = Mission();
-        m.Motors = 1;
-        m.Enemies = new[] { Enemy("bike", 10), Enemy("cop", 10) };
-        Race(m, win: win);
+        CareerData mission = Mission();
+        mission.Motors = 1;
+        mission.Enemies = new[] { Enemy("bike", 10), Enemy("cop", 10) };
+        Race(mission, win: win);
         Drive(20, 5);
         Assert.Equal("Destroy 0/1 Police Motors", hud.Duties[0].Label.text);
 
@@ -248,12 +248,12 @@ public class CareerMissionTests : GameTest
     {
         GameObject copter = Engine.Prefab("EnemyCopter");
         copter.AddComponent<EnemyHealth>().finalJob = EnemyHealth.FinalJob.Destroy;
-        CareerData m = Mission();
-        m.WholeDamage = 25;
-        m.HeliCopters = 2;
-        m.Enemies = new[] { new EnemyVehichleData { DistToActive = 10, type = EnemyVehichleData.Type.Copter, Obj = copter },
+        CareerData mission = Mission();
+        mission.WholeDamage = 25;
+        mission.HeliCopters = 2;
+        mission.Enemies = new[] { new EnemyVehichleData { DistToActive = 10, type = EnemyVehichleData.Type.Copter, Obj = copter },
             new EnemyVehichleData { DistToActive = 200, type = EnemyVehichleData.Type.Copter, Obj = copter } };
-        Race(m, win: win);
+        Race(mission, win: win);
         Drive(20, 5);
         EnemyHealth first = UnityEngine.Object.FindObjectOfType<EnemyHealth>();
         first.ModifyHealth(60);
@@ -282,10 +282,10 @@ public class CareerMissionTests : GameTest
     [Fact]
     public void A_fleeing_enemy_boosts_away_its_gunner_hits_the_player_and_the_players_gunner_blows_it_up()
     {
-        CareerData m = Mission();
-        m.Cars = 1;
-        m.Enemies = new[] { Enemy("gun", 10) };
-        Race(m, CareerGameMode.police, car => factory.AddCharacter(car, "Character FR", "Enemy,Scort", false, Gunner("Gunner", 300)));
+        CareerData mission = Mission();
+        mission.Cars = 1;
+        mission.Enemies = new[] { Enemy("gun", 10) };
+        Race(mission, CareerGameMode.police, car => factory.AddCharacter(car, "Character FR", "Enemy,Scort", false, Gunner("Gunner", 300)));
         Drive(20, 5);
         GameObject enemy = GameObject.FindWithTag("Enemy");
         Assert.IsType<EvadeAI>(enemy.GetComponent<DozdMoveMentAI>());
@@ -306,12 +306,12 @@ public class CareerMissionTests : GameTest
     [Fact]
     public void A_chaser_takes_the_players_lane_only_when_close_and_an_escort_keeps_to_it_ahead()
     {
-        CareerData m = Mission();
-        m.Cars = 1;
+        CareerData mission = Mission();
+        mission.Cars = 1;
         EnemyVehichleData escort = Enemy("cop", 10);
         escort.IsScort = true;
-        m.Enemies = new[] { Enemy("cop", 10), escort };
-        Race(m);
+        mission.Enemies = new[] { Enemy("cop", 10), escort };
+        Race(mission);
         player.transform.position = new Vector3(5.8f, 0, 0);
         Drive(20, 30);
         DozdMoveMentAI chaser = GameObject.FindWithTag("Enemy").GetComponent<DozdMoveMentAI>();
@@ -370,9 +370,9 @@ public class CareerMissionTests : GameTest
     [Fact]
     public void An_item_button_uses_one_charge_and_saves_the_count_left()
     {
-        CareerData m = Mission();
-        m.Dist = 1000;
-        Race(m, CareerGameMode.wanted, car => Fit(car, new WantedItemsData { ExtraHealth = 3 }, 2, typeof(CareerExHealthItem)));
+        CareerData mission = Mission();
+        mission.Dist = 1000;
+        Race(mission, CareerGameMode.wanted, car => Fit(car, new WantedItemsData { ExtraHealth = 3 }, 2, typeof(CareerExHealthItem)));
         ItemGameUI button = hud.Items[0];
         Assert.True(button.gameObject.activeSelf);
         Assert.Equal("CareerExHealthItem", button.Icon.spriteName);
@@ -410,10 +410,10 @@ public class CareerMissionTests : GameTest
     {
         Engine.Prefab("PinsObj").AddComponent<Pins>();
         Engine.Prefab("lightning").AddComponent<LightningController>();
-        CareerData m = Mission();
-        m.Dist = 1000;
-        m.Enemies = new[] { Enemy("cop", 10) };
-        Race(m, CareerGameMode.wanted, car => Fit(car, new WantedItemsData(), 1, typeof(CareerNit), typeof(CareerNitroX2PowerItem),
+        CareerData mission = Mission();
+        mission.Dist = 1000;
+        mission.Enemies = new[] { Enemy("cop", 10) };
+        Race(mission, CareerGameMode.wanted, car => Fit(car, new WantedItemsData(), 1, typeof(CareerNit), typeof(CareerNitroX2PowerItem),
             typeof(CareerNitroX2CapacityItem), typeof(CareerPinsItem), typeof(CareerSmokeItem), typeof(CareerElectricItem), typeof(CareerDamageItem), typeof(CareerExTimeItem)));
         Drive(20, 30);
         GameObject cop = GameObject.FindWithTag("Enemy");
@@ -440,10 +440,10 @@ public class CareerMissionTests : GameTest
     public void The_electric_item_passes_over_a_destroyed_enemy_for_a_live_one()
     {
         Engine.Prefab("lightning").AddComponent<LightningController>();
-        CareerData m = Mission();
-        m.Dist = 1000;
-        m.Enemies = new[] { Enemy("cop", 10), Enemy("cop", 10) };
-        Race(m, CareerGameMode.wanted, car => Fit(car, new WantedItemsData(), 1, typeof(CareerElectricItem)));
+        CareerData mission = Mission();
+        mission.Dist = 1000;
+        mission.Enemies = new[] { Enemy("cop", 10), Enemy("cop", 10) };
+        Race(mission, CareerGameMode.wanted, car => Fit(car, new WantedItemsData(), 1, typeof(CareerElectricItem)));
         Drive(20, 30);
         GameObject[] cops = GameObject.FindGameObjectsWithTag("Enemy");
         Place(cops[0], 5);
@@ -458,10 +458,10 @@ public class CareerMissionTests : GameTest
     [Fact]
     public void An_enemy_gunner_holds_fire_in_smoke_and_its_rocket_explodes_once()
     {
-        CareerData m = Mission();
-        m.Dist = 1000;
-        m.Enemies = new[] { Enemy("gun", 10) };
-        Race(m, CareerGameMode.wanted, car => Fit(car, new WantedItemsData(), 1, typeof(CareerSmokeItem)));
+        CareerData mission = Mission();
+        mission.Dist = 1000;
+        mission.Enemies = new[] { Enemy("gun", 10) };
+        Race(mission, CareerGameMode.wanted, car => Fit(car, new WantedItemsData(), 1, typeof(CareerSmokeItem)));
         Drive(20, 30);
         GameObject enemy = GameObject.FindWithTag("Enemy");
         Place(enemy, -15);
@@ -482,10 +482,10 @@ public class CareerMissionTests : GameTest
     [Fact]
     public void A_stopped_enemy_touching_a_resting_body_takes_the_least_hit()
     {
-        CareerData m = Mission();
-        m.Cars = 1;
-        m.Enemies = new[] { Enemy("cop", 100) };
-        Race(m);
+        CareerData mission = Mission();
+        mission.Cars = 1;
+        mission.Enemies = new[] { Enemy("cop", 100) };
+        Race(mission);
         GameObject cop = GameObject.FindWithTag("Enemy");
         Collider crate = new GameObject("Crate").AddComponent<BoxCollider>();
         crate.gameObject.AddComponent<Rigidbody>();
@@ -507,10 +507,10 @@ public class CareerMissionTests : GameTest
     [Fact]
     public void Each_police_item_spends_its_charge_on_its_roadblock_or_helper()
     {
-        CareerData m = Mission();
-        m.Cars = 1;
-        m.Enemies = new[] { Enemy("cop", 10) };
-        Race(m, CareerGameMode.police, car =>
+        CareerData mission = Mission();
+        mission.Cars = 1;
+        mission.Enemies = new[] { Enemy("cop", 10) };
+        Race(mission, CareerGameMode.police, car =>
         {
             factory.RahBandPrefab = Engine.Prefab("Roadblock");
             factory.SosMotorPrefab = Helper("SosMotor");
@@ -554,10 +554,10 @@ public class CareerMissionTests : GameTest
     [Fact]
     public void Slow_beside_an_enemy_fills_the_busting_meter_which_drains_otherwise()
     {
-        CareerData m = Mission();
-        m.Cars = 1;
-        m.Enemies = new[] { Enemy("cop", 10) };
-        Race(m, CareerGameMode.police);
+        CareerData mission = Mission();
+        mission.Cars = 1;
+        mission.Enemies = new[] { Enemy("cop", 10) };
+        Race(mission, CareerGameMode.police);
         Drive(20, 30);
         GameObject cop = GameObject.FindWithTag("Enemy");
         Assert.NotNull(cop.GetComponent<EvadeAI>());
@@ -581,10 +581,10 @@ public class CareerMissionTests : GameTest
     [Fact]
     public void A_suspect_left_too_far_ahead_is_lost()
     {
-        CareerData m = Mission();
-        m.Cars = 1;
-        m.Enemies = new[] { Enemy("cop", 10) };
-        Race(m);
+        CareerData mission = Mission();
+        mission.Cars = 1;
+        mission.Enemies = new[] { Enemy("cop", 10) };
+        Race(mission);
         Drive(20, 60);
         Assert.False(hud.BustingObj.activeSelf);
 
@@ -598,11 +598,11 @@ public class CareerMissionTests : GameTest
     [Fact]
     public void On_a_hostage_level_coming_too_close_is_lost()
     {
-        CareerData m = Mission();
-        m.Dist = 1000;
-        m.HostageLevel = true;
-        m.Enemies = new[] { Enemy("cop", 10) };
-        Race(m);
+        CareerData mission = Mission();
+        mission.Dist = 1000;
+        mission.HostageLevel = true;
+        mission.Enemies = new[] { Enemy("cop", 10) };
+        Race(mission);
         Assert.Equal("PERSUIT 1", hud.DutyStartLabels[0].text);
         Drive(20, 60);
         Place(GameObject.FindWithTag("Enemy"), 10);
@@ -614,11 +614,11 @@ public class CareerMissionTests : GameTest
     [Fact]
     public void On_a_hostage_level_each_crash_costs_a_life_and_the_last_loses()
     {
-        CareerData m = Mission();
-        m.Dist = 1000;
-        m.HostageLevel = true;
-        m.LifesCount = 2;
-        Race(m);
+        CareerData mission = Mission();
+        mission.Dist = 1000;
+        mission.HostageLevel = true;
+        mission.LifesCount = 2;
+        Race(mission);
         Collider wall = new GameObject("Wall").AddComponent<BoxCollider>();
         Collider traffic = new GameObject("Traffic").AddComponent<BoxCollider>();
         traffic.tag = "Traffic";
@@ -635,9 +635,9 @@ public class CareerMissionTests : GameTest
     [Fact]
     public void A_player_without_health_loses_and_explodes()
     {
-        CareerData m = Mission();
-        m.Dist = 1000;
-        Race(m);
+        CareerData mission = Mission();
+        mission.Dist = 1000;
+        Race(mission);
         new GameObject("Camera").AddComponent<CameraFixed>();
         player.GetComponent<Health>().ModifyHealth(101);
         Frames(2);
