@@ -98,9 +98,9 @@ public class GarageCamera : MonoBehaviour {
 		myTransform = transform;
 		
 		targetRadius = radius;
-		targetPosition.x = (radius * xScale) * (Mathf.Cos(teta * 0.0174532924f) * Mathf.Sin(phie * 0.0174532924f)) + target.position.x;
-		targetPosition.y = (radius * xScale) * Mathf.Cos(phie * 0.0174532924f) + target.position.y;
-		targetPosition.z = radius * (Mathf.Sin(teta * 0.0174532924f) * Mathf.Sin(phie * 0.0174532924f)) + target.position.z;
+		targetPosition.x = (radius * xScale) * (Mathf.Cos(teta * Mathf.Deg2Rad) * Mathf.Sin(phie * Mathf.Deg2Rad)) + target.position.x;
+		targetPosition.y = (radius * xScale) * Mathf.Cos(phie * Mathf.Deg2Rad) + target.position.y;
+		targetPosition.z = radius * (Mathf.Sin(teta * Mathf.Deg2Rad) * Mathf.Sin(phie * Mathf.Deg2Rad)) + target.position.z;
 		myTransform.position = targetPosition;
 		myTransform.LookAt(target);
 	}
@@ -295,9 +295,9 @@ public class GarageCamera : MonoBehaviour {
 				teta = Mathf.Lerp(teta, targetTeta, Time.deltaTime * moveDamper);
 				phie = Mathf.Lerp(phie, targetPhie, Time.deltaTime * moveDamper);
 
-				targetPosition.x = (radius * xScale) * (Mathf.Cos(teta * 0.0174532924f) * Mathf.Sin(phie * 0.0174532924f)) + target.position.x;
-				targetPosition.y = (radius * xScale) * Mathf.Cos(phie * 0.0174532924f) + target.position.y;
-				targetPosition.z = radius * (Mathf.Sin(teta * 0.0174532924f) * Mathf.Sin(phie * 0.0174532924f)) + target.position.z;
+				targetPosition.x = (radius * xScale) * (Mathf.Cos(teta * Mathf.Deg2Rad) * Mathf.Sin(phie * Mathf.Deg2Rad)) + target.position.x;
+				targetPosition.y = (radius * xScale) * Mathf.Cos(phie * Mathf.Deg2Rad) + target.position.y;
+				targetPosition.z = radius * (Mathf.Sin(teta * Mathf.Deg2Rad) * Mathf.Sin(phie * Mathf.Deg2Rad)) + target.position.z;
 				myTransform.position = targetPosition;
 
 				myTransform.LookAt(target);
