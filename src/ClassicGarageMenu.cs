@@ -136,8 +136,7 @@ public class ClassicGarageMenu : MonoBehaviour
         // Maps the slider range [MinSuspensionShowValue, 1] onto [0, 1]; with 0.26, a slider value
         // of 0.63 gives (0.63 - 0.26) / 0.74 = 0.5. MinSuspensionShowValue must stay below 1 or
         // this divides by zero.
-        float realValue =(showValue - MinSuspensionShowValue) / (1 - MinSuspensionShowValue);
-        return realValue;
+        return (showValue - MinSuspensionShowValue) / (1 - MinSuspensionShowValue);
     }
     /// <summary>
     /// A New Math method will call to convert actual suspension value into slider value considering limitations
@@ -148,8 +147,7 @@ public class ClassicGarageMenu : MonoBehaviour
     {
         // Inverse of GetRealSusValue: a stored 0.5 with 0.26 shows as 0.5 * 0.74 + 0.26 = 0.63 on
         // the slider.
-        float showValue = realValue * (1 - MinSuspensionShowValue) + MinSuspensionShowValue;
-        return showValue;
+        return realValue * (1 - MinSuspensionShowValue) + MinSuspensionShowValue;
     }
 
     /// <summary>
@@ -260,11 +258,9 @@ public class ClassicGarageMenu : MonoBehaviour
         if (CurrentCarObject != null)
             DestroyImmediate(CurrentCarObject.gameObject);
 
-        CarData current = data;
+        CurrentCarObject = Instantiate(data.MainObjectPrefab.Load());
 
-        CurrentCarObject = (GameObject)Instantiate(current.MainObjectPrefab.Load());
-
-        if (current.userCarData.VinlyIndex != -1)
+        if (data.userCarData.VinlyIndex != -1)
         {
             if (!ForceFirstColor)
             {
@@ -275,7 +271,7 @@ public class ClassicGarageMenu : MonoBehaviour
                     this.LoadingPanel.Show();
                 // The callback writes into the material passed in, which for an opponent is a
                 // separate copy, so a late load never changes the player car.
-                current.SupportedVinlys[current.userCarData.VinlyIndex].GetUseTextureAsync(delegate (Texture2D tex)
+                data.SupportedVinlys[data.userCarData.VinlyIndex].GetUseTextureAsync(delegate (Texture2D tex)
                 {
                     BodyMaterial.mainTexture = tex;
                     if (this.LoadingPanel != null)
@@ -286,7 +282,7 @@ public class ClassicGarageMenu : MonoBehaviour
             {
                 // ForceFirstColor loads the vinyl synchronously, so the returned car already has
                 // its texture when the caller gets it.
-                BodyMaterial.mainTexture = current.SupportedVinlys[current.userCarData.VinlyIndex].GetUseTexture(true);
+                BodyMaterial.mainTexture = data.SupportedVinlys[data.userCarData.VinlyIndex].GetUseTexture(true);
             }
             BodyMaterial.color = Color.white;
         }
@@ -327,11 +323,9 @@ public class ClassicGarageMenu : MonoBehaviour
         if (CurrentBodykitObject != null)
             Destroy(CurrentBodykitObject.gameObject);
 
-        CarData current = data;
-
         // The body kit prefab is looked up by BodyKitIndex, which must be a valid position in
         // SupportedBodyKit; there is no empty body kit.
-        CurrentBodykitObject = (GameObject)Instantiate((GameObject)current.SupportedBodyKit[current.userCarData.BodyKitIndex].Prefab);
+        CurrentBodykitObject = Instantiate((GameObject)data.SupportedBodyKit[data.userCarData.BodyKitIndex].Prefab);
 
         // The path relies on the car prefab having a child named Body; it is looked up under this
         // car itself, so another car of the same name is never picked instead.
@@ -361,13 +355,11 @@ public class ClassicGarageMenu : MonoBehaviour
         if (CurrentSpoilerObject != null)
             Destroy(CurrentSpoilerObject.gameObject);
 
-        CarData current = data;
-
         // if user isnt using a spoiler returning
         if (data.userCarData.SpoilerIndex == -1)
             return;
 
-        CurrentSpoilerObject = (GameObject)Instantiate((GameObject)current.SupportedSpoilers[current.userCarData.SpoilerIndex].Prefab);
+        CurrentSpoilerObject = Instantiate((GameObject)data.SupportedSpoilers[data.userCarData.SpoilerIndex].Prefab);
 
         CurrentSpoilerObject.transform.parent = CurrentCarObject.transform.Find("Body");
         CurrentSpoilerObject.transform.position = CurrentCarObject.transform.Find("Body/SpoilerDummy").position;
@@ -396,11 +388,9 @@ public class ClassicGarageMenu : MonoBehaviour
             Destroy(CurrentRims[3].gameObject);
         }
 
-        CarData current = data;
+        DynamicGameObject rimsobj = data.SupportedRims[data.userCarData.RimIndex].Prefab;
 
-        DynamicGameObject rimsobj = current.SupportedRims[current.userCarData.RimIndex].Prefab;
-
-        CurrentRims[0] = (GameObject)Instantiate((GameObject)rimsobj);
+        CurrentRims[0] = Instantiate((GameObject)rimsobj);
         CurrentRims[0].transform.parent = CurrentCarObject.transform;
         // The rim dummies are found by a path through the body kit name, so the body kit must not
         // be renamed between creation and this lookup.
@@ -409,16 +399,16 @@ public class ClassicGarageMenu : MonoBehaviour
         // side ones keep the prefab rotation.
         CurrentRims[0].transform.eulerAngles = new Vector3(0, 180, 0);
 
-        CurrentRims[1] = (GameObject)Instantiate((GameObject)rimsobj);
+        CurrentRims[1] = Instantiate((GameObject)rimsobj);
         CurrentRims[1].transform.parent = CurrentCarObject.transform;
         CurrentRims[1].transform.position = CurrentCarObject.transform.Find("Body/" + CurrentBodykitObject.name + "/RimsDummyFR").position;
 
-        CurrentRims[2] = (GameObject)Instantiate((GameObject)rimsobj);
+        CurrentRims[2] = Instantiate((GameObject)rimsobj);
         CurrentRims[2].transform.parent = CurrentCarObject.transform;
         CurrentRims[2].transform.position = CurrentCarObject.transform.Find("Body/" + CurrentBodykitObject.name + "/RimsDummyRL").position;
         CurrentRims[2].transform.eulerAngles = new Vector3(0, 180, 0);
 
-        CurrentRims[3] = (GameObject)Instantiate((GameObject)rimsobj);
+        CurrentRims[3] = Instantiate((GameObject)rimsobj);
         CurrentRims[3].transform.parent = CurrentCarObject.transform;
         CurrentRims[3].transform.position = CurrentCarObject.transform.Find("Body/" + CurrentBodykitObject.name + "/RimsDummyRR").position;
 
@@ -447,30 +437,28 @@ public class ClassicGarageMenu : MonoBehaviour
             Destroy(CurrentDisks[3].gameObject);
         }
 
-        CarData current = data;
-
         // Cars without a brake disk prefab get no disks; the array keeps the old, now destroyed,
         // references in that case.
-        if (current.BrakeDiskPrefab != null)
+        if (data.BrakeDiskPrefab != null)
         {
-            GameObject diskobj = current.BrakeDiskPrefab;
+            GameObject diskobj = data.BrakeDiskPrefab;
 
-            CurrentDisks[0] = (GameObject)Instantiate(diskobj);
+            CurrentDisks[0] = Instantiate(diskobj);
             CurrentDisks[0].transform.parent = CurrentCarObject.transform;
             CurrentDisks[0].transform.position = CurrentCarObject.transform.Find("Body/" + CurrentBodykitObject.name + "/RimsDummyFL").position;
             CurrentDisks[0].transform.localEulerAngles = new Vector3(0f, 0f, 180f);
 
-            CurrentDisks[1] = (GameObject)Instantiate(diskobj);
+            CurrentDisks[1] = Instantiate(diskobj);
             CurrentDisks[1].transform.parent = CurrentCarObject.transform;
             CurrentDisks[1].transform.position = CurrentCarObject.transform.Find("Body/" + CurrentBodykitObject.name + "/RimsDummyFR").position;
             CurrentDisks[1].transform.localEulerAngles = new Vector3(180f, 180f, 180f);
 
-            CurrentDisks[2] = (GameObject)Instantiate(diskobj);
+            CurrentDisks[2] = Instantiate(diskobj);
             CurrentDisks[2].transform.parent = CurrentCarObject.transform;
             CurrentDisks[2].transform.position = CurrentCarObject.transform.Find("Body/" + CurrentBodykitObject.name + "/RimsDummyRL").position;
             CurrentDisks[2].transform.localEulerAngles = new Vector3(0f, 180f, 0f);
 
-            CurrentDisks[3] = (GameObject)Instantiate(diskobj);
+            CurrentDisks[3] = Instantiate(diskobj);
             CurrentDisks[3].transform.parent = CurrentCarObject.transform;
             CurrentDisks[3].transform.position = CurrentCarObject.transform.Find("Body/" + CurrentBodykitObject.name + "/RimsDummyRR").position;
             CurrentDisks[3].transform.localEulerAngles = new Vector3(180f, 0f, 0f);
@@ -511,7 +499,7 @@ public class ClassicGarageMenu : MonoBehaviour
 
         // Assumes a CarMove exists in the scene, normally on the car created just before UpdateUI
         // runs; without one the writes below throw.
-        CarMove cm = FindObjectOfType<CarMove>();
+        CarMove carMove = FindObjectOfType<CarMove>();
         // Fixed Numbers
 
         MaxTopSpeedProgress.value = current.MaxTopSpeed / 250; // Just to scale it from 0 to 1
@@ -532,19 +520,19 @@ public class ClassicGarageMenu : MonoBehaviour
 
         // Setting Values
         CurrentTopSpeedProgress.value = MathHelper.ToNewRange(curtopspeed, current.BaseTopSpeed, current.MaxTopSpeed, 1f / current.MaxTopSpeedLevel, MaxTopSpeedProgress.value);
-        cm.maxSpeed = curtopspeed;
+        carMove.maxSpeed = curtopspeed;
 
         CurrentAccelerationProgress.value = MathHelper.ToNewRange(curacceleration, current.BaseAcceleration, current.MaxAcceleration, 1f / current.MaxAccelerationLevel, MaxAccelerationProgress.value);
-        cm.acceleration = curacceleration;
+        carMove.acceleration = curacceleration;
 
         CurrentBrakeProgress.value = MathHelper.ToNewRange(curbrakingForce, current.BaseBraking, current.MaxBraking, 1f / current.MaxBrakingLevel, MaxBrakeProgress.value);
-        cm.BrakeReduceSpeed = curbrakingForce;
+        carMove.BrakeReduceSpeed = curbrakingForce;
 
         CurrentHandlingProgress.value = MathHelper.ToNewRange(curhandling, current.BaseHandling, current.MaxHandling, 1f / current.maxHandlingLevel, MaxHandlingProgress.value);
-        cm.steerSpeed = curhandling;
+        carMove.steerSpeed = curhandling;
 
         CurrentNitroProgress.value = MathHelper.ToNewRange(curnitropower, current.BaseNitroPower, current.MaxNitroPower, 1f / current.MaxNitroLevel, MaxNitroProgress.value);
-        cm.nitroPower = curnitropower;
+        carMove.nitroPower = curnitropower;
 
         foreach (var item in FindObjectsOfType<UpgradeCardLogics>())
         {
@@ -553,7 +541,7 @@ public class ClassicGarageMenu : MonoBehaviour
 
         // Awake is called again so CarMove picks up the speed, acceleration, brake, steering and
         // nitro values just written to it.
-        cm.Awake();
+        carMove.Awake();
     }
 
     #endregion
@@ -587,12 +575,12 @@ public class ClassicGarageMenu : MonoBehaviour
     /// <param name="color">Desired color</param>
     public void SetColorToCurrentCar(Color color)
     {
-        CarData currrentCar = CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex];
-        if (currrentCar.userCarData.IsUserBought)
+        CarData currentCar = CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex];
+        if (currentCar.userCarData.IsUserBought)
         {
             // Choosing a colour removes the vinyl, so the plain colour shows after the fade.
-            currrentCar.userCarData.VinlyIndex = -1;
-            currrentCar.userCarData.Color = MathHelper.ColorToInt(color);
+            currentCar.userCarData.VinlyIndex = -1;
+            currentCar.userCarData.Color = MathHelper.ColorToInt(color);
             // A vinyl still loading is stopped so its late callback cannot put the texture back.
             CarVinyData.StopLoadings();
             if (this.LoadingPanel != null)
@@ -610,11 +598,11 @@ public class ClassicGarageMenu : MonoBehaviour
     /// <param name="index">Bodykit secretive code in its base data</param>
     public void SetBodykitToCurrentCar(int index)
     {
-        CarData currrentCar = CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex];
-        if (currrentCar.userCarData.IsUserBought)
+        CarData currentCar = CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex];
+        if (currentCar.userCarData.IsUserBought)
         {
-            currrentCar.userCarData.BodyKitIndex = index;
-            CreateBodykit(currrentCar);
+            currentCar.userCarData.BodyKitIndex = index;
+            CreateBodykit(currentCar);
         }
     }
 
@@ -624,11 +612,11 @@ public class ClassicGarageMenu : MonoBehaviour
     /// <param name="index">Spoiler secretive code in its base data</param>
     public void SetSpoilerToCurrentCar(int index)
     {
-        CarData currrentCar = CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex];
-        if (currrentCar.userCarData.IsUserBought)
+        CarData currentCar = CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex];
+        if (currentCar.userCarData.IsUserBought)
         {
-            currrentCar.userCarData.SpoilerIndex = index;
-            CreateSpoiler(currrentCar);
+            currentCar.userCarData.SpoilerIndex = index;
+            CreateSpoiler(currentCar);
         }
     }
 
@@ -638,15 +626,15 @@ public class ClassicGarageMenu : MonoBehaviour
     /// <param name="index">Vinyl secretive code in its base data</param>
     public void SetVinlyToCurrentCar(int index)
     {
-        CarData currrentCar = CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex];
+        CarData currentCar = CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex];
         // Vinyls are checked against the bought list; -1, no vinyl, is always allowed. Body kits,
         // spoilers and rims are not checked here.
-        List<string> BoughtVinlyList = new List<string>(currrentCar.userCarData.BoughtVinlys.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries));
-        if (currrentCar.userCarData.IsUserBought)
+        List<string> BoughtVinlyList = new List<string>(currentCar.userCarData.BoughtVinlys.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries));
+        if (currentCar.userCarData.IsUserBought)
         {
             if (BoughtVinlyList.Contains(index.ToString()) || index == -1)
             {
-                currrentCar.userCarData.VinlyIndex = index;
+                currentCar.userCarData.VinlyIndex = index;
                 // A vinyl change rebuilds the whole car because the texture lives on the shared
                 // body material loaded with the car.
                 CreateFullCar();
@@ -660,12 +648,12 @@ public class ClassicGarageMenu : MonoBehaviour
     /// <param name="index">Rim secretive code in its base data</param>
     public void SetRimsToCurrentCar(int index)
     {
-        CarData currrentCar = CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex];
+        CarData currentCar = CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex];
 
-        if (currrentCar.userCarData.IsUserBought)
+        if (currentCar.userCarData.IsUserBought)
         {
-            currrentCar.userCarData.RimIndex = index;
-            CreateRims(currrentCar);
+            currentCar.userCarData.RimIndex = index;
+            CreateRims(currentCar);
         }
     }
     #endregion
@@ -873,11 +861,11 @@ public class ClassicGarageMenu : MonoBehaviour
 
         for (int i = 0; i < CurrentUsingCar.Colors.Length; i++)
         {
-            GameObject current = (GameObject)Instantiate(ColorCardPrefab);
-            current.transform.parent = ColorsParetObject;
-            current.transform.localScale = Vector3.one;
-            current.GetComponent<UISprite>().color = CurrentUsingCar.Colors[i];
-            current.GetComponent<ColorButton>().menu = this;
+            GameObject colorCard = Instantiate(ColorCardPrefab);
+            colorCard.transform.parent = ColorsParetObject;
+            colorCard.transform.localScale = Vector3.one;
+            colorCard.GetComponent<UISprite>().color = CurrentUsingCar.Colors[i];
+            colorCard.GetComponent<ColorButton>().menu = this;
         }
         // The grid is told to lay out again on its next update, after the new cards are added.
         this.ColorsParetObject.GetComponent<UIGrid>().repositionNow = true;
@@ -899,11 +887,11 @@ public class ClassicGarageMenu : MonoBehaviour
         List<string> BoughtVinlyList = new List<string>(CurrentUsingCar.userCarData.BoughtVinlys.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries));
 
         // Create NuLL vinyl Button
-        GameObject LandscapeCar = (GameObject)Instantiate(LandscapeCardPrefab);
-        LandscapeCar.transform.parent = VinlysParentObject;
-        LandscapeCar.transform.localScale = Vector3.one;
-        buttonList.Add(LandscapeCar.GetComponent<UIToggle>());
-        LandScapeCardLogic cardLogic = LandscapeCar.GetComponent<LandScapeCardLogic>();
+        GameObject cardObject = Instantiate(LandscapeCardPrefab);
+        cardObject.transform.parent = VinlysParentObject;
+        cardObject.transform.localScale = Vector3.one;
+        buttonList.Add(cardObject.GetComponent<UIToggle>());
+        LandScapeCardLogic cardLogic = cardObject.GetComponent<LandScapeCardLogic>();
         cardLogic.ClickLisener += SetVinlyToCurrentCar;
         cardLogic.Menu = this;
         cardLogic.type = Type.Vinyl;
@@ -913,10 +901,10 @@ public class ClassicGarageMenu : MonoBehaviour
 
         foreach (CarVinyData vinly in CurrentUsingCar.SupportedVinlys)
         {
-            LandscapeCar = (GameObject)Instantiate(LandscapeCardPrefab);
-            LandscapeCar.transform.parent = VinlysParentObject;
-            LandscapeCar.transform.localScale = Vector3.one;
-            cardLogic = LandscapeCar.GetComponent<LandScapeCardLogic>();
+            cardObject = Instantiate(LandscapeCardPrefab);
+            cardObject.transform.parent = VinlysParentObject;
+            cardObject.transform.localScale = Vector3.one;
+            cardLogic = cardObject.GetComponent<LandScapeCardLogic>();
             cardLogic.ClickLisener += SetVinlyToCurrentCar;
             cardLogic.Menu = this;
             cardLogic.type = Type.Vinyl;
@@ -924,7 +912,7 @@ public class ClassicGarageMenu : MonoBehaviour
             // SupportedVinlys both cards carry the first index.
             cardLogic.myIndex = CurrentUsingCar.SupportedVinlys.IndexOf(vinly);
             cardLogic.mainTexture.mainTexture = vinly.ThumbTexture;
-            buttonList.Add(LandscapeCar.GetComponent<UIToggle>());
+            buttonList.Add(cardObject.GetComponent<UIToggle>());
 
             if (BoughtVinlyList.Contains(cardLogic.myIndex.ToString()))
             {
@@ -943,10 +931,10 @@ public class ClassicGarageMenu : MonoBehaviour
 
         foreach (var item in buttonList)
         {
-            var c = item.GetComponent<LandScapeCardLogic>();
+            var card = item.GetComponent<LandScapeCardLogic>();
             // Selecting the toggle whose index matches the saved one; with a vinyl index of -1 the
             // empty vinyl card is selected.
-            if (c.myIndex == CurrentUsingCar.userCarData.VinlyIndex)
+            if (card.myIndex == CurrentUsingCar.userCarData.VinlyIndex)
                 item.value = true;
         }
 
@@ -981,10 +969,10 @@ public class ClassicGarageMenu : MonoBehaviour
 
         foreach (CarPartData bodyKit in bodyKitsList)
         {
-            GameObject LandscapeCar = (GameObject)Instantiate(LandscapeCardPrefab);
-            LandscapeCar.transform.parent = BodyKitsParentObject;
-            LandscapeCar.transform.localScale = Vector3.one;
-            LandScapeCardLogic cardLogic = LandscapeCar.GetComponent<LandScapeCardLogic>();
+            GameObject cardObject = Instantiate(LandscapeCardPrefab);
+            cardObject.transform.parent = BodyKitsParentObject;
+            cardObject.transform.localScale = Vector3.one;
+            LandScapeCardLogic cardLogic = cardObject.GetComponent<LandScapeCardLogic>();
             cardLogic.ClickLisener += SetBodykitToCurrentCar;
             cardLogic.Menu = this;
             cardLogic.type = Type.BodyKit;
@@ -992,7 +980,7 @@ public class ClassicGarageMenu : MonoBehaviour
             // list, because BodyKitIndex and the bought list both use data positions.
             cardLogic.myIndex = CurrentUsingCar.SupportedBodyKit.IndexOf(bodyKit);
             cardLogic.mainTexture.mainTexture = bodyKit.ThumbTexture;
-            buttonList.Add(LandscapeCar.GetComponent<UIToggle>());
+            buttonList.Add(cardObject.GetComponent<UIToggle>());
 
             if (BoughtBodyKitList.Contains(cardLogic.myIndex.ToString()))
             {
@@ -1009,8 +997,8 @@ public class ClassicGarageMenu : MonoBehaviour
 
         foreach (var item in buttonList)
         {
-            var c = item.GetComponent<LandScapeCardLogic>();
-            if (c.myIndex == CurrentUsingCar.userCarData.BodyKitIndex)
+            var card = item.GetComponent<LandScapeCardLogic>();
+            if (card.myIndex == CurrentUsingCar.userCarData.BodyKitIndex)
                 item.value = true;
         }
 
@@ -1033,11 +1021,11 @@ public class ClassicGarageMenu : MonoBehaviour
         List<string> BoughtSpoilerList = new List<string>(CurrentUsingCar.userCarData.BoughtSpoilers.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries));
 
         // Create NuLL spoiler Button
-        GameObject LandscapeCar = (GameObject)Instantiate(LandscapeCardPrefab);
-        LandscapeCar.transform.parent = SpoilersParentObject;
-        LandscapeCar.transform.localScale = Vector3.one;
-        buttonList.Add(LandscapeCar.GetComponent<UIToggle>());
-        LandScapeCardLogic cardLogic = LandscapeCar.GetComponent<LandScapeCardLogic>();
+        GameObject cardObject = Instantiate(LandscapeCardPrefab);
+        cardObject.transform.parent = SpoilersParentObject;
+        cardObject.transform.localScale = Vector3.one;
+        buttonList.Add(cardObject.GetComponent<UIToggle>());
+        LandScapeCardLogic cardLogic = cardObject.GetComponent<LandScapeCardLogic>();
         cardLogic.ClickLisener += SetSpoilerToCurrentCar;
         cardLogic.Menu = this;
         cardLogic.type = Type.Spoiler;
@@ -1057,16 +1045,16 @@ public class ClassicGarageMenu : MonoBehaviour
 
         foreach (CarPartData spoiler in spoilerList)
         {
-            LandscapeCar = (GameObject)Instantiate(LandscapeCardPrefab);
-            LandscapeCar.transform.parent = SpoilersParentObject;
-            LandscapeCar.transform.localScale = Vector3.one;
-            cardLogic = LandscapeCar.GetComponent<LandScapeCardLogic>();
+            cardObject = Instantiate(LandscapeCardPrefab);
+            cardObject.transform.parent = SpoilersParentObject;
+            cardObject.transform.localScale = Vector3.one;
+            cardLogic = cardObject.GetComponent<LandScapeCardLogic>();
             cardLogic.ClickLisener += SetSpoilerToCurrentCar;
             cardLogic.Menu = this;
             cardLogic.type = Type.Spoiler;
             cardLogic.myIndex = CurrentUsingCar.SupportedSpoilers.IndexOf(spoiler);
             cardLogic.mainTexture.mainTexture = spoiler.ThumbTexture;
-            buttonList.Add(LandscapeCar.GetComponent<UIToggle>());
+            buttonList.Add(cardObject.GetComponent<UIToggle>());
 
             if (BoughtSpoilerList.Contains(cardLogic.myIndex.ToString()))
             {
@@ -1083,8 +1071,8 @@ public class ClassicGarageMenu : MonoBehaviour
 
         foreach (var item in buttonList)
         {
-            var c = item.GetComponent<LandScapeCardLogic>();
-            if (c.myIndex == CurrentUsingCar.userCarData.SpoilerIndex)
+            var card = item.GetComponent<LandScapeCardLogic>();
+            if (card.myIndex == CurrentUsingCar.userCarData.SpoilerIndex)
                 item.value = true;
         }
 
@@ -1119,16 +1107,16 @@ public class ClassicGarageMenu : MonoBehaviour
 
         foreach (CarPartData rims in rimList)
         {
-            var LandscapeCar = (GameObject)Instantiate(LandscapeCardPrefab);
-            LandscapeCar.transform.parent = RimsParentObject;
-            LandscapeCar.transform.localScale = Vector3.one;
-            var cardLogic = LandscapeCar.GetComponent<LandScapeCardLogic>();
+            var cardObject = Instantiate(LandscapeCardPrefab);
+            cardObject.transform.parent = RimsParentObject;
+            cardObject.transform.localScale = Vector3.one;
+            var cardLogic = cardObject.GetComponent<LandScapeCardLogic>();
             cardLogic.ClickLisener += SetRimsToCurrentCar;
             cardLogic.Menu = this;
             cardLogic.type = Type.Rim;
             cardLogic.myIndex = CurrentUsingCar.SupportedRims.IndexOf(rims);
             cardLogic.mainTexture.mainTexture = rims.ThumbTexture;
-            buttonList.Add(LandscapeCar.GetComponent<UIToggle>());
+            buttonList.Add(cardObject.GetComponent<UIToggle>());
 
             if (BoughtRimList.Contains(cardLogic.myIndex.ToString()))
             {
@@ -1145,8 +1133,8 @@ public class ClassicGarageMenu : MonoBehaviour
 
         foreach (var item in buttonList)
         {
-            var c = item.GetComponent<LandScapeCardLogic>();
-            if (c.myIndex == CurrentUsingCar.userCarData.RimIndex)
+            var card = item.GetComponent<LandScapeCardLogic>();
+            if (card.myIndex == CurrentUsingCar.userCarData.RimIndex)
                 item.value = true;
         }
 
@@ -1185,14 +1173,14 @@ public class ClassicGarageMenu : MonoBehaviour
     {
         // The menu and the cars data are kept through the scene change and destroyed when one of
         // the listed scenes loads.
-        DontDestroyMe DDM = gameObject.AddComponent<DontDestroyMe>();
-        DDM.DestroyInScenes = new List<string>() { "GameMode", "MainMenu", "ClassicGarage" };
+        DontDestroyMe dontDestroy = gameObject.AddComponent<DontDestroyMe>();
+        dontDestroy.DestroyInScenes = new List<string>() { "GameMode", "MainMenu", "ClassicGarage" };
 
         // The menu's children are removed so only the kept component object survives into the drag
         // race.
         TransformHelper.ClearChildren(gameObject.transform);
-        DDM = (CarsDataCollection.Instance as Component).gameObject.AddComponent<DontDestroyMe>();
-        DDM.DestroyInScenes = new List<string>() { "GameMode", "MainMenu", "ClassicGarage" };
+        dontDestroy = CarsDataCollection.Instance.gameObject.AddComponent<DontDestroyMe>();
+        dontDestroy.DestroyInScenes = new List<string>() { "GameMode", "MainMenu", "ClassicGarage" };
 
         
     }
