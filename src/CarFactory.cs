@@ -138,7 +138,7 @@ public class CarFactory : MonoBehaviour {
 		}
 		
 		//smoke
-		GameObject smokeClone = GameObject.Instantiate (data.SmokePart) as GameObject;
+		GameObject smokeClone = GameObject.Instantiate (data.SmokePart);
 		
 		Transform engineTransform = car.transform.Find ("Body/Engine");
 		smokeClone.transform.SetParent (engineTransform);
@@ -167,8 +167,7 @@ public class CarFactory : MonoBehaviour {
 			car.tag = "Scort";
 		}
 		else if (Evading) {
-			EvadeAI evadeBehavior = car.AddComponent <EvadeAI> ();
-			aiBehavior = evadeBehavior;
+			aiBehavior = car.AddComponent <EvadeAI> ();
 			
 		} else {
             aiBehavior = car.AddComponent <DozdMoveMentAI> ();
@@ -217,7 +216,7 @@ public class CarFactory : MonoBehaviour {
 
 		// In wanted mode each shooter picks a unique target; in chase mode the shooters also
 		// target SOS units and copters and refresh their targets when an SOS unit spawns.
-		bool sos_rc = GameManager.Instance.careerGameMode == CareerGameMode.wanted;
+		bool uniqueTarget = GameManager.Instance.careerGameMode == CareerGameMode.wanted;
 		bool updateOnSos = false;
 		string targetTag = "Player";
 
@@ -228,15 +227,15 @@ public class CarFactory : MonoBehaviour {
 		}
 		
 		if (data.CharacterFRResource != null && !string.IsNullOrEmpty(data.CharacterFRResource.name)) {
-			AddCharacter (car, "Character FR", targetTag, sos_rc, (GameObject)data.CharacterFRResource,updateOnSos);
+			AddCharacter (car, "Character FR", targetTag, uniqueTarget, data.CharacterFRResource,updateOnSos);
 		} 
 		
 		if (data.CharacterRR_Resource != null && !string.IsNullOrEmpty(data.CharacterRR_Resource.name)) {
-			AddCharacter (car, "Character RR", targetTag, sos_rc, data.CharacterRR_Resource,updateOnSos);
+			AddCharacter (car, "Character RR", targetTag, uniqueTarget, data.CharacterRR_Resource,updateOnSos);
 		} 
 		
 		if (data.CharacterRL_Resource != null && !string.IsNullOrEmpty(data.CharacterRL_Resource.name)) {
-			AddCharacter (car, "Character RL", targetTag, sos_rc, data.CharacterRL_Resource,updateOnSos);
+			AddCharacter (car, "Character RL", targetTag, uniqueTarget, data.CharacterRL_Resource,updateOnSos);
 		}
 		carMove.maxSpeed = data.MaxSpeed;
 		carMove.acceleration = data.Accleration;
