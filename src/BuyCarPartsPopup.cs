@@ -52,9 +52,9 @@ public class BuyCarPartsPopup : MonoBehaviour
 		ScoreManager.Instance.ClassicCashWithdrawing(float.Parse(priceLabel.text));
 
 
-		string UserValue = (string)CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex].userCarData.GetType().GetField(targetCollectionName).GetValue(CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex].userCarData);
+		string boughtList = (string)CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex].userCarData.GetType().GetField(targetCollectionName).GetValue(CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex].userCarData);
 
-		CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex].userCarData.GetType().GetField(targetCollectionName).SetValue(CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex].userCarData, UserValue + "," + targetIndex.ToString()); 
+		CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex].userCarData.GetType().GetField(targetCollectionName).SetValue(CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex].userCarData, boughtList + "," + targetIndex.ToString()); 
 
 		// Sucsccesfully buy event
 		if(SuccessfulBuyEvent != null)
@@ -62,12 +62,12 @@ public class BuyCarPartsPopup : MonoBehaviour
 			SuccessfulBuyEvent(targetIndex);	
 		}
 
-		ClassicGarageMenu garagebulid = FindObjectOfType<ClassicGarageMenu>();
-		garagebulid.CreateVinlysButtons();
-		garagebulid.CreateBodyKitButtons();
-		garagebulid.CreateSpoilerButtons();
-		garagebulid.CreateRimsButtons();
-		garagebulid.UpdateUI();
+		ClassicGarageMenu garageMenu = FindObjectOfType<ClassicGarageMenu>();
+		garageMenu.CreateVinlysButtons();
+		garageMenu.CreateBodyKitButtons();
+		garageMenu.CreateSpoilerButtons();
+		garageMenu.CreateRimsButtons();
+		garageMenu.UpdateUI();
 		
 		CloseWithoutRevert();
 	}
