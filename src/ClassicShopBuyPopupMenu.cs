@@ -41,7 +41,7 @@ public class ClassicShopBuyPopupMenu : MonoBehaviour
         Close();
     }
 
-    void OnPurchaseCancelled(PurchasableVirtualItem obj)
+    void OnPurchaseCancelled(PurchasableVirtualItem item)
     {
         Close();
     }
@@ -50,9 +50,9 @@ public class ClassicShopBuyPopupMenu : MonoBehaviour
     /// The store event may be for any item, so the success callback runs only when the ID matches
     /// the one this popup showed.
     /// </summary>
-    void OnBuy(PurchasableVirtualItem arg1, string arg2, System.Collections.Generic.Dictionary<string, string> arg3)
+    void OnBuy(PurchasableVirtualItem item, string payload, System.Collections.Generic.Dictionary<string, string> extra)
     {
-        if (arg1.ID == StoreID)
+        if (item.ID == StoreID)
         {
             if (OnSuccessBuy != null)
                 OnSuccessBuy();
@@ -135,14 +135,14 @@ public class ClassicShopBuyPopupMenu : MonoBehaviour
     /// <summary>
     /// the CALLBACK MUST BE NULL everytime we call this method!!!!!!!!!!!!!!!
     /// </summary>
-    public void Show(PayTypeEnam payType, float price, string Titel, string spriteName, string storeID)
+    public void Show(PayTypeEnam payType, float price, string title, string spriteName, string storeID)
     {
 
         PayType = payType;
 
         priceLabel.text = price.ToString("#,0");
         Price = price;
-        titelLabel.text = Titel;
+        titelLabel.text = title;
         GameMoneySign.SetActive(payType == PayTypeEnam.GameMoney);
         TomanSign.SetActive(payType == PayTypeEnam.RealMoney);
 
