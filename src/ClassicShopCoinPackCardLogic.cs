@@ -18,13 +18,11 @@ public class ClassicShopCoinPackCardLogic : MonoBehaviour
     {
         this.ItemID = ItemID;
 
-        string c = (mainPrice).ToString("#,0");
-
         TomanLabel.enabled = true;
 
         DiscountRootObject.SetActive(discountPercent > 0);
         DiscountValue.text = discountPercent.ToString() + "%";
-        MainPrice.text = c;
+        MainPrice.text = mainPrice.ToString("#,0");
         PriceAfterDiscount.text = priceAfterDiscount.ToString("#,0");
     }
 
