@@ -16,9 +16,9 @@ public class ShopMenuManager : MonoBehaviour,IEzSaver
 		UpdateUI();
 	}
 
-	public void AddMoney(int mon)
+	public void AddMoney(int amount)
 	{
-		data.Money += mon;
+		data.Money += amount;
 		BoughtPopUp.Show ();
 		UpdateUI ();
 		SaveData ();
@@ -29,13 +29,13 @@ public class ShopMenuManager : MonoBehaviour,IEzSaver
 	/// destroys the shop.
 	/// </summary>
 	public void BackButton(){
-		var CG = CareerGarageUIManager.GetMenager();
-		if(CG!=null){
-			CG.data.Money=data.Money;
-			CG.MoneyLabel.text = CG.data.Money.ToString(); //update money label
+		var garageManager = CareerGarageUIManager.GetMenager();
+		if(garageManager!=null){
+			garageManager.data.Money=data.Money;
+			garageManager.MoneyLabel.text = garageManager.data.Money.ToString(); //update money label
 		}
-		foreach(var v in GameObject.FindObjectsOfType<PopUp>()){
-			v.Close();
+		foreach(var popUp in GameObject.FindObjectsOfType<PopUp>()){
+			popUp.Close();
 		}
 		Destroy (gameObject);
 	}
@@ -43,21 +43,18 @@ public class ShopMenuManager : MonoBehaviour,IEzSaver
 	
 	 void LoadData()
 	{
-		var CG = CareerGarageUIManager.GetMenager();
-		data = CG.data;
+		data = CareerGarageUIManager.GetMenager().data;
 	}
 
 	void SaveData(){
 		if (GameManager.Instance.careerGameMode == CareerGameMode.police)
 		{
-			string Path="CopCareerData.data";
-			this.WriteToFile<CopItemsData>((CopItemsData)data,Path);
+			this.WriteToFile<CopItemsData>((CopItemsData)data,"CopCareerData.data");
 
 		} 
 		else{
 			
-			string Path="WantedCareerData.data";
-			this.WriteToFile<WantedItemsData>((WantedItemsData)data,Path);	
+			this.WriteToFile<WantedItemsData>((WantedItemsData)data,"WantedCareerData.data");	
 		}
 	}
 
