@@ -21,17 +21,17 @@ public class UpgradeCardLogics : MonoBehaviour
 	public void UpdateInfo()
 	{
 		isUpgradeable = true;
-		CarData CurrentItemCarData = CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex];
+		CarData carData = CarsDataCollection.Instance.CarsData[CarsDataCollection.Instance.userSelectedIndex];
 		switch (type) 
 		{
 		case UpgardeType.topSpeed:
-			SetLevelSpriteColor(CurrentItemCarData.userCarData.CurrentTopSpeedLevel);
+			SetLevelSpriteColor(carData.userCarData.CurrentTopSpeedLevel);
 			// Shows a price while the level is below the maximum; the extra == 0 test also prices
 			// level 0 when the max is 0. At the max, the card is locked and the price hidden.
-			if (CurrentItemCarData.userCarData.CurrentTopSpeedLevel == 0 || 
-				CurrentItemCarData.userCarData.CurrentTopSpeedLevel < CurrentItemCarData.MaxTopSpeedLevel)
+			if (carData.userCarData.CurrentTopSpeedLevel == 0 || 
+				carData.userCarData.CurrentTopSpeedLevel < carData.MaxTopSpeedLevel)
 			{
-				UpdatePrice(CurrentItemCarData.TopSpeedBasePrice, CurrentItemCarData.TopSpeedUpgradeMultiplierPrice, CurrentItemCarData.userCarData.CurrentTopSpeedLevel);
+				UpdatePrice(carData.TopSpeedBasePrice, carData.TopSpeedUpgradeMultiplierPrice, carData.userCarData.CurrentTopSpeedLevel);
 			}
 			else
 			{
@@ -40,11 +40,11 @@ public class UpgradeCardLogics : MonoBehaviour
 			}
 			break;
 		case UpgardeType.Acceleration:
-			SetLevelSpriteColor(CurrentItemCarData.userCarData.CurrentAccelerationLevel);
-			if (CurrentItemCarData.userCarData.CurrentAccelerationLevel == 0 ||
-				CurrentItemCarData.userCarData.CurrentAccelerationLevel < CurrentItemCarData.MaxAccelerationLevel)
+			SetLevelSpriteColor(carData.userCarData.CurrentAccelerationLevel);
+			if (carData.userCarData.CurrentAccelerationLevel == 0 ||
+				carData.userCarData.CurrentAccelerationLevel < carData.MaxAccelerationLevel)
 			{
-				UpdatePrice(CurrentItemCarData.AccelerationBasePrice, CurrentItemCarData.AccelerationUpgradeMultiplierPrice, CurrentItemCarData.userCarData.CurrentAccelerationLevel);
+				UpdatePrice(carData.AccelerationBasePrice, carData.AccelerationUpgradeMultiplierPrice, carData.userCarData.CurrentAccelerationLevel);
 			}
 			else
 			{
@@ -53,11 +53,11 @@ public class UpgradeCardLogics : MonoBehaviour
 			}
 			break;
 		case UpgardeType.brake:
-			SetLevelSpriteColor(CurrentItemCarData.userCarData.CurrentBrakingLevel);
-			if (CurrentItemCarData.userCarData.CurrentBrakingLevel == 0 ||
-				CurrentItemCarData.userCarData.CurrentBrakingLevel < CurrentItemCarData.MaxBrakingLevel)
+			SetLevelSpriteColor(carData.userCarData.CurrentBrakingLevel);
+			if (carData.userCarData.CurrentBrakingLevel == 0 ||
+				carData.userCarData.CurrentBrakingLevel < carData.MaxBrakingLevel)
 			{
-				UpdatePrice(CurrentItemCarData.BrakeBasePrice, CurrentItemCarData.BrakeUpgradeMultiplierPrice, CurrentItemCarData.userCarData.CurrentBrakingLevel);
+				UpdatePrice(carData.BrakeBasePrice, carData.BrakeUpgradeMultiplierPrice, carData.userCarData.CurrentBrakingLevel);
 			}
 			else
 			{
@@ -66,11 +66,11 @@ public class UpgradeCardLogics : MonoBehaviour
 			}
 			break;
 		case UpgardeType.handling:
-			SetLevelSpriteColor(CurrentItemCarData.userCarData.CurrentHandlingLevel);
-			if (CurrentItemCarData.userCarData.CurrentHandlingLevel == 0 ||
-				CurrentItemCarData.userCarData.CurrentHandlingLevel < CurrentItemCarData.maxHandlingLevel)
+			SetLevelSpriteColor(carData.userCarData.CurrentHandlingLevel);
+			if (carData.userCarData.CurrentHandlingLevel == 0 ||
+				carData.userCarData.CurrentHandlingLevel < carData.maxHandlingLevel)
 			{
-				UpdatePrice(CurrentItemCarData.HandlingBasePrice, CurrentItemCarData.HandlingUpgradeMultiplierPrice, CurrentItemCarData.userCarData.CurrentHandlingLevel);
+				UpdatePrice(carData.HandlingBasePrice, carData.HandlingUpgradeMultiplierPrice, carData.userCarData.CurrentHandlingLevel);
 			}
 			else
 			{
@@ -79,11 +79,11 @@ public class UpgradeCardLogics : MonoBehaviour
 			}
 			break;
 		case UpgardeType.nitro:
-			SetLevelSpriteColor(CurrentItemCarData.userCarData.CurrntNitroLevel);
-			if (CurrentItemCarData.userCarData.CurrntNitroLevel == 0 ||
-				CurrentItemCarData.userCarData.CurrntNitroLevel < CurrentItemCarData.MaxNitroLevel)
+			SetLevelSpriteColor(carData.userCarData.CurrntNitroLevel);
+			if (carData.userCarData.CurrntNitroLevel == 0 ||
+				carData.userCarData.CurrntNitroLevel < carData.MaxNitroLevel)
 			{
-				UpdatePrice(CurrentItemCarData.NitroBasePrice, CurrentItemCarData.NitroUpgradeMultiplierPrice, CurrentItemCarData.userCarData.CurrntNitroLevel);
+				UpdatePrice(carData.NitroBasePrice, carData.NitroUpgradeMultiplierPrice, carData.userCarData.CurrntNitroLevel);
 			}
 			else
 			{
@@ -96,7 +96,7 @@ public class UpgradeCardLogics : MonoBehaviour
 		}
 		// Whether the button is enabled depends on ownership alone, so an unowned car cannot be
 		// upgraded.
-		GetComponent<UIButton>().isEnabled = CurrentItemCarData.userCarData.IsUserBought;
+		GetComponent<UIButton>().isEnabled = carData.userCarData.IsUserBought;
 	}
 	
 	private void  SetLevelSpriteColor(int level)

@@ -121,49 +121,49 @@ public class UpgradePopup : MonoBehaviour
                 iconSprite.spriteName = "icon-turbo";
                 SetLocalizationKey("TOPSPEED");
                 currentProgress.value = garageMenu.CurrentTopSpeedProgress.value;
-                float currentTopSpeed = ((carData.userCarData.CurrentTopSpeedLevel + 1f) / carData.MaxTopSpeedLevel) * ((carData.MaxTopSpeed - carData.BaseTopSpeed)) + carData.BaseTopSpeed;
-                upgradeProgress.value = MathHelper.ToNewRange(currentTopSpeed, carData.BaseTopSpeed, carData.MaxTopSpeed, 1f / carData.MaxTopSpeedLevel, garageMenu.MaxTopSpeedProgress.value);
+                float upgradedTopSpeed = ((carData.userCarData.CurrentTopSpeedLevel + 1f) / carData.MaxTopSpeedLevel) * ((carData.MaxTopSpeed - carData.BaseTopSpeed)) + carData.BaseTopSpeed;
+                upgradeProgress.value = MathHelper.ToNewRange(upgradedTopSpeed, carData.BaseTopSpeed, carData.MaxTopSpeed, 1f / carData.MaxTopSpeedLevel, garageMenu.MaxTopSpeedProgress.value);
                 break;
 
             case UpgardeType.Acceleration:
                 iconSprite.spriteName = "icon-gearbox";
                 SetLocalizationKey("ACCELERATOR");
                 currentProgress.value = garageMenu.CurrentAccelerationProgress.value;
-                float currentAcceleration = ((carData.userCarData.CurrentAccelerationLevel + 1f) / carData.MaxAccelerationLevel) * ((carData.MaxAcceleration - carData.BaseAcceleration)) + carData.BaseAcceleration;
-                upgradeProgress.value = MathHelper.ToNewRange(currentAcceleration, carData.BaseAcceleration, carData.MaxAcceleration, 1f / carData.MaxAccelerationLevel, garageMenu.MaxAccelerationProgress.value);
+                float upgradedAcceleration = ((carData.userCarData.CurrentAccelerationLevel + 1f) / carData.MaxAccelerationLevel) * ((carData.MaxAcceleration - carData.BaseAcceleration)) + carData.BaseAcceleration;
+                upgradeProgress.value = MathHelper.ToNewRange(upgradedAcceleration, carData.BaseAcceleration, carData.MaxAcceleration, 1f / carData.MaxAccelerationLevel, garageMenu.MaxAccelerationProgress.value);
                 break;
             case UpgardeType.brake:
                 iconSprite.spriteName = "icon-brake";
                 SetLocalizationKey("BRAKE");
                 currentProgress.value = garageMenu.CurrentBrakeProgress.value;
-                float currentBraking = ((carData.userCarData.CurrentBrakingLevel + 1f) / carData.MaxBrakingLevel) * ((carData.MaxBraking - carData.BaseBraking)) + carData.BaseBraking;
-                upgradeProgress.value = MathHelper.ToNewRange(currentBraking, carData.BaseBraking, carData.MaxBraking, 1f / carData.MaxBrakingLevel, garageMenu.MaxBrakeProgress.value);
+                float upgradedBraking = ((carData.userCarData.CurrentBrakingLevel + 1f) / carData.MaxBrakingLevel) * ((carData.MaxBraking - carData.BaseBraking)) + carData.BaseBraking;
+                upgradeProgress.value = MathHelper.ToNewRange(upgradedBraking, carData.BaseBraking, carData.MaxBraking, 1f / carData.MaxBrakingLevel, garageMenu.MaxBrakeProgress.value);
                 break;
 
             case UpgardeType.handling:
                 iconSprite.spriteName = "icon-handling";
                 SetLocalizationKey("HANDLING");
                 currentProgress.value = garageMenu.CurrentHandlingProgress.value;
-                float currentHandling = ((carData.userCarData.CurrentHandlingLevel + 1f) / carData.maxHandlingLevel) * ((carData.MaxHandling - carData.BaseHandling)) + carData.BaseHandling;
-                upgradeProgress.value = MathHelper.ToNewRange(currentHandling, carData.BaseHandling, carData.MaxHandling, 1f / carData.maxHandlingLevel, garageMenu.MaxHandlingProgress.value);
+                float upgradedHandling = ((carData.userCarData.CurrentHandlingLevel + 1f) / carData.maxHandlingLevel) * ((carData.MaxHandling - carData.BaseHandling)) + carData.BaseHandling;
+                upgradeProgress.value = MathHelper.ToNewRange(upgradedHandling, carData.BaseHandling, carData.MaxHandling, 1f / carData.maxHandlingLevel, garageMenu.MaxHandlingProgress.value);
                 break;
 
             case UpgardeType.nitro:
                 iconSprite.spriteName = "icon-n2o";
                 SetLocalizationKey("NITROPOWER");
                 currentProgress.value = garageMenu.CurrentNitroProgress.value;
-                float currentNitro = ((carData.userCarData.CurrntNitroLevel + 1f) / carData.MaxNitroLevel) * ((carData.MaxNitroPower - carData.BaseNitroPower)) + carData.BaseNitroPower;
-                upgradeProgress.value = MathHelper.ToNewRange(currentNitro, carData.BaseNitroPower, carData.MaxNitroPower, 1f / carData.MaxNitroLevel, garageMenu.MaxNitroProgress.value);
+                float upgradedNitro = ((carData.userCarData.CurrntNitroLevel + 1f) / carData.MaxNitroLevel) * ((carData.MaxNitroPower - carData.BaseNitroPower)) + carData.BaseNitroPower;
+                upgradeProgress.value = MathHelper.ToNewRange(upgradedNitro, carData.BaseNitroPower, carData.MaxNitroPower, 1f / carData.MaxNitroLevel, garageMenu.MaxNitroProgress.value);
                 break;
         }
         // Activated before the tweens so they can play. Each tween is rewound to 0 so the open
         // animation restarts every time.
         gameObject.SetActive(true);
         UITweener[] childTweeners = gameObject.GetComponentsInChildren<UITweener>();
-        foreach (var tw in childTweeners)
+        foreach (var tweener in childTweeners)
         {
-            tw.tweenFactor = 0;
-            tw.PlayForward();
+            tweener.tweenFactor = 0;
+            tweener.PlayForward();
         }
 
     }
