@@ -4,7 +4,7 @@ public class ClassicGarageTutorial : MonoBehaviour
 {
     public int HintCount;
     private int HintId = 1;
-    string TItemName = "GARAGEDEC";
+    string hintNamePrefix = "GARAGEDEC";
 
     public void Start()
     {
@@ -26,14 +26,14 @@ public class ClassicGarageTutorial : MonoBehaviour
     {
         for (int i = 0; i < transform.childCount; i++)
         {
-            GameObject g = transform.GetChild(i).gameObject;
-            if (g.name == TItemName + HintId.ToString())
+            GameObject hint = transform.GetChild(i).gameObject;
+            if (hint.name == hintNamePrefix + HintId.ToString())
             {
-                g.SetActive(false);
+                hint.SetActive(false);
             }
-            else if (g.name == TItemName + (HintId + 1).ToString())
+            else if (hint.name == hintNamePrefix + (HintId + 1).ToString())
             {
-                g.SetActive(true);
+                hint.SetActive(true);
             }
         }
 

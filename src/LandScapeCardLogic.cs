@@ -55,14 +55,14 @@ public class LandScapeCardLogic : MonoBehaviour
             
             BuyCarPartsPopup.Instance.titelLabel.text = Titel;
             BuyCarPartsPopup.Instance.priceLabel.text = this.PriceLabel.text;
-            // The close callback leaves buy state and, when Revert is true, removes the previewed
+            // The close callback leaves buy state and, when revert is true, removes the previewed
             // part.
-            BuyCarPartsPopup.Instance.Show(myIndex, ItemCollectionName, ClickLisener, (Revert) =>
+            BuyCarPartsPopup.Instance.Show(myIndex, ItemCollectionName, ClickLisener, (revert) =>
                 {
                     if (Menu!=null)
                     {
                         Menu.SetStateInBuy(false);
-                        if (Revert)
+                        if (revert)
                         {
                             Menu.RevertTemp(type);
                         }

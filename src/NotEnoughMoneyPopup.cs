@@ -19,12 +19,12 @@ public class NotEnoughMoneyPopup : MonoBehaviour
 	
 	public void BuyMoreButton()
 	{
-		ClassicShopMenu ClassicShop = FindObjectOfType<ClassicShopMenu>();
+		ClassicShopMenu shop = FindObjectOfType<ClassicShopMenu>();
 		// Set before any shop exists so a freshly loaded shop scene opens on Credits.
 		ClassicShopMenu.ExpectedMenu = ClassicShopMenu.Menus.Credits;
-		if (ClassicShop != null)
+		if (shop != null)
 		{
-			ClassicShop.ShowExpectedMenu();
+			shop.ShowExpectedMenu();
 		}
 		else
 		{

@@ -5,20 +5,20 @@ using UnityEngine;
 
 public class RuntimeTextureAgent: MonoBehaviour
 {
-    Coroutine cr;
+    Coroutine lastLoad;
 
     public void GetTextureAsync(Action<Texture2D> OnLoaded, string AssetName, bool Compress)
     {
-       cr = StartCoroutine(LoadTexture(OnLoaded, AssetName, Compress));
+       lastLoad = StartCoroutine(LoadTexture(OnLoaded, AssetName, Compress));
     }
 
     /// <summary>
-    /// Stops every coroutine on this component, not only the last load. cr holds only the latest
+    /// Stops every coroutine on this component, not only the last load. lastLoad holds only the latest
     /// one.
     /// </summary>
     public void StopAllLoadings()
     {
-        if (cr != null) StopCoroutine(cr);
+        if (lastLoad != null) StopCoroutine(lastLoad);
         StopAllCoroutines();
     }
 
