@@ -87,8 +87,8 @@ public class ClassicGarageMenu : MonoBehaviour
         // ExtraHelthInEndLess is a comma separated list of prefab names; only an exact name match
         // shows the extra life objects.
         bool showExtraHealthToggle = ClassicSpecialItems.ExtraHelthInEndLess.Split(",".ToCharArray()).Contains(currentCarObj.MainObjectPrefab.name);
-        foreach (GameObject ex in ExtraLifeObjects)
-            ex.SetActive(showExtraHealthToggle);
+        foreach (GameObject extraLifeObject in ExtraLifeObjects)
+            extraLifeObject.SetActive(showExtraHealthToggle);
 
         var BuyState = currentCarObj.userCarData.IsUserBought;
         if (!BuyState)
@@ -236,16 +236,16 @@ public class ClassicGarageMenu : MonoBehaviour
 
         // The opponent car is built on a copy of the body material so its colour and vinyl do not
         // change the shared material used by the player car.
-        Material TempMaterial = new Material(BodyMaterial);
+        Material opponentMaterial = new Material(BodyMaterial);
 
-        var car = this.CreateCarMainObject(data, TempMaterial, false, false);
+        var car = this.CreateCarMainObject(data, opponentMaterial, false, false);
         this.CreateBodykit(data);
         this.CreateSpoiler(data);
         this.DestroyInternationalObjects(car.transform);
 
         // Renderers still pointing at the shared body material are switched to the copy, so the
         // opponent shows its own paint.
-        ChangeCarSharedMaterial(car, BodyMaterial, TempMaterial);
+        ChangeCarSharedMaterial(car, BodyMaterial, opponentMaterial);
         return car;
     }
 
