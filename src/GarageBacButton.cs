@@ -15,7 +15,7 @@ public class GarageBacButton : MonoBehaviour
         {
             if (chars[i].Purchased)
             {
-                manager.data.Money = (safeFloat)((float)manager.data.Money + chars[i].Card.Price);
+                manager.data.Money = manager.data.Money + chars[i].Card.Price;
                 manager.SaveData();
             }
         }
