@@ -3,10 +3,6 @@ using UnityEngine;
 public class CareerGameModeMenu : MonoBehaviour
 {
 
-	public CareerGameModeMenu()
-	{
-	}
-
     public void CopButton()
 	{
         GameManager.Instance.careerGameMode = CareerGameMode.police;
