@@ -9,28 +9,28 @@ public static class CareerItemHelper
 	{
 		switch (type) {
 		case ItemUI.Type.Damage:
-			data.Damage = (safeInt)amount;
+			data.Damage = amount;
 			break;
 		case ItemUI.Type.electric:
-			data.Electric = (safeInt)amount;
+			data.Electric = amount;
 			break;
 		case ItemUI.Type.healthDozd:
-			data.ExtraHealth = (safeInt)amount;
+			data.ExtraHealth = amount;
 			break;
 		case ItemUI.Type.mikh:
-			data.Mikh = (safeInt)amount;
+			data.Mikh = amount;
 			break;
 		case ItemUI.Type.nitroCapacityX2:
-			data.NitroCapacityX2 = (safeInt)amount;
+			data.NitroCapacityX2 = amount;
 			break;
 		case ItemUI.Type.nitroPowerX2:
-			data.NitroPowerX2 = (safeInt)amount;
+			data.NitroPowerX2 = amount;
 			break;
 		case ItemUI.Type.pauseTime:
-			data.MoreTime = (safeInt)amount;
+			data.MoreTime = amount;
 			break;
 		case ItemUI.Type.smoke:
-			data.Smoke = (safeInt)amount;
+			data.Smoke = amount;
 			break;
 		}
 	}
@@ -42,21 +42,21 @@ public static class CareerItemHelper
 	{
 		switch (type) {
 		case ItemUI.Type.Damage:
-			return (int)data.Damage;
+			return data.Damage;
 		case ItemUI.Type.electric:
-			return (int)data.Electric;
+			return data.Electric;
 		case ItemUI.Type.healthDozd:
-			return (int)data.ExtraHealth;
+			return data.ExtraHealth;
 		case ItemUI.Type.mikh:
-			return (int)data.Mikh;
+			return data.Mikh;
 		case ItemUI.Type.nitroCapacityX2:
-			return (int)data.NitroCapacityX2;
+			return data.NitroCapacityX2;
 		case ItemUI.Type.nitroPowerX2:
-			return (int)data.NitroPowerX2;
+			return data.NitroPowerX2;
 		case ItemUI.Type.pauseTime:
-			return (int)data.MoreTime;
+			return data.MoreTime;
 		case ItemUI.Type.smoke:
-			return (int)data.Smoke;
+			return data.Smoke;
 		default:
 			return 0;
 		}

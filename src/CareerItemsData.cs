@@ -10,7 +10,7 @@ public class CareerItemsData
     /// <summary>
     /// Money is held as safeFloat and starts at 980.
     /// </summary>
-    private safeFloat m_Money = (safeFloat)980;
+    private safeFloat m_Money = 980;
 
     public safeFloat Money
     {
@@ -20,7 +20,7 @@ public class CareerItemsData
             if (m_Money.IntegrityCheck())
                 return m_Money;
             else
-                return (safeFloat)0;
+                return 0f;
         }
         set
         {
@@ -28,19 +28,19 @@ public class CareerItemsData
         }
     }
 
-    public safeInt Smoke = (safeInt)0;
+    public safeInt Smoke = 0;
 
-    public safeInt Electric = (safeInt)0;
+    public safeInt Electric = 0;
 
-    public safeInt NitroPowerX2 = (safeInt)0;
+    public safeInt NitroPowerX2 = 0;
 
-    public safeInt NitroCapacityX2 = (safeInt)0;
+    public safeInt NitroCapacityX2 = 0;
 
-    public safeInt MoreTime = (safeInt)0;
+    public safeInt MoreTime = 0;
 
-    public safeInt ExtraHealth = (safeInt)0;
+    public safeInt ExtraHealth = 0;
 
-    public safeInt Damage = (safeInt)0;
+    public safeInt Damage = 0;
 
-    public safeInt Mikh = (safeInt)0;
+    public safeInt Mikh = 0;
 }

@@ -66,13 +66,13 @@ public class CareerItemsInGameManager : MonoBehaviour, IEzSaver
         if (GameManager.Instance.careerGameMode == CareerGameMode.police)
         {
             string CopPath = "CopCareerData.data";
-            data = this.ReadFromFile<CopItemsData>(CopPath) as BaseCareerItemsData;
+            data = this.ReadFromFile<CopItemsData>(CopPath);
 
         }
 
         else{
             string WantedPath = "WantedCareerData.data";
-            data = this.ReadFromFile<WantedItemsData>(WantedPath) as BaseCareerItemsData;
+            data = this.ReadFromFile<WantedItemsData>(WantedPath);
         }
     }
 

@@ -5,14 +5,14 @@ using System.Collections.Generic;
 [Serializable]
 [Recovery]
 public class WantedItemsData : BaseCareerItemsData {
-  public safeInt Smoke = (safeInt) 0;
-  public safeInt Electric = (safeInt) 0;
-  public safeInt NitroPowerX2 = (safeInt) 0;
-  public safeInt NitroCapacityX2 = (safeInt) 0;
-  public safeInt MoreTime = (safeInt) 0;
-  public safeInt ExtraHealth = (safeInt) 0;
-  public safeInt Damage = (safeInt) 0;
-  public safeInt Mikh = (safeInt) 0;
+  public safeInt Smoke = 0;
+  public safeInt Electric = 0;
+  public safeInt NitroPowerX2 = 0;
+  public safeInt NitroCapacityX2 = 0;
+  public safeInt MoreTime = 0;
+  public safeInt ExtraHealth = 0;
+  public safeInt Damage = 0;
+  public safeInt Mikh = 0;
 
   /// <summary>
   /// Store restore hook. It reads the wanted save file, applies the restored money or slot flag,
@@ -48,7 +48,7 @@ public class WantedItemsData : BaseCareerItemsData {
   /// </summary>
   public override safeInt this[ItemUI.Type type] {
     get {
-      return (safeInt) CareerItemHelper.GetAmount(this, type);
+      return CareerItemHelper.GetAmount(this, type);
     }
     set {
       switch (type) {
