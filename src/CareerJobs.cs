@@ -8,7 +8,7 @@ public class CareerJobs : MonoBehaviour {
     {
         // Level data is picked by wave index, which must be within datas.
         CareerData data = datas[GameManager.Instance.CareerModeWaveIndex];
-        CarFactory fac = CarFactory.GetCarFactory();
+        CarFactory factory = CarFactory.GetCarFactory();
         
 
         for (int i = 0; i < data.Enemies.Length; i++)
@@ -16,8 +16,7 @@ public class CareerJobs : MonoBehaviour {
             // Empty IDs are skipped, leaving that slot's Obj unset.
             if(string.IsNullOrEmpty(data.Enemies[i].ID)) { continue; }   
 
-            GameObject Enemy = fac.CreateEnemyCar(System.Array.Find<CareerEnemyCarData>(fac.EnemyCarDatas, p => p.ID == data.Enemies[i].ID), GameManager.Instance.careerGameMode == CareerGameMode.police, data.Enemies[i].IsScort);
-            data.Enemies[i].Obj = Enemy;
+            data.Enemies[i].Obj = factory.CreateEnemyCar(System.Array.Find<CareerEnemyCarData>(factory.EnemyCarDatas, p => p.ID == data.Enemies[i].ID), GameManager.Instance.careerGameMode == CareerGameMode.police, data.Enemies[i].IsScort);
         }
     }
 }

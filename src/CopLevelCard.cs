@@ -72,18 +72,18 @@ public class CopLevelCard : MonoBehaviour {
         return;
 
         GameManager.Instance.gameMode = GameMode.Career;
-        CareerJobs carJobs = FindObjectOfType<CareerJobs>();
+        CareerJobs jobs = FindObjectOfType<CareerJobs>();
         // WaveIndex indexes CareerJobs.datas directly, so a CareerJobs must exist in the scene and
         // hold at least WaveIndex + 1 entries.
-        GameManager.Instance.IsTowWayGame = carJobs.datas[WaveIndex].IsToWay;
-        GameManager.Instance.careerState.TrafficDensity = carJobs.datas[WaveIndex].TrafficPerTrack;
-        GameManager.Instance.careerState.HostageLevel = carJobs.datas[WaveIndex].HostageLevel;
-        GameManager.Instance.LocationName = carJobs.datas[WaveIndex].LocationName;
+        GameManager.Instance.IsTowWayGame = jobs.datas[WaveIndex].IsToWay;
+        GameManager.Instance.careerState.TrafficDensity = jobs.datas[WaveIndex].TrafficPerTrack;
+        GameManager.Instance.careerState.HostageLevel = jobs.datas[WaveIndex].HostageLevel;
+        GameManager.Instance.LocationName = jobs.datas[WaveIndex].LocationName;
         // -1 marks that the location comes from LocationName rather than an index.
         GameManager.Instance.locationIndex = -1;
         GameManager.Instance.CareerModeWaveIndex = WaveIndex;
         // Runs after all GameManager fields are set, before the garage scene loads.
-        carJobs.SetUpEnemies();
+        jobs.SetUpEnemies();
 
         LevelChange.LoadLevelAsync("CareerGarage", true);
     }

@@ -22,12 +22,12 @@ public class RestoreWaveStatues : MonoBehaviour, IEzSaver
     {
         // The arrays have 20 entries, so a save with more elements would throw when counting.
         StarsSpecific = new int[20];
-        string Path = "CopData";
+        string fileName = "CopData";
         if (GameManager.Instance.careerGameMode == CareerGameMode.wanted)
         {
-            Path = "WantedData";
+            fileName = "WantedData";
         }
-        data = this.ReadFromFile<CareerSaveData>(Path + ".data");
+        data = this.ReadFromFile<CareerSaveData>(fileName + ".data");
         // A missing or empty save gives 20 blank levels, so everything shows as not passed.
         if (data.Elements == null)
         {
@@ -67,80 +67,80 @@ public class RestoreWaveStatues : MonoBehaviour, IEzSaver
         bool Centered = false;
         for (int i = 0; i < data.Elements.Length; i++)
         {
-            CopLevelCard Card = Array.Find(cards, delegate (CopLevelCard x)
+            CopLevelCard card = Array.Find(cards, delegate (CopLevelCard x)
             {
                 return x.WaveIndex == i;
             });
-            if (Card == null)
+            if (card == null)
                 continue;
             // A level is open when the one before it is passed; level 0 is always open.
-            bool Prev = i - 1 >= 0 ? IsPassed[i - 1] : true;
+            bool previousPassed = i - 1 >= 0 ? IsPassed[i - 1] : true;
             // The view centers on the last passed level before the first locked one, for example
             // on level 3 when level 4 is locked.
-            if (!Centered && !Prev && i > 0)
+            if (!Centered && !previousPassed && i > 0)
             {
-                CopLevelCard Pass = Array.Find(cards, delegate (CopLevelCard x)
+                CopLevelCard centerCard = Array.Find(cards, delegate (CopLevelCard x)
                 {
                     return x.WaveIndex == i - 1;
                 });
                 // The coroutine is started by name, so renaming SetToCenter breaks it without an
                 // error.
-                StartCoroutine("SetToCenter", Pass.gameObject);
+                StartCoroutine("SetToCenter", centerCard.gameObject);
                 Centered = true;
             }
-            Card.SetData(StarsSpecific[i], Stars, Prev);
+            card.SetData(StarsSpecific[i], Stars, previousPassed);
         }
 
         // With no locked level, the view centers on the card of the highest level.
         if (!Centered && cards.Length > 0)
         {
-            CopLevelCard Pass = cards[0];
+            CopLevelCard centerCard = cards[0];
             foreach (CopLevelCard x in cards)
-                if (x.WaveIndex > Pass.WaveIndex) Pass = x;
-            StartCoroutine("SetToCenter", Pass.gameObject);
+                if (x.WaveIndex > centerCard.WaveIndex) centerCard = x;
+            StartCoroutine("SetToCenter", centerCard.gameObject);
             Centered = true;
         }
     }
-    IEnumerator SetToCenter(GameObject obj)
+    IEnumerator SetToCenter(GameObject target)
     {
         // A short wait lets the grid and scroll view lay out before the offset is measured.
         yield return new WaitForSeconds(0.01f);
 
-        UICenterOnChild center = NGUITools.FindInParents<UICenterOnChild>(obj);
-        UIPanel panel1 = NGUITools.FindInParents<UIPanel>(obj);
+        UICenterOnChild center = NGUITools.FindInParents<UICenterOnChild>(target);
+        UIPanel panel = NGUITools.FindInParents<UIPanel>(target);
         if (center != null)
         {
             if (center.enabled)
-                center.CenterOn(obj.transform);
+                center.CenterOn(target.transform);
         }
-        else if (panel1 != null && panel1.clipping != UIDrawCall.Clipping.None)
+        else if (panel != null && panel.clipping != UIDrawCall.Clipping.None)
         {
-            UIScrollView sv = panel1.GetComponent<UIScrollView>();
+            UIScrollView scrollView = panel.GetComponent<UIScrollView>();
 
             // Moves the panel so the target lands at its center, keeping any axis the scroll view
             // cannot move.
-            Vector3 offset = -panel1.cachedTransform.InverseTransformPoint(obj.transform.position);
+            Vector3 offset = -panel.cachedTransform.InverseTransformPoint(target.transform.position);
 
-            if (!sv.canMoveHorizontally)
-                offset.x = panel1.cachedTransform.localPosition.x;
+            if (!scrollView.canMoveHorizontally)
+                offset.x = panel.cachedTransform.localPosition.x;
 
-            if (!sv.canMoveVertically)
-                offset.y = panel1.cachedTransform.localPosition.y;
+            if (!scrollView.canMoveVertically)
+                offset.y = panel.cachedTransform.localPosition.y;
 
-            SpringPanel.Begin(panel1.cachedGameObject, offset, 6f);
+            SpringPanel.Begin(panel.cachedGameObject, offset, 6f);
         }
 
     }
 
     private CareerSaveData GetDefaultData()
     {
-        CareerSaveData d = new CareerSaveData();
-        d.Elements = new CareerSaveDataElement[20];
-        for (int i = 0; i < d.Elements.Length; i++)
+        CareerSaveData defaults = new CareerSaveData();
+        defaults.Elements = new CareerSaveDataElement[20];
+        for (int i = 0; i < defaults.Elements.Length; i++)
         {
-            d.Elements[i] = new CareerSaveDataElement();
+            defaults.Elements[i] = new CareerSaveDataElement();
         }
-        return d;
+        return defaults;
     }
 
     void SetUIProperties()
