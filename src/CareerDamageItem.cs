@@ -106,7 +106,7 @@ public class CareerDamageItem : CareerItemBase, Iinitializable
         // Called by name, so a rename of Restore breaks both the timeout and the level-load reset.
         Invoke("Restore", duration);
 
-        EffectInstance = GameObject.Instantiate(EffectResource) as GameObject;
+        EffectInstance = GameObject.Instantiate(EffectResource);
         EffectInstance.transform.position = transform.position;
 
     }

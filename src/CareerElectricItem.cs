@@ -31,8 +31,8 @@ public class CareerElectricItem : CareerItemBase,Iinitializable
     /// </summary>
     public override bool DoTasks()
     {
-        GameObject EnemyObj;
-        if ((EnemyObj = FindTargetEnemy()) == null)
+        GameObject enemy;
+        if ((enemy = FindTargetEnemy()) == null)
         {
             controller.WarningLabel.text = Localization.dictionary["ELECTRIC_WARNING"][Localization.languageIndex];
             controller.LastWarningTime = Time.time;
@@ -43,7 +43,7 @@ public class CareerElectricItem : CareerItemBase,Iinitializable
         if (Amount > 0) { Amount--; }
         else { return false; }
 
-        DoJob(EnemyObj);
+        DoJob(enemy);
         return true;
     }
 
@@ -52,21 +52,21 @@ public class CareerElectricItem : CareerItemBase,Iinitializable
         controller = FindObjectOfType<InGameUIController>();
     }
 
-    void DoJob(GameObject TargetEnemy)
+    void DoJob(GameObject targetEnemy)
     {
-        var job = TargetEnemy.AddComponent<ElectricJob>();
+        var job = targetEnemy.AddComponent<ElectricJob>();
         // Steers the stunned car away from the player: +1 when the enemy is to the right on x,
         // otherwise -1.
-        job.SteerValue = TargetEnemy.transform.position.x - transform.position.x > 0 ? 1 : -1;
+        job.SteerValue = targetEnemy.transform.position.x - transform.position.x > 0 ? 1 : -1;
         Instantiate(SoundObj, transform.position, Quaternion.identity);
-        var part = Instantiate(HitParticle, transform.position + new Vector3(0, 0.5f, 0), Quaternion.LookRotation(TargetEnemy.transform.position - transform.position, Vector3.up)) as GameObject;
-        part.GetComponent<LightningController>().Target = TargetEnemy.transform;
+        var lightning = Instantiate(HitParticle, transform.position + new Vector3(0, 0.5f, 0), Quaternion.LookRotation(targetEnemy.transform.position - transform.position, Vector3.up)) as GameObject;
+        lightning.GetComponent<LightningController>().Target = targetEnemy.transform;
         // Parented to the player so the bolt follows the car for the 5 second duration.
-        part.transform.SetParent(this.transform);
+        lightning.transform.SetParent(this.transform);
 
         // Removing ElectricJob after duration lets its OnDestroy re-enable the enemy AI.
         Destroy(job, duration);
-        Destroy(part, duration);
+        Destroy(lightning, duration);
     }
 
     /// <summary>
@@ -75,19 +75,19 @@ public class CareerElectricItem : CareerItemBase,Iinitializable
     /// </summary>
     GameObject FindTargetEnemy()
     {
-        GameObject RetObj = null;
-        float MinDist = Range;
+        GameObject nearest = null;
+        float minDist = Range;
         for (int i = 0; i < Enemies.Length; i++)
         {
             // An enemy destroyed since Start compares equal to null and is passed over.
             if (Enemies[i] == null) continue;
             float currentDist = Vector3.Distance(transform.position, Enemies[i].transform.position);
-            if (Enemies[i].GetComponent<ElectricJob>() == null && currentDist < MinDist)
+            if (Enemies[i].GetComponent<ElectricJob>() == null && currentDist < minDist)
             {
-                RetObj = Enemies[i];
-                MinDist = currentDist;
+                nearest = Enemies[i];
+                minDist = currentDist;
             }
         }
-        return RetObj;
+        return nearest;
     }
 }

@@ -30,8 +30,8 @@ public class CareerExHealthItem : CareerItemBase,Iinitializable
 
         // Negative value heals: ModifyHealth(-20) restores 20 points.
         health.ModifyHealth(-20);
-        GameObject obj = Resources.Load<GameObject>("ExHealthSound");
-        Instantiate(obj, transform.position, Quaternion.identity);
+        GameObject soundPrefab = Resources.Load<GameObject>("ExHealthSound");
+        Instantiate(soundPrefab, transform.position, Quaternion.identity);
 
         return true;
     }

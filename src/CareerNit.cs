@@ -10,8 +10,8 @@ public class CareerNit : CareerItemBase,Iinitializable
 
     public void Init()
     {
-        GameObject obj = GameObject.FindWithTag("Player");
-        PlayerCarMove = obj.GetComponent<CarMove>();
+        GameObject player = GameObject.FindWithTag("Player");
+        PlayerCarMove = player.GetComponent<CarMove>();
     }
     #endregion
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class CopItemSosCopter : CareerItemBase, Iinitializable
 {
-    private GameObject instance;
+    private GameObject copter;
     private GameObject CopterPrefab;
 
     private InGameUIController controller;
@@ -27,20 +27,20 @@ public class CopItemSosCopter : CareerItemBase, Iinitializable
     {
         if (Amount <= 0) { return false; }
         // Only one helicopter at a time; a warning is shown while one exists.
-        if(instance != null)
+        if(copter != null)
         {
             controller.LastWarningTime = Time.time;
             controller.WarningLabel.text = Localization.dictionary["HELICOPTER_WARNING"][Localization.languageIndex];
             return false;
         }
 
-        instance = CareerFlowManager.GetFlowManager().SpawnCopter(CopterPrefab);
+        copter = CareerFlowManager.GetFlowManager().SpawnCopter(CopterPrefab);
 
         Amount--;
         // Tag is set after spawning; the finder then targets any enemy, not only unique ones.
-        instance.tag = "SOS";
+        copter.tag = "SOS";
         // Make Heli Point to Enemies
-        TargetFinder finder = instance.GetComponentInChildren<TargetFinder>();
+        TargetFinder finder = copter.GetComponentInChildren<TargetFinder>();
         finder.TargetTag = "Enemy";
         finder.Unique = false;
         return true;

@@ -20,15 +20,15 @@ public class CopItemSosMotor : CareerItemBase
     {
         if (Amount <= 0) { return false; }
 
-        var newDozd = CareerFlowManager.GetFlowManager().SpawnMotorSos(MotorPrefab);
-        newDozd.tag = "SOS";
-        newDozd.AddComponent<SosController>();
-        TargetFinder finder = newDozd.GetComponentInChildren<TargetFinder>();
+        var motor = CareerFlowManager.GetFlowManager().SpawnMotorSos(MotorPrefab);
+        motor.tag = "SOS";
+        motor.AddComponent<SosController>();
+        TargetFinder finder = motor.GetComponentInChildren<TargetFinder>();
         finder.TargetTag = "Enemy,Scort";
         finder.UpdateOnSosSpawn = true;
         finder.Unique = false;
-        CarMove dozdData = newDozd.GetComponent<CarMove>();
-        dozdData.CurrentPercentOfSpeed = 0.6f;
+        CarMove motorMove = motor.GetComponent<CarMove>();
+        motorMove.CurrentPercentOfSpeed = 0.6f;
         Amount--;
         return true;
     }
