@@ -85,8 +85,8 @@ public class EnemyHealth : MonoBehaviour, IHealth {
 
         if (finalJob == FinalJob.PullOver)
         {
-            CarMove mov = GetComponent<CarMove>();
-            mov.Crach();
+            CarMove carMove = GetComponent<CarMove>();
+            carMove.Crach();
         }
         else if (finalJob == FinalJob.Destroy)
         {
@@ -96,9 +96,9 @@ public class EnemyHealth : MonoBehaviour, IHealth {
         }
         else
         {
-            CarMove mov = GetComponent<CarMove>();
-            if (mov != null)
-                mov.enabled = false;
+            CarMove carMove = GetComponent<CarMove>();
+            if (carMove != null)
+                carMove.enabled = false;
             DozdMoveMentAI ai = GetComponent<DozdMoveMentAI>();
             if (ai != null)
                 ai.enabled = false;

@@ -47,10 +47,10 @@ public class EnemyShot : MonoBehaviour {
         if (!IsProjectile)
 		    return Vector3.Distance(Target.position , transform.position) < Range;
         float minRange = 8;
-        float Dist =  Vector3.Distance(Target.position, transform.position);
+        float dist =  Vector3.Distance(Target.position, transform.position);
         // Projectile guns also need the target farther than 8 units, to keep rockets off close
         // targets.
-        return (Dist < Range && Dist > minRange);
+        return (dist < Range && dist > minRange);
 	}
 
 	bool InView(){
@@ -72,27 +72,27 @@ public class EnemyShot : MonoBehaviour {
 		targetDir.y = 0;
 		targetDir.Normalize();
 
-		Quaternion TargetQuaternion = Quaternion.LookRotation(Target.position - transform.position , Vector3.up);
+		Quaternion targetRotation = Quaternion.LookRotation(Target.position - transform.position , Vector3.up);
 
-		transform.rotation = Quaternion.Slerp(transform.rotation , TargetQuaternion , RotationSpeed * Time.deltaTime);
-        Vector3 Rot = transform.localEulerAngles;
+		transform.rotation = Quaternion.Slerp(transform.rotation , targetRotation , RotationSpeed * Time.deltaTime);
+        Vector3 angles = transform.localEulerAngles;
         // Keeps the gun level by clearing pitch and roll after turning.
-        Rot.x = 0;
-        Rot.z = 0;
-        transform.localEulerAngles = Rot;
+        angles.x = 0;
+        angles.z = 0;
+        transform.localEulerAngles = angles;
 	}
-    float ClampAngle(float current , float Min , float Max)
+    float ClampAngle(float current , float min , float max)
     {
         while (current < 0)
             current += 360;
 
         while (current > 360)
             current -= 360;
-        return Mathf.Clamp(current, Min, Max);
+        return Mathf.Clamp(current, min, max);
     }
 
 	void LookAtTargetClamped(){
-        float StartingRot = transform.eulerAngles.y;
+        float yawBefore = transform.eulerAngles.y;
 		LookAtTarget();
 
 		while(StartYRot < 0){
@@ -106,8 +106,8 @@ public class EnemyShot : MonoBehaviour {
 		Vector3 rot = transform.eulerAngles;
         // Yaw is limited to Angle degrees either side of the starting yaw, then moved from the
         // pre-turn yaw at six times RotationSpeed.
-        float ClampedRot = ClampAngle(rot.y , StartYRot - Angle, StartYRot + Angle);
-        rot.y = Mathf.MoveTowardsAngle(StartingRot, ClampedRot, RotationSpeed * 6 * Time.deltaTime);
+        float clampedYaw = ClampAngle(rot.y , StartYRot - Angle, StartYRot + Angle);
+        rot.y = Mathf.MoveTowardsAngle(yawBefore, clampedYaw, RotationSpeed * 6 * Time.deltaTime);
         transform.eulerAngles = rot;
 	}
 
@@ -146,9 +146,9 @@ public class EnemyShot : MonoBehaviour {
         {
             GameObject hitParticle = Instantiate(BulletHitParticle, hit.point, Quaternion.identity) as GameObject;
             hitParticle.transform.parent = hit.collider.transform;
-            AutoDestruct des = hitParticle.AddComponent<AutoDestruct>();
-            des.MaximumTime = 1;
-            des.CheckOutOfView = false;
+            AutoDestruct autoDestruct = hitParticle.AddComponent<AutoDestruct>();
+            autoDestruct.MaximumTime = 1;
+            autoDestruct.CheckOutOfView = false;
         }
     }
 
@@ -181,7 +181,6 @@ public class EnemyShot : MonoBehaviour {
         Direction.x = transform.forward.x;
         Direction.z = transform.forward.z;
 
-        float dist = Range;
         Direction += Random.insideUnitSphere * ErrorRadius;
 
         ShowShotVisuals(Direction);
@@ -190,7 +189,7 @@ public class EnemyShot : MonoBehaviour {
         if (IsProjectile)
             return;
 
-        RaycastHit[] hits = Physics.RaycastAll(transform.position , Direction , dist);
+        RaycastHit[] hits = Physics.RaycastAll(transform.position , Direction , Range);
 
         if (hits == null)
             return;
@@ -250,8 +249,8 @@ public class EnemyShot : MonoBehaviour {
 
 	}
 
-	void Switch(ShootingState NewState){
-		state = NewState;
+	void Switch(ShootingState newState){
+		state = newState;
 
 		if (OnStateChange != null)
 			OnStateChange (state);

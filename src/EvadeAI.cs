@@ -50,8 +50,8 @@ public class EvadeAI : DozdMoveMentAI {
             
             // While catching up, top speed rises to the target's speed plus 20, or the normal
             // maximum if that is higher.
-            float MaxSpeed = Mathf.Max(TargetCarMove.SpeedInKm + 20, NormalMaxSpeed);
-            controller.maxSpeed = Mathf.MoveTowards(controller.maxSpeed, MaxSpeed, 0.5f / Time.deltaTime);
+            float catchUpSpeed = Mathf.Max(TargetCarMove.SpeedInKm + 20, NormalMaxSpeed);
+            controller.maxSpeed = Mathf.MoveTowards(controller.maxSpeed, catchUpSpeed, 0.5f / Time.deltaTime);
         }
         else
         {

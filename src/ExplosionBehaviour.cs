@@ -14,12 +14,12 @@ public class ExplosionBehaviour : MonoBehaviour {
     }
     void Init()
     {
-        EnemyHealth Health = GetComponent<EnemyHealth>();
+        EnemyHealth enemyHealth = GetComponent<EnemyHealth>();
         
-        if (Health != null)
+        if (enemyHealth != null)
         {
             // Assigning rather than adding replaces any handler already on OnDie.
-            Health.OnDie = OnExplode;
+            enemyHealth.OnDie = OnExplode;
             Initialized = true;
         }
         else
@@ -34,10 +34,10 @@ public class ExplosionBehaviour : MonoBehaviour {
         }
     }
 	void OnExplode() {
-		GameObject Ex = Instantiate (ExplosionParticle , transform.position + Offset , transform.rotation) as GameObject;
+		GameObject explosion = Instantiate (ExplosionParticle , transform.position + Offset , transform.rotation) as GameObject;
         Rigidbody subRigid = Instantiate(BurnedObj, transform.position, transform.rotation) as Rigidbody;
         subRigid.velocity = GetComponent<Rigidbody>().velocity;
-		Ex.transform.SetParent (subRigid.transform);
+		explosion.transform.SetParent (subRigid.transform);
         // Wrecks other than helicopters are dropped to the ground at y=0.
         if(!CompareTag("Copter"))
             subRigid.transform.position = new Vector3(subRigid.transform.position.x, 0, subRigid.transform.position.z);

@@ -24,9 +24,9 @@ public class HaloForPolice : MonoBehaviour {
         // Pulses between the two colors and sizes; CycleOffset 0.5 shifts phase by a quarter
         // period, opposite to an offset of 0.
         float cycle = Mathf.Abs (Mathf.Sin (Time.time * speed + Mathf.PI * CycleOffset));
-		float Size = cycle * (MaxSize - MinSize) + MinSize;
+		float size = cycle * (MaxSize - MinSize) + MinSize;
         Color tintColor = Color.Lerp(FirstColor, SecondColor, cycle);
-		transform.localScale = Vector3.one * Size;
+		transform.localScale = Vector3.one * size;
 
         GetComponent<Renderer>().material.SetColor("_TintColor" , tintColor);
 	}

@@ -25,9 +25,9 @@ public class ItemGameUI : MonoBehaviour
         }
     }
 
-    public void ChangeSprite(string SpriteName)
+    public void ChangeSprite(string spriteName)
     {
-        Icon.spriteName = SpriteName;
+        Icon.spriteName = spriteName;
     }
 
     public void SetCount(int count)

@@ -109,38 +109,38 @@ public class PosIndicator:MonoBehaviour {
         dist = (int)dist;
         label.text = dist.ToString();
 
-        // Turns pixels into a 1080-unit-high UI space: a 1920x1080 screen gives w of 1920, so both
-        // keep their scale.
-        int w = 1080 * Screen.width / Screen.height;
+        // Turns pixels into a 1080-unit-high UI space: a 1920x1080 screen gives a width of 1920, so
+        // both keep their scale.
+        int width = 1080 * Screen.width / Screen.height;
         projected.y = (1080 * projected.y) / Screen.height;
-        projected.x = (w * projected.x) / Screen.width;
+        projected.x = (width * projected.x) / Screen.width;
         projected.z = 0;
 
 
-        var tmp = transform.localPosition;
-        tmp.x = projected.x;
+        var localPos = transform.localPosition;
+        localPos.x = projected.x;
 
         if (flip) {
             // When flipped the sprite is pulled up by Size so it stays above the bottom edge.
-            tmp.y = -(projected.y - Size);
+            localPos.y = -(projected.y - Size);
         } else {
-            tmp.y = -projected.y;
+            localPos.y = -projected.y;
         }
 
-        transform.localPosition = tmp;
+        transform.localPosition = localPos;
     }
 
     public void SetBaseColor(Color color) {
         GetComponent<UISprite>().color = color;
     }
 
-    public void SetTweenColors(Color fisrtColor, Color secondColor) {
+    public void SetTweenColors(Color firstColor, Color secondColor) {
         TweenColor tween = GradientSprUp.GetComponent<TweenColor>();
-        tween.from = fisrtColor;
+        tween.from = firstColor;
         tween.to = secondColor;
 
         tween = GradientSprDown.GetComponent<TweenColor>();
-        tween.from = fisrtColor;
+        tween.from = firstColor;
         tween.to = secondColor;
     }
 
@@ -162,14 +162,14 @@ public class PosIndicator:MonoBehaviour {
 
 
         float x = 5.8f;
-        float height = MainCam.transform.position.z + 10;
-        float height2 = MainCam.transform.position.z + 20;
+        float depth = MainCam.transform.position.z + 10;
+        float depth2 = MainCam.transform.position.z + 20;
         float y = 0;
 
-        Vector3 projected = MainCam.WorldToScreenPoint(new Vector3(x, y, height));
+        Vector3 projected = MainCam.WorldToScreenPoint(new Vector3(x, y, depth));
         projected.y = Screen.height - projected.y;
 
-        Vector3 projected2 = MainCam.WorldToScreenPoint(new Vector3(x, y, height2));
+        Vector3 projected2 = MainCam.WorldToScreenPoint(new Vector3(x, y, depth2));
         projected2.y = Screen.height - projected2.y;
 
         p1 = new Vector2(projected.x, projected.y);

@@ -106,9 +106,9 @@ public class TargetFinder : MonoBehaviour {
         {
             if (TargetScript.Target == null)
             {
-                GameObject obj = GameObject.FindWithTag(TargetTag);
-                if (obj != null)
-                    TargetScript.Target = obj.transform;
+                GameObject target = GameObject.FindWithTag(TargetTag);
+                if (target != null)
+                    TargetScript.Target = target.transform;
             }
         }
         else if(ForceUpdate || PotentialTargets == null)
@@ -116,14 +116,14 @@ public class TargetFinder : MonoBehaviour {
             // TargetTag may list several tags separated by commas.
             string[] Tags = TargetTag.Split(new char[]{','} , System.StringSplitOptions.RemoveEmptyEntries);
             
-            List<GameObject> El = new List<GameObject>();
+            List<GameObject> targets = new List<GameObject>();
 
             for (int i = 0; i < Tags.Length; i++)
             {
-                El.AddRange(GameObject.FindGameObjectsWithTag(Tags[i]));
+                targets.AddRange(GameObject.FindGameObjectsWithTag(Tags[i]));
             }
 
-            PotentialTargets = El.ToArray();
+            PotentialTargets = targets.ToArray();
            
         }
     }
@@ -141,7 +141,6 @@ public class TargetFinder : MonoBehaviour {
         
         if (Unique)
             return;
-		Transform min = FindBestTarget ();
-		TargetScript.Target = min;
+		TargetScript.Target = FindBestTarget ();
 	}
 }
