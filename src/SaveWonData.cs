@@ -23,7 +23,7 @@ public class SaveWonData : MonoBehaviour, IEzSaver {
     public UISprite IconSpr;
 
     private int index;
-    private string Append;
+    private string PathPrefix;
     private CareerSaveData data;
     private int TotalCredit;
     private float counter;
@@ -51,7 +51,7 @@ public class SaveWonData : MonoBehaviour, IEzSaver {
         }
 
         CareerSaveDataElement currentData = data.Elements[index];
-        int newStarsCount = 0, repetetiveCount = 0;
+        int newStarsCount = 0, repeatCount = 0;
 
         // If task is done, ok
         if (CareerModeStats.Instance.GetStat(0)) {
@@ -61,7 +61,7 @@ public class SaveWonData : MonoBehaviour, IEzSaver {
                 newStarsCount++;
             } else {
                 // A star earned before counts as a repeat, paid at half rate.
-                repetetiveCount++;
+                repeatCount++;
             }
 
             OnWon();
@@ -73,7 +73,7 @@ public class SaveWonData : MonoBehaviour, IEzSaver {
                 currentData.Time =true;
                 newStarsCount++;
             } else {
-                repetetiveCount++;
+                repeatCount++;
             }
         }
 
@@ -83,7 +83,7 @@ public class SaveWonData : MonoBehaviour, IEzSaver {
                 currentData.Health=true;
                 newStarsCount++;
             } else {
-                repetetiveCount++;
+                repeatCount++;
             }
         }
 
@@ -97,19 +97,19 @@ public class SaveWonData : MonoBehaviour, IEzSaver {
             Achievements.Instance.OnCareerLevelComplete(data.Elements);
         }
 
-        HandleCredit(newStarsCount, repetetiveCount);
+        HandleCredit(newStarsCount, repeatCount);
         HandleIcon();
     }
 
     CareerSaveData GetDefaultData () {
-        CareerSaveData data = new CareerSaveData();
+        CareerSaveData defaults = new CareerSaveData();
 
-        data.Elements = new CareerSaveDataElement[20];
-        for (int i = 0; i < data.Elements.Length; i++) {
-            data.Elements[i] = new CareerSaveDataElement();
+        defaults.Elements = new CareerSaveDataElement[20];
+        for (int i = 0; i < defaults.Elements.Length; i++) {
+            defaults.Elements[i] = new CareerSaveDataElement();
         }
 
-        return data;
+        return defaults;
     }
 
 	/// <summary>
@@ -127,35 +127,35 @@ public class SaveWonData : MonoBehaviour, IEzSaver {
 		}
 	}
 
-    private void HandleCredit (int NewStars, int RepetetiveStars) {
+    private void HandleCredit (int newStars, int repeatStars) {
         int perStar = (int)GetWaveCredit(GameManager.Instance.CareerModeWaveIndex);
         // Two new stars and one repeat at wave 7 give 2*300 + 150 = 750.
-        TotalCredit = NewStars * perStar + (int)(.5f * RepetetiveStars * perStar);
+        TotalCredit = newStars * perStar + (int)(.5f * repeatStars * perStar);
 
         CreditGotLabel.text = TotalCredit.ToString();
 
 		// load data
-        BaseCareerItemsData data;
+        BaseCareerItemsData itemsData;
         if (GameManager.Instance.careerGameMode == CareerGameMode.police) {
-            string dataFile = Append + "CopCareerData.data";
-            data = EzSaverExtension.ReadFromFile<CopItemsData>(this, dataFile);
+            string dataFile = PathPrefix + "CopCareerData.data";
+            itemsData = EzSaverExtension.ReadFromFile<CopItemsData>(this, dataFile);
         } else {
-            string dataFile = Append + "WantedCareerData.data";
-            data = EzSaverExtension.ReadFromFile<WantedItemsData>(this, dataFile);
+            string dataFile = PathPrefix + "WantedCareerData.data";
+            itemsData = EzSaverExtension.ReadFromFile<WantedItemsData>(this, dataFile);
         }
 
         // increase credit
-        data.Money = (safeFloat)((float)data.Money + TotalCredit);
+        itemsData.Money = itemsData.Money + TotalCredit;
         
-		CreditTotalLabel.text = data.Money.ToString();
+		CreditTotalLabel.text = itemsData.Money.ToString();
 
 		// save
 		if (GameManager.Instance.careerGameMode == CareerGameMode.police) {
-			string dataFile = Append + "CopCareerData.data";
-			EzSaverExtension.WriteToFile(this, data as CopItemsData, dataFile, false);
+			string dataFile = PathPrefix + "CopCareerData.data";
+			EzSaverExtension.WriteToFile(this, itemsData as CopItemsData, dataFile, false);
 		} else {
-			string dataFile = Append + "WantedCareerData.data";
-			EzSaverExtension.WriteToFile(this, data as WantedItemsData, dataFile, false);
+			string dataFile = PathPrefix + "WantedCareerData.data";
+			EzSaverExtension.WriteToFile(this, itemsData as WantedItemsData, dataFile, false);
 		}
 
         // Speed makes the counter reach the total in about three seconds whatever its size.
