@@ -80,7 +80,7 @@ public class CareerGarageUIManager : MonoBehaviour, IEzSaver
         HandleCharacterSlotsShowing();
         OnSwitchState();
         SetUpPlayerCar();
-        SetSlotsstate();
+        SetSlotsState();
 
     }
 
@@ -287,7 +287,7 @@ public class CareerGarageUIManager : MonoBehaviour, IEzSaver
 
         // SelectedCharacterSlot must be set beforehand, by a click on the slot or by BuyFree.
         SelectedCharacterSlot.Purchased = true;
-        SelectedCharacterSlot.GunnerPrefab = (GameObject)card.CharacterPrefab;
+        SelectedCharacterSlot.GunnerPrefab = card.CharacterPrefab;
         SaveData();
         AddCharacterToCar(SelectedCharacterSlot.GunnerPrefab, card.PlaceName);
         return true;
@@ -324,14 +324,14 @@ public class CareerGarageUIManager : MonoBehaviour, IEzSaver
     public void AddItemsToCar()
     {
         var player = GameObject.FindWithTag("Player");
-        var Bases = player.GetComponents<CareerItemBase>();
-        for (int i = 0; i < Bases.Length; i++)
+        var oldItems = player.GetComponents<CareerItemBase>();
+        for (int i = 0; i < oldItems.Length; i++)
         {
-            Destroy(Bases[i]);
+            Destroy(oldItems[i]);
         }
         // Every subclass of CareerItemBase must have a public parameterless constructor and a
         // GetItemType method, because each is instantiated below only to read its type.
-        var CareerItemsTypes = Array.FindAll(System.Reflection.Assembly.GetExecutingAssembly().GetTypes(), p => p.IsSubclassOf(typeof(CareerItemBase)));
+        var itemTypes = Array.FindAll(System.Reflection.Assembly.GetExecutingAssembly().GetTypes(), p => p.IsSubclassOf(typeof(CareerItemBase)));
         var ItemManagerInCar = player.GetComponent<CareerItemsInGameManager>();
         if (ItemManagerInCar == null)
         {
@@ -349,7 +349,7 @@ public class CareerGarageUIManager : MonoBehaviour, IEzSaver
             {
                 continue;
             }
-            var type = Array.Find(CareerItemsTypes, p =>
+            var type = Array.Find(itemTypes, p =>
             {
                 return (ItemUI.Type)p.GetMethod("GetItemType").Invoke(Activator.CreateInstance(p), null) == itemSlots[i].type;
             });
@@ -468,7 +468,7 @@ public class CareerGarageUIManager : MonoBehaviour, IEzSaver
         for (int i = 0; i < items.Length; i++)
         {
             // Each item's on-hand count is seeded from the saved per-type total.
-            items[i].Amount = (int)data[items[i].type];
+            items[i].Amount = data[items[i].type];
         }
     }
     void DoShowCarChanges()
@@ -558,7 +558,7 @@ public class CareerGarageUIManager : MonoBehaviour, IEzSaver
         }
         return false;
     }
-    void SetSlotsstate()
+    void SetSlotsState()
     {
         if (GameManager.Instance.careerState.HostageLevel)
         {
