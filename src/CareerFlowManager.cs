@@ -20,7 +20,7 @@ public class CareerFlowManager : MonoBehaviour
     public enum TaskStatues
     {
         /// <summary>
-        /// None must stay 0. IsWon and UpdateStatues skip index 0 of Enum.GetValues, which lists
+        /// None must stay 0. IsWon and UpdateStatus skip index 0 of Enum.GetValues, which lists
         /// the values sorted, so None comes first.
         /// </summary>
         None = 0,
@@ -40,7 +40,7 @@ public class CareerFlowManager : MonoBehaviour
     /// Remaining hits in hostage levels. It starts at data.LifesCount, and the run is lost when it
     /// reaches 0.
     /// </summary>
-    private safeInt HostileLifes = 0;
+    private safeInt HostageLives = 0;
 
     /// <summary>
     /// Interval of the UpdateFlow repeat, in seconds. The timer countdown and the losing rules also
@@ -60,7 +60,7 @@ public class CareerFlowManager : MonoBehaviour
     public UILabel TimeLabel;
     public UIProgressBar EnemyHealthBar;
     public Action OnEnemySpawn;
-    float intialEnemyHealth;
+    float initialEnemyHealth;
     int InitialEnemyCount;
 
     Transform Player;
@@ -122,7 +122,7 @@ public class CareerFlowManager : MonoBehaviour
         Player = GameObject.FindWithTag("Player").transform;
         UIInit();
         // Read after UIInit has loaded data. The order of this array drives both IsWon and
-        // UpdateStatues.
+        // UpdateStatus.
         TaskValues = (TaskStatues[])Enum.GetValues(typeof(TaskStatues));
         // Wanted mode loses when the player falls too far from suspects; hostage levels add a
         // second rule. Other modes use the busting rule instead.
@@ -171,7 +171,7 @@ public class CareerFlowManager : MonoBehaviour
         InitialEnemyCount = EnemyUntouched;
         // Goal health total, 100 per non-escort enemy. Example: 3 such enemies give 300, and the
         // health bar and damage goal are measured against that.
-        intialEnemyHealth = InitialEnemyCount * 100;
+        initialEnemyHealth = InitialEnemyCount * 100;
         for (int i = 0; i < enemies.Length; i++)
         {
             enemies[i].Register(UpdateEnemyBar);
@@ -237,7 +237,7 @@ public class CareerFlowManager : MonoBehaviour
             controller.LifeUIController.Init(data.LifesCount);
             // The hostage life count starts full, and OnWon compares it against LifesCount to
             // award check 1.
-            HostileLifes = data.LifesCount;
+            HostageLives = data.LifesCount;
 
             // Starts invisible. OnPlayerCollision shows it when a life is lost.
             controller.LifeUIController.SetAlpha(0f);
@@ -280,12 +280,12 @@ public class CareerFlowManager : MonoBehaviour
                 return;
             }
             LastHitTime = Time.time;
-            HostileLifes--;
+            HostageLives--;
 
             lifeUIcontroller.RemoveALife(0.25f);
             lifeUIcontroller.Show();
 
-            if (HostileLifes <= 0)
+            if (HostageLives <= 0)
             {
                 OnGameOver(1f, CareerModeStats.LoseReason.StarsEnded);
             }
@@ -352,8 +352,7 @@ public class CareerFlowManager : MonoBehaviour
             {
                 text = Localization.dictionary["PERSUIT"][Localization.languageIndex];
             }
-            // Dist is in meters. Integer division by 1000 makes the shown number whole kilometers,
-            // for example 2500 shows as 2.
+            // Dist is in meters and shown in kilometers, for example 2500 shows as 2.5.
             DutiesStart[StartIndex].text = string.Format(text, data.Dist / 1000);
 
             IndexToDuty.Add(TaskStatues.Distance, StartIndex);
@@ -501,7 +500,7 @@ public class CareerFlowManager : MonoBehaviour
     {
         // Compares remaining health with the allowed remainder. Example: initial 300, current 150,
         // WholeDamage 40 gives 50 < 60, which is true.
-        return ((CurHealth / intialEnemyHealth) * 100f) < (100 - data.WholeDamage);
+        return ((CurHealth / initialEnemyHealth) * 100f) < (100 - data.WholeDamage);
     }
 
     bool CheckCarDestroyed(int EnemiesCount)
@@ -567,7 +566,7 @@ public class CareerFlowManager : MonoBehaviour
     /// Recomputes totals every tick, then tests each goal that is still open. A goal that passes is
     /// latched into Tasks and not tested again.
     /// </summary>
-    void UpdateStatues()
+    void UpdateStatus()
     {
         // Enemies are collected once, on the first tick. Objects tagged "Enemy" later are not in
         // this array.
@@ -601,12 +600,12 @@ public class CareerFlowManager : MonoBehaviour
             // Positive when an enemy is ahead of the player. It stays 0 when all enemies are
             // behind.
             MaxDistanceWithEnemy = Mathf.Max(MaxDistanceWithEnemy, -(Player.position.z - enemies[i].transform.position.z));
-            float Health = enemies[i].GetComponent<EnemyHealth>().Health;
-            if (Health > 0)
+            float health = enemies[i].GetComponent<EnemyHealth>().Health;
+            if (health > 0)
             {
                 EnemiesCount++;
             }
-            CurrentEnemyWholeHealth += Mathf.Max(Health, 0f);
+            CurrentEnemyWholeHealth += Mathf.Max(health, 0f);
 
         }
 
@@ -751,11 +750,11 @@ public class CareerFlowManager : MonoBehaviour
 
     /// <summary>
     /// Health bar callback for EnemyHealth. It uses the same 100-per-unspawned rule, divided by
-    /// intialEnemyHealth.
+    /// initialEnemyHealth.
     /// </summary>
     void UpdateEnemyBar()
     {
-        float Health = EnemyUntouched * 100;
+        float health = EnemyUntouched * 100;
         for (int i = 0; i < enemies.Length; i++)
         {
             if (enemies[i] == null)
@@ -766,22 +765,22 @@ public class CareerFlowManager : MonoBehaviour
 
             if (move == null || !move.enabled) continue;
 
-            Health += Mathf.Max(enemies[i].GetComponent<EnemyHealth>().Health, 0f);
+            health += Mathf.Max(enemies[i].GetComponent<EnemyHealth>().Health, 0f);
         }
 
-        // Copters are looked up by tag here, while UpdateStatues uses HeliHealths. Both count
+        // Copters are looked up by tag here, while UpdateStatus uses HeliHealths. Both count
         // copter health on top of the car total.
-        GameObject[] Coppters = GameObject.FindGameObjectsWithTag("Copter");
-        for (int i = 0; Coppters != null && i < Coppters.Length; i++)
+        GameObject[] copters = GameObject.FindGameObjectsWithTag("Copter");
+        for (int i = 0; copters != null && i < copters.Length; i++)
         {
-            if (Coppters[i] == null) continue;
-            EnemyHealth Temp = Coppters[i].GetComponent<EnemyHealth>();
-            if (Temp == null) continue;
-            Health += Mathf.Max(Temp.Health, 0f);
+            if (copters[i] == null) continue;
+            EnemyHealth copterHealth = copters[i].GetComponent<EnemyHealth>();
+            if (copterHealth == null) continue;
+            health += Mathf.Max(copterHealth.Health, 0f);
         }
 
 
-        EnemyHealthBar.value = Health / intialEnemyHealth;
+        EnemyHealthBar.value = health / initialEnemyHealth;
     }
 
     /// <summary>
@@ -796,7 +795,7 @@ public class CareerFlowManager : MonoBehaviour
         CareerModeStats.Instance.SetCheck(0);
         if (data.HostageLevel)
         {
-            if (data.LifesCount == HostileLifes)
+            if (data.LifesCount == HostageLives)
             {
                 CareerModeStats.Instance.SetCheck(1);
             }
@@ -846,24 +845,24 @@ public class CareerFlowManager : MonoBehaviour
         GameObject car = EnemyData.Obj;
         if (!EnemyData.IsScort)
         {
-            GameObject inst = GameObject.Instantiate(EnemyPointerPrefab);
-            inst.transform.SetParent(car.transform);
-            inst.transform.localPosition = Vector3.zero;
-            inst.transform.localScale = Vector3.one;
+            GameObject pointer = GameObject.Instantiate(EnemyPointerPrefab);
+            pointer.transform.SetParent(car.transform);
+            pointer.transform.localPosition = Vector3.zero;
+            pointer.transform.localScale = Vector3.one;
         }
 
-        Vector3 a = EnemyData.Obj.transform.position;
+        Vector3 pos = EnemyData.Obj.transform.position;
         // Cars enter 30 units behind the player, or 70 ahead in wanted mode. Wanted cars also wait
         // 0.6 s before becoming active.
-        a.z = Player.position.z - 30;
+        pos.z = Player.position.z - 30;
         if (GameManager.Instance.careerGameMode == CareerGameMode.wanted)
         {
-            a.z = Player.position.z + 70;
+            pos.z = Player.position.z + 70;
         }
 
-        a.y = 0f;
-        a.x = GetFreeX(a, ((BoxCollider)car.GetComponent<BoxCollider>()).bounds);
-        EnemyData.Obj.transform.position = a;
+        pos.y = 0f;
+        pos.x = GetFreeX(pos, car.GetComponent<BoxCollider>().bounds);
+        EnemyData.Obj.transform.position = pos;
         float activeDelay = 0f;
         if (GameManager.Instance.careerGameMode == CareerGameMode.wanted)
         {
@@ -931,7 +930,7 @@ public class CareerFlowManager : MonoBehaviour
 
                 // Places an obstacle when its z is less than 50 units ahead of the player. This
                 // also holds once the player has passed it.
-                if (data.Obstacles[i].DistToInstantiate - ((Component)Player).transform.position.z < 50)
+                if (data.Obstacles[i].DistToInstantiate - Player.position.z < 50)
                 {
                     RaycastHit[] results = null;
                     float CarRadius = 0.57f;
@@ -994,7 +993,7 @@ public class CareerFlowManager : MonoBehaviour
             return;
         }
         // Goals are evaluated before the win check, so a goal met on this tick wins on this tick.
-        UpdateStatues();
+        UpdateStatus();
 
         if (IsWon())
         {
@@ -1009,7 +1008,7 @@ public class CareerFlowManager : MonoBehaviour
 
         // The countdown only updates the label here. Nothing in this method ends the run when it
         // passes zero.
-        timer -= TimeSpan.FromSeconds((double)UpdateTime);
+        timer -= TimeSpan.FromSeconds(UpdateTime);
         TimeLabel.text = timer.ToMinutesString();
 
         ActivateEnemies();
@@ -1020,16 +1019,15 @@ public class CareerFlowManager : MonoBehaviour
     }
 
 
-    public void SpawnSos(GameObject car)//Not a Copter
+    public void SpawnSos(GameObject sos)//Not a Copter
     {
-        GameObject sos = car;
-        Vector3 Pos = sos.transform.position;
+        Vector3 pos = sos.transform.position;
         // SOS cars drop in 8 units behind the player in the same lane, and become active after 0.7
         // s.
-        Pos.z = Player.position.z - 8f;
-        Pos.y = 0;
-        Pos.x = Player.position.x;
-        sos.transform.position = Pos;
+        pos.z = Player.position.z - 8f;
+        pos.y = 0;
+        pos.x = Player.position.x;
+        sos.transform.position = pos;
         sos.tag = "SOS";
         GameManagerAgent.SetEnemyAdtiveState(sos, true, 0.7f);
         OnSosSpawn();
@@ -1037,23 +1035,23 @@ public class CareerFlowManager : MonoBehaviour
 
     public GameObject SpawnMotorSos(GameObject MotorPrefab)//Not a Copter
     {
-        Vector3 Pos = Vector3.zero;
-        Pos.z = Player.position.z - 8f;
-        Pos.y = 0;
+        Vector3 pos = Vector3.zero;
+        pos.z = Player.position.z - 8f;
+        pos.y = 0;
         // The motor spawns 3 units toward the road centre from the player, to avoid overlapping
         // them.
         if (Player.position.x > 0)
         {
-            Pos.x = Player.position.x - 3;
+            pos.x = Player.position.x - 3;
         }
         else
         {
-            Pos.x = Player.position.x + 3;
+            pos.x = Player.position.x + 3;
         }
 
-        GameObject motor = GameObject.Instantiate(MotorPrefab, Pos, Quaternion.identity) as GameObject;
+        GameObject motor = GameObject.Instantiate(MotorPrefab, pos, Quaternion.identity) as GameObject;
 
-        motor.transform.position = Pos;
+        motor.transform.position = pos;
         motor.tag = "SOS";
         GameManagerAgent.SetEnemyAdtiveState(motor, true, 0.7f);
         OnSosSpawn();
@@ -1062,14 +1060,14 @@ public class CareerFlowManager : MonoBehaviour
 
     public GameObject SpawnCopter(GameObject copterPrefab)
     {
-        GameObject copter = GameObject.Instantiate(copterPrefab) as GameObject;
+        GameObject copter = GameObject.Instantiate(copterPrefab);
         copter.transform.position = new Vector3(2.1f, 0f, Player.position.z - 40);
         copter.tag = "Copter";
         OnSosSpawn();
         return copter;
     }
 
-    public bool IsHostileLevel()
+    public bool IsHostageLevel()
     {
         return data.HostageLevel;
     }

@@ -26,7 +26,7 @@ public class CareerWinManager : MonoBehaviour
     public Action OnEnemySpawn;
     
 
-    private float intialEnemyHealth;
+    private float initialEnemyHealth;
     private int InitialEnemyCount;
     private Transform Player; 
     private float InitialPlayerZ;
@@ -83,11 +83,11 @@ public class CareerWinManager : MonoBehaviour
         BustingUIObj = inGameUIController.BustingObj;
         BustingProgress = inGameUIController.BustingProgress;
 
-        int  Index=GameManager.Instance.CareerModeWaveIndex;
+        int  waveIndex=GameManager.Instance.CareerModeWaveIndex;
 
         // Mission data is chosen by the wave index from the "CareerWin" object, which must exist
         // in the scene.
-        data = GameObject.Find("CareerWin").GetComponent<CareerJobs>().datas[Index];
+        data = GameObject.Find("CareerWin").GetComponent<CareerJobs>().datas[waveIndex];
         if (!string.IsNullOrEmpty(data.KEY_TO_LOCALIZATION))
         {
             if (Localization.dictionary.ContainsKey(data.KEY_TO_LOCALIZATION))
@@ -119,7 +119,7 @@ public class CareerWinManager : MonoBehaviour
         InitialEnemyCount = data.Enemies.Length;
         // 100 health per enemy, e.g. 4 enemies give 400. The damage goal and health bar are
         // fractions of this.
-        intialEnemyHealth = (data.Enemies.Length) * 100;
+        initialEnemyHealth = (data.Enemies.Length) * 100;
         foreach (EnemyHealth health in enemyHealths)
         {
             health.Register(UpdateEnemyBar);
@@ -342,7 +342,7 @@ public class CareerWinManager : MonoBehaviour
     {
         // Won once the remaining share of health falls below 100 minus the goal. With 400 initial
         // and a goal of 25, remaining health must be under 300, i.e. 75%.
-        return ((CurHealth / intialEnemyHealth) * 100f) < (100 - data.WholeDamage);
+        return ((CurHealth / initialEnemyHealth) * 100f) < (100 - data.WholeDamage);
     }
 
     private bool CheckCarDestroyed(int EnemiesCount)
@@ -409,7 +409,7 @@ public class CareerWinManager : MonoBehaviour
     /// Recomputes enemy totals, then re-evaluates every unmet goal. A goal once true is never
     /// checked again.
     /// </summary>
-    private void UpdateStatues()
+    private void UpdateStatus()
     {
         // The enemy list is captured once, so objects tagged "Enemy" later are not seen. Cars are
         // activated from this set rather than spawned.
@@ -427,12 +427,12 @@ public class CareerWinManager : MonoBehaviour
         {
             if (enemies[i] == null)
                 continue;
-            CarMove c = enemies[i].GetComponent<CarMove>();
+            CarMove move = enemies[i].GetComponent<CarMove>();
             // Motors are enemy cars whose AI type is Motor; one at zero health counts as destroyed.
             DozdMoveMentAI ai = enemies[i].GetComponent<DozdMoveMentAI>();
             if (ai != null && ai.type == EnemyVehichleData.Type.Motor && enemies[i].GetComponent<EnemyHealth>().Health <= 0)
                 MotorsDestroyed++;
-            if (c == null || !c.enabled)
+            if (move == null || !move.enabled)
                 continue;
 
             // Nearest active enemy along z, used by the busting check.
@@ -555,15 +555,15 @@ public class CareerWinManager : MonoBehaviour
     }
     private void UpdateEnemyBar()
     {
-        // Same total as UpdateStatues, but helicopters are found by the "Copter" tag. It relies on
+        // Same total as UpdateStatus, but helicopters are found by the "Copter" tag. It relies on
         // enemies having been filled by an earlier Update.
         float CurHealth = EnemyUntouched * 100;
         for (int i = 0; i < enemies.Length; ++i)
         {
             if (enemies[i] == null)
                 continue;
-            CarMove c = enemies[i].GetComponent<CarMove>();
-            if (c==null||!c.enabled)
+            CarMove move = enemies[i].GetComponent<CarMove>();
+            if (move==null||!move.enabled)
                 continue;
 
             CurHealth += Mathf.Max(enemies[i].GetComponent<EnemyHealth>().Health, 0);
@@ -577,12 +577,12 @@ public class CareerWinManager : MonoBehaviour
             {
                 continue;
             }
-            EnemyHealth eh = Helicopters[i].GetComponent<EnemyHealth>();
-            if (eh == null)
+            EnemyHealth copterHealth = Helicopters[i].GetComponent<EnemyHealth>();
+            if (copterHealth == null)
                 continue;
-            CurHealth += Mathf.Max(eh.Health, 0);
+            CurHealth += Mathf.Max(copterHealth.Health, 0);
         }
-        EnemyHealthBar.value = CurHealth / intialEnemyHealth;
+        EnemyHealthBar.value = CurHealth / initialEnemyHealth;
     }
 
 
@@ -627,9 +627,7 @@ public class CareerWinManager : MonoBehaviour
 
     private void ActivateEnemyCar(EnemyVehichleData EnemyData)
     {
-        GameObject obj = EnemyData.Obj;
-
-        GameManagerAgent.SetEnemyAdtiveState(obj, true);
+        GameManagerAgent.SetEnemyAdtiveState(EnemyData.Obj, true);
 
 
         Vector3 pos =  EnemyData.Obj.transform.position;
@@ -644,10 +642,10 @@ public class CareerWinManager : MonoBehaviour
     }
     private void InstantiateCopter(EnemyVehichleData EnemyData)
     {
-        GameObject obj = (Instantiate(EnemyData.Obj) as GameObject);
+        GameObject copter = Instantiate(EnemyData.Obj);
         // Helicopters spawn at a fixed x, 40 units behind the player.
-        obj.transform.position = new Vector3(2.1f, 0, Player.position.z - 40);
-        HeliHealths.Add(obj.GetComponent<EnemyHealth>());
+        copter.transform.position = new Vector3(2.1f, 0, Player.position.z - 40);
+        HeliHealths.Add(copter.GetComponent<EnemyHealth>());
         // It now counts through its live health, so its placeholder 100 is removed.
         EnemyUntouched--;
         if (OnEnemySpawn != null)
@@ -757,7 +755,7 @@ public class CareerWinManager : MonoBehaviour
             return;
         }
 
-        UpdateStatues();
+        UpdateStatus();
 
 
 
