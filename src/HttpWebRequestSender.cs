@@ -44,8 +44,7 @@ public class HttpWebRequestSender : MonoBehaviour
     {
         if (!string.IsNullOrEmpty(HashData.Instance.Key))
         {
-            string tempName = GameManager.Instance.UserName;
-            byte[] data = Encoding.UTF8.GetBytes(SecurityHelper.EncryptRequestData(tempName, HashData.Instance.Key, HashData.Instance.GetCounter(), postData));
+            byte[] data = Encoding.UTF8.GetBytes(SecurityHelper.EncryptRequestData(GameManager.Instance.UserName, HashData.Instance.Key, HashData.Instance.GetCounter(), postData));
             HashData.Instance.IncCounter();
             return data;
         }
@@ -74,33 +73,33 @@ public class HttpWebRequestSender : MonoBehaviour
         int i = 0;
         while (i < RetryCount)
         {
-            WWW w = null;
+            WWW www = null;
             if (data.Encrypted)
             {
                 while (UserRegister.IsGettingKey)
                     yield return null;
                 data.EncryptedData = EncryptPostData(data.PostData);
-                w = new WWW(data.URL, data.EncryptedData,null);
+                www = new WWW(data.URL, data.EncryptedData,null);
             }
             else
             {
-                w = new WWW(data.URL, data.PostData,null);
+                www = new WWW(data.URL, data.PostData,null);
             }
 
-            float StartTime = UnityEngine.Time.unscaledTime;
+            float startTime = UnityEngine.Time.unscaledTime;
             while (true)
             {
                 yield return null;
 
-                if (w.isDone)
+                if (www.isDone)
                 {
                     if (data.OnComplete != null)
                     {
-                        if (w.error != null)
+                        if (www.error != null)
                         {
                             if (i == RetryCount - 1)
                             {
-                                Debug.LogError(w.error + " URL: " + data.URL + " error: " + w.text);
+                                Debug.LogError(www.error + " URL: " + data.URL + " error: " + www.text);
                                 if (connectingUI != null)
                                 {
                                     Destroy(connectingUI);
@@ -111,21 +110,21 @@ public class HttpWebRequestSender : MonoBehaviour
                                 }
 
                                 if (data.OnComplete.Target == null || data.OnComplete.Target.ToString() != "null")
-                                    data.OnComplete(new HttpPostResponseData(HttpStatusCode.BadRequest, w.error, data.OnComplete, data.Encrypted));
+                                    data.OnComplete(new HttpPostResponseData(HttpStatusCode.BadRequest, www.error, data.OnComplete, data.Encrypted));
                                 else
                                     Debug.Log("Delegation Object null exception handled");
                                 yield break;
                             }
                             else
                             {
-                                Debug.LogError(w.error + " URL: " + data.URL + " error: " + w.text);
+                                Debug.LogError(www.error + " URL: " + data.URL + " error: " + www.text);
 
-                                if (w.error.Contains("500"))
+                                if (www.error.Contains("500"))
                                 {
                                     i = RetryCount - 1;
                                     continue;
                                 }
-                                if(w.error.Contains("java.io.EOFException") || w.error.Contains("java.net"))
+                                if(www.error.Contains("java.io.EOFException") || www.error.Contains("java.net"))
                                 {
                                     i = RetryCount - 1;
                                     IsInternetAvailable = false;
@@ -140,25 +139,25 @@ public class HttpWebRequestSender : MonoBehaviour
                         else
                         {
                             IsInternetAvailable = true;
-                            if (w.text != "{\"error\":1}")
+                            if (www.text != "{\"error\":1}")
                             {
                                 if (connectingUI != null)
                                 {
                                     Destroy(connectingUI);
 
                                 }
-                                string resp = w.text;
+                                string resp = www.text;
                                 if (resp.IndexOf("\"iv\":") != -1 && resp.IndexOf("\"enc\":") != -1)
                                 {
-                                    var tmp = JsonConvert.DeserializeObject<Dictionary<string, string>>(resp);
-                                    byte[] encrypted = System.Convert.FromBase64String(tmp["enc"]);
-                                    byte[] retrivedresult = SecurityHelper.Decrypt(encrypted, Encoding.UTF8.GetBytes(HashData.Instance.Key), Encoding.UTF8.GetBytes(tmp["iv"]));
-                                    resp = Encoding.UTF8.GetString(retrivedresult);
+                                    var encryptedReply = JsonConvert.DeserializeObject<Dictionary<string, string>>(resp);
+                                    byte[] encrypted = System.Convert.FromBase64String(encryptedReply["enc"]);
+                                    byte[] decrypted = SecurityHelper.Decrypt(encrypted, Encoding.UTF8.GetBytes(HashData.Instance.Key), Encoding.UTF8.GetBytes(encryptedReply["iv"]));
+                                    resp = Encoding.UTF8.GetString(decrypted);
                                 }
-                                HttpPostResponseData ttt = new HttpPostResponseData(HttpStatusCode.OK, resp, data.OnComplete, data.Encrypted);
+                                HttpPostResponseData responseData = new HttpPostResponseData(HttpStatusCode.OK, resp, data.OnComplete, data.Encrypted);
 
                                 if (data.OnComplete.Target == null || data.OnComplete.Target.ToString() != "null")
-                                    data.OnComplete(ttt);
+                                    data.OnComplete(responseData);
                                 else
                                     Debug.Log("Delegation Object null exception handled");
 
@@ -178,7 +177,7 @@ public class HttpWebRequestSender : MonoBehaviour
                 }
                 else
                 {
-                    if (UnityEngine.Time.unscaledTime - StartTime > data.TimeOut / 1000.0f)
+                    if (UnityEngine.Time.unscaledTime - startTime > data.TimeOut / 1000.0f)
                     {
                         if (i == RetryCount - 1)
                         {
@@ -195,7 +194,7 @@ public class HttpWebRequestSender : MonoBehaviour
                             if (data.OnComplete != null)
                             {
                                 if (data.OnComplete.Target == null || data.OnComplete.Target.ToString() != "null")
-                                    data.OnComplete(new HttpPostResponseData(HttpStatusCode.RequestTimeout, w.error, data.OnComplete, data.Encrypted));
+                                    data.OnComplete(new HttpPostResponseData(HttpStatusCode.RequestTimeout, www.error, data.OnComplete, data.Encrypted));
                                 else
                                     Debug.Log("Delegation Object null exception handled");
                             }
