@@ -183,7 +183,7 @@ public class ChallengeCard : MonoBehaviour
             GameManager.Instance.ChallengeId = data.id;
             GameManager.Instance.LocationName = data.location;
             GameManager.Instance.gameMode = GameMode.FriendPlay;
-            GameManager.Instance.GameTime = (float)data.matchduration;
+            GameManager.Instance.GameTime = data.matchduration;
             GameManager.Instance.DayState = data.daytime;
             GameManager.Instance.TrafficDensity = data.trafficdensity;
             GameManager.Instance.IsTowWayGame = data.istwoway;
@@ -191,7 +191,7 @@ public class ChallengeCard : MonoBehaviour
             ChallengeTimeAgent.CreateAgent();
             // The agent keeps counting the challenge's remaining time while the race scene loads
             // and runs.
-            ChallengeTimeAgent.Instance.StartCounting((float)data.recordduration);
+            ChallengeTimeAgent.Instance.StartCounting(data.recordduration);
             LevelChange.LoadLevelAsync("ClassicGarage", true , false);
         }
     }
@@ -200,7 +200,7 @@ public class ChallengeCard : MonoBehaviour
     {
         // Checks only that the fee can be paid. The cash is taken in OnAcceptResult, after the
         // server confirms.
-        if (ScoreManager.Instance.userTotalClassicCash >= (int)data.entrancefee)
+        if (ScoreManager.Instance.userTotalClassicCash >= data.entrancefee)
         {
             // accepted=1 means accept. The same endpoint takes 2 to reject, matching the
             // participant accepted values read in ProcessData.
@@ -225,24 +225,24 @@ public class ChallengeCard : MonoBehaviour
         if (Claimable)
         {
             // Claimable is set only in ProcessData, for the top record holder after time is over
-            // on a match whose state is not 2. OnCalimSuccess clears it so a second tap does
+            // on a match whose state is not 2. OnClaimSuccess clears it so a second tap does
             // nothing.
-            FindObjectOfType<ChallengeMenu>().ClaimAward(data.id, (int)data.entrancefee, OnCalimSuccess);
+            FindObjectOfType<ChallengeMenu>().ClaimAward(data.id, data.entrancefee, OnClaimSuccess);
         }
     }
 
     public void OnSubmitButton()
     {
-        // Sends the record kept by ChallengeRecordsRecovery. OSubmitResult deletes it only on OK,
+        // Sends the record kept by ChallengeRecordsRecovery. OnSubmitResult deletes it only on OK,
         // so a failed send leaves the button available.
         HttpWebRequestSender.Instance.SendPostRequest("Matchrecords/submitrecord",
             "match_id=" + data.id + "&record=" + UnsubmittedRecord + "&nickName=" +
-            Uri.EscapeDataString(UserManager.Instance.userProfile.NickName), OSubmitResult);
+            Uri.EscapeDataString(UserManager.Instance.userProfile.NickName), OnSubmitResult);
     }
 
     public void OnRematchButton()
     {
-        if (ScoreManager.Instance.userTotalClassicCash >= (int)data.entrancefee)
+        if (ScoreManager.Instance.userTotalClassicCash >= data.entrancefee)
         {
             // The fee is checked here and taken only in OnRematchResult on OK.
             HttpWebRequestSender.Instance.SendPostRequest("matches/rematch",
@@ -270,12 +270,12 @@ public class ChallengeCard : MonoBehaviour
     {
         Array.Sort(participants, (a, b) =>
         {
-            var aa = -1;
-            if (a.highestrecord != null) aa = (int)a.highestrecord;
-            var bb = -1;
-            if (b.highestrecord != null) bb = (int)b.highestrecord;
+            var aRecord = -1;
+            if (a.highestrecord != null) aRecord = (int)a.highestrecord;
+            var bRecord = -1;
+            if (b.highestrecord != null) bRecord = (int)b.highestrecord;
             // Subtraction is safe here only while records stay far below int range.
-            return aa - bb;
+            return aRecord - bRecord;
         });
 
         award = 0;
@@ -285,19 +285,19 @@ public class ChallengeCard : MonoBehaviour
             {
                 // Each accepted entrant adds 80% of the fee. Example: fee 1000 and 3 accepted
                 // gives an award of 2400.
-                award += (int)data.entrancefee * 0.8f;
+                award += data.entrancefee * 0.8f;
             }
 
-            var obj = Instantiate(FriendPrefab);
-            obj.transform.SetParent(Parent);
+            var row = Instantiate(FriendPrefab);
+            row.transform.SetParent(Parent);
 
-            obj.transform.localScale = Vector3.one;
-            obj.transform.localPosition = Vector3.zero;
+            row.transform.localScale = Vector3.one;
+            row.transform.localPosition = Vector3.zero;
 
             // After the ascending sort the last entry holds the top record, so only that entrant
             // is marked ready, and only if it has a record.
             var isReady = i == participants.Length - 1 && participants[i].highestrecord != null;
-            var view = obj.GetComponent<FriendViewScripts>();
+            var view = row.GetComponent<FriendViewScripts>();
             view.Init(participants[i], avatarDb,isReady);
         }
     }
@@ -357,7 +357,7 @@ public class ChallengeCard : MonoBehaviour
             {
                 // The fee is deducted locally only after the server accepts, so a rejected accept
                 // costs nothing.
-                ScoreManager.Instance.ClassicCashWithdrawing((int)data.entrancefee);
+                ScoreManager.Instance.ClassicCashWithdrawing(data.entrancefee);
                 if (OpenChallenge)
                 {
                     // An open challenge has no local entry for this user, so JoinOpenGame adds one
@@ -388,7 +388,7 @@ public class ChallengeCard : MonoBehaviour
         }
     }
 
-    private void OSubmitResult(HttpPostResponseData response)
+    private void OnSubmitResult(HttpPostResponseData response)
     {
         if (response.StatusCode == System.Net.HttpStatusCode.OK)
         {
@@ -401,13 +401,13 @@ public class ChallengeCard : MonoBehaviour
     {
         if (response.StatusCode == System.Net.HttpStatusCode.OK)
         {
-            ScoreManager.Instance.ClassicCashWithdrawing((int)data.entrancefee);
+            ScoreManager.Instance.ClassicCashWithdrawing(data.entrancefee);
             FindObjectOfType<ChallengeMenu>().RefreshChallenges();
         }
     }
 
 
-    private void OnCalimSuccess()
+    private void OnClaimSuccess()
     {
         Claimable = false;
         UpdateUI();
@@ -482,7 +482,7 @@ public class ChallengeCard : MonoBehaviour
         }
         else
         {
-            UnsubmittedRecord = (safeFloat)ChallengeRecordsRecovery.Instance.GetUnsubmittedRecord(data.id);
+            UnsubmittedRecord = ChallengeRecordsRecovery.Instance.GetUnsubmittedRecord(data.id);
 
             // -1 marks no stored record. A stored record that is not better than the server's is
             // dropped here.
