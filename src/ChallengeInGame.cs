@@ -82,9 +82,9 @@ public class ChallengeInGame : MonoBehaviour
                 score = (float)Me.highestrecord;
             }
             // Shows the better of the current run score and the stored best.
-            var tt = (int)Mathf.Max(ScoreManager.Instance.currentClassicStat.TotalScore, score);
+            var shownScore = (int)Mathf.Max(ScoreManager.Instance.currentClassicStat.TotalScore, score);
             MyScoreLabel.text
-                = tt.ToString();
+                = shownScore.ToString();
         }
 
         if (higherScoreThanUs != null)
@@ -103,18 +103,18 @@ public class ChallengeInGame : MonoBehaviour
     {
         System.Array.Sort(Data.Participants, (a, b) =>
         {
-            var aa = -1;
-            if (a.highestrecord != null) aa = (int)a.highestrecord;
-            var bb = -1;
-            if (b.highestrecord != null) bb = (int)b.highestrecord;
-            return aa - bb;
+            var aRecord = -1;
+            if (a.highestrecord != null) aRecord = (int)a.highestrecord;
+            var bRecord = -1;
+            if (b.highestrecord != null) bRecord = (int)b.highestrecord;
+            return aRecord - bRecord;
         });
     }
 
     void RegisterForNotification()
     {
-        var obj = new GameObject("NotificationListenerObject");
-        var listener = obj.AddComponent<NotificationListener>();
+        var listenerObject = new GameObject("NotificationListenerObject");
+        var listener = listenerObject.AddComponent<NotificationListener>();
         listener.OnNotification.Set(this, "OnNotif");
         registeredForNotif = true;
     }
@@ -155,7 +155,7 @@ public class ChallengeInGame : MonoBehaviour
                 score = (float)Me.highestrecord;
             }
         }
-        CenterOnScrollView view = null;
+        CenterOnScrollView center = null;
 
         for (var i = 0; i < Data.Participants.Length; ++i)
         {
@@ -178,18 +178,18 @@ public class ChallengeInGame : MonoBehaviour
                 }
             }
 
-            var obj = Instantiate(FriendPrefab);
-            obj.transform.SetParent(grid.transform);
+            var row = Instantiate(FriendPrefab);
+            row.transform.SetParent(grid.transform);
 
-            obj.transform.localScale = Vector3.one;
-            obj.transform.localPosition = Vector3.zero;
-            var viewData = obj.GetComponent<FriendViewScripts>();
+            row.transform.localScale = Vector3.one;
+            row.transform.localPosition = Vector3.zero;
+            var viewData = row.GetComponent<FriendViewScripts>();
             viewData.Init(Data.Participants[i], avatarDB, false);
             views.Add(viewData);
 
             if (Me == Data.Participants[i])
             {
-                view = obj.AddComponent<CenterOnScrollView>();
+                center = row.AddComponent<CenterOnScrollView>();
                 MyScoreLabel = viewData.ScoreLabel;
                 MyView = viewData;
                 MyView.ScoreRootObject.SetActive(true);
@@ -197,8 +197,8 @@ public class ChallengeInGame : MonoBehaviour
             }
         }
 
-        if (view != null)
-           view.SetToCenter();
+        if (center != null)
+           center.SetToCenter();
         grid.Reposition();
     }
 
@@ -331,12 +331,12 @@ public class ChallengeInGame : MonoBehaviour
                         Start();
                         return;
                     }
-                    var obj = Instantiate(FriendPrefab);
-                    obj.transform.SetParent(grid.transform);
+                    var row = Instantiate(FriendPrefab);
+                    row.transform.SetParent(grid.transform);
 
-                    obj.transform.localScale = Vector3.one;
-                    obj.transform.localPosition = Vector3.zero;
-                    var viewData = obj.GetComponent<FriendViewScripts>();
+                    row.transform.localScale = Vector3.one;
+                    row.transform.localPosition = Vector3.zero;
+                    var viewData = row.GetComponent<FriendViewScripts>();
                     viewData.Init(Data.Participants[i], avatarDB, false);
                     views.Add(viewData);
                 }
