@@ -84,15 +84,15 @@ public class ChallengeEndUI : MonoBehaviour
 
 		state = State.GettingMatchInfo;
 
-		NotificationListener listner = FindObjectOfType<NotificationListener>();
-		if(listner != null)
+		NotificationListener listener = FindObjectOfType<NotificationListener>();
+		if(listener != null)
 		{
-			if(listner.OnNotification == null)
+			if(listener.OnNotification == null)
 			{
-				listner.OnNotification = new EventDelegate(GetMatchInfo);
+				listener.OnNotification = new EventDelegate(GetMatchInfo);
 			}else
 			{
-				listner.OnNotification.Set(this, "GetMatchInfo");
+				listener.OnNotification.Set(this, "GetMatchInfo");
 			}
 		}
 
@@ -252,19 +252,19 @@ public class ChallengeEndUI : MonoBehaviour
 		}
 	}
 
-	void OnGotMatchInfo(HttpPostResponseData Response)
+	void OnGotMatchInfo(HttpPostResponseData response)
 	{
-		if(Response.StatusCode == System.Net.HttpStatusCode.OK)
+		if(response.StatusCode == System.Net.HttpStatusCode.OK)
 		{
-			float maxRecord = 0f;
-			data = JsonConvert.DeserializeObject<ChallengeMenu.MatchData>(Response.Response, FileSerializer.setting);
+			float award = 0f;
+			data = JsonConvert.DeserializeObject<ChallengeMenu.MatchData>(response.Response, FileSerializer.setting);
 			GotMatchData = true;
 			
 			GameManager.Instance.currentMatch = data;
 			
 			TransformHelper.ClearChildren(FriendsGrid.transform);
 
-            ChallengeCard.GenerateFriends(data.Participants, avatarDb, FriendsGrid.transform, FriendPrefab, data, out maxRecord);
+            ChallengeCard.GenerateFriends(data.Participants, avatarDb, FriendsGrid.transform, FriendPrefab, data, out award);
             FriendsGrid.Reposition();
 
         
@@ -293,13 +293,13 @@ public class ChallengeEndUI : MonoBehaviour
     {
         if (response.StatusCode == System.Net.HttpStatusCode.OK)
         {
-            Dictionary<string, string> data = JsonConvert.DeserializeObject<Dictionary<string, string>>(response.Response);
-            if (data.ContainsKey("ok") && data["ok"].ToLower() == "1")
+            Dictionary<string, string> reply = JsonConvert.DeserializeObject<Dictionary<string, string>>(response.Response);
+            if (reply.ContainsKey("ok") && reply["ok"].ToLower() == "1")
             {
                 HasSubmittedRecord = true;
             	ChallengeRecordsRecovery.Instance.DeleteRecord(GameManager.Instance.ChallengeId);
 
-            	if(data.ContainsKey("timepass") && data["timepass"] == "1")
+            	if(reply.ContainsKey("timepass") && reply["timepass"] == "1")
             	{
             		OnSubmitRecordTimeFailed();
             	}
@@ -337,35 +337,35 @@ public class ChallengeEndUI : MonoBehaviour
     {
 		ChallengeMenu.PartcipandtData me = Array.Find(data.Participants, p => p.user_id == UserManager.Instance.userProfile.UserID);
 		FriendViewScripts[] views = FindObjectsOfType<FriendViewScripts>();
-		FriendViewScripts MyView = Array.Find(views, p => p.UserId == me.user_id);
+		FriendViewScripts myView = Array.Find(views, p => p.UserId == me.user_id);
 
 		if(me.highestrecord.HasValue)
 		{
 			if(Score > me.highestrecord.Value)
 			{
-				MyView.AnimateScoreTo(Score, 0.6f, LerpAudio);
+				myView.AnimateScoreTo(Score, 0.6f, LerpAudio);
 			}
 			me.highestrecord = (int)Mathf.Max(me.highestrecord.Value, Score);
 		}else
 		{
-            MyView.AnimateScoreTo(Score, 0.6f, LerpAudio);
+            myView.AnimateScoreTo(Score, 0.6f, LerpAudio);
 			me.highestrecord = (int)Score;
 		}
 
 		Array.Sort(data.Participants, delegate(ChallengeMenu.PartcipandtData a, ChallengeMenu.PartcipandtData b) {
-			int A = -1;
+			int aRecord = -1;
 			if(a.highestrecord.HasValue) 
 			{
-				A = a.highestrecord.Value;
+				aRecord = a.highestrecord.Value;
 			}
 			
 			
-			int B = -1;
+			int bRecord = -1;
 			if(b.highestrecord.HasValue) 
 			{
-				B = b.highestrecord.Value; 
+				bRecord = b.highestrecord.Value; 
 			}
-			return (A - B); 
+			return (aRecord - bRecord); 
 		});
 
 		GameManager.Instance.currentMatch = data;
@@ -373,31 +373,31 @@ public class ChallengeEndUI : MonoBehaviour
 
 
 		float max = 0;
-		long MaritualId = -2;
+		long bestRecordUserId = -2;
 
 		for(int i = 0 ; i < data.Participants.Length ; i ++)
 		{
 			if(data.Participants[i].highestrecord.HasValue && data.Participants[i].highestrecord.Value > max)
 			{
 				max = data.Participants[i].highestrecord.Value;
-				MaritualId = data.Participants[i].user_id; 
+				bestRecordUserId = data.Participants[i].user_id; 
 			}
 		}
 
 		for(int i = 0 ; i < views.Length ; i ++)
 		{
-			ChallengeMenu.PartcipandtData currentd = Array.Find(data.Participants, p => p.user_id == views[i].UserId);
+			ChallengeMenu.PartcipandtData participant = Array.Find(data.Participants, p => p.user_id == views[i].UserId);
 
-			views[i].Init(currentd, avatarDb, (currentd.user_id == MaritualId));
+			views[i].Init(participant, avatarDb, (participant.user_id == bestRecordUserId));
 
-			int index = Array.IndexOf(data.Participants, currentd);
+			int index = Array.IndexOf(data.Participants, participant);
 			views[i].transform.SetSiblingIndex(index);
 		}
 
 		FriendsGrid.RepositionSmooth(1.5f);
 
 
-		if(MaritualId == UserManager.Instance.userProfile.UserID)
+		if(bestRecordUserId == UserManager.Instance.userProfile.UserID)
 		{
 			OnBestRecord();
 		}
@@ -413,19 +413,19 @@ public class ChallengeEndUI : MonoBehaviour
     void UpdateBestScoredEffects()
     {
 		float max = 0;
-		long MaritualId = -2;
+		long bestRecordUserId = -2;
 		
 		for(int i = 0 ; i < data.Participants.Length ; i ++)
 		{
 			if(data.Participants[i].highestrecord.HasValue && data.Participants[i].highestrecord.Value > max)
 			{
 				max = data.Participants[i].highestrecord.Value;
-				MaritualId = data.Participants[i].user_id; 
+				bestRecordUserId = data.Participants[i].user_id; 
 			}
 		}
 		
 		// If someone else holds the best score, turn off effects.
-		if(MaritualId != UserManager.Instance.userProfile.UserID)
+		if(bestRecordUserId != UserManager.Instance.userProfile.UserID)
 		{
 			if(PaperFallInstance != null)
 			{
