@@ -17,12 +17,12 @@ public class ChallengeDataSender : MonoBehaviour
 
         // The score is read before SaveAndResetClassicParams clears it.
         Score = ScoreManager.Instance.currentClassicStat.TotalScore;
-        EndUI.SetRecord((float)Score);
+        EndUI.SetRecord(Score);
 
         ScoreManager.Instance.SaveAndResetClassicParams();
         // The record is stored locally before sending, so a failed or lost request can be retried
         // later.
-        ChallengeRecordsRecovery.Instance.AddRecord(GameManager.Instance.ChallengeId, (float)Score);
+        ChallengeRecordsRecovery.Instance.AddRecord(GameManager.Instance.ChallengeId, Score);
         SendRequest();
     }
 
