@@ -129,8 +129,8 @@ public class KnockoutTreeMenu : MonoBehaviour
         int index = int.MaxValue;
         for (int i = 0; i < KnockoutLeague.Instance.leagueTable.Knockout.Length; i++)
         {
-            Knockout a = KnockoutLeague.Instance.leagueTable.Knockout[i];
-            if (a.HomeUser != null && a.HomeUser.username == GameManager.Instance.UserName)
+            Knockout knockout = KnockoutLeague.Instance.leagueTable.Knockout[i];
+            if (knockout.HomeUser != null && knockout.HomeUser.username == GameManager.Instance.UserName)
             {
                 index = Mathf.Min(i, index);
                 break;
@@ -139,8 +139,8 @@ public class KnockoutTreeMenu : MonoBehaviour
 
         for (int i = 0; i < KnockoutLeague.Instance.leagueTable.Knockout.Length; i++)
         {
-            Knockout a = KnockoutLeague.Instance.leagueTable.Knockout[i];
-            if (a.AwayUser != null && a.AwayUser.username == GameManager.Instance.UserName)
+            Knockout knockout = KnockoutLeague.Instance.leagueTable.Knockout[i];
+            if (knockout.AwayUser != null && knockout.AwayUser.username == GameManager.Instance.UserName)
             {
                 index = Mathf.Min(i, index);
                 break;
@@ -158,7 +158,7 @@ public class KnockoutTreeMenu : MonoBehaviour
             // The previous highlight is cleared; -1 (none yet) and int.MaxValue (the user in no
             // match) have no card.
             if (lastIndex != -1 && lastIndex != int.MaxValue)
-                KnockoutCards.First(q => q.CardIndex == lastIndex).SelectSprite.color = Color.black;
+                KnockoutCards.First(card => card.CardIndex == lastIndex).SelectSprite.color = Color.black;
 
             // When the user is not found, the index becomes int.MaxValue, no card matches, and
             // none is highlighted.

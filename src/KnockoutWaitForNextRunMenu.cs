@@ -274,12 +274,12 @@ public class KnockoutWaitForNextRunMenu : MonoBehaviour
         // Both flags stay false on a tie or when either record is not a number.
         bool isHomeWin = false;
         bool isAwayWin = false;
-        float s1;
-        float s2;
-        if (float.TryParse(CurrentKnockout.home_record, out s1) && float.TryParse(CurrentKnockout.away_record, out s2))
+        float homeRecord;
+        float awayRecord;
+        if (float.TryParse(CurrentKnockout.home_record, out homeRecord) && float.TryParse(CurrentKnockout.away_record, out awayRecord))
         {
-            isHomeWin = s1 > s2;
-            isAwayWin = s2 > s1;
+            isHomeWin = homeRecord > awayRecord;
+            isAwayWin = awayRecord > homeRecord;
         }
 
 		knockoutCard.SetData (

@@ -10,7 +10,7 @@ public class KnockoutXpAndLevel : MonoBehaviour
     public UILabel levelLabel;
     public UIProgressBar XPProgressBar;
 
-    private float CurrentLevelXP;
+    private float CurrentLevel;
     private float CurrentXP;
 
     void Start()
@@ -24,7 +24,7 @@ public class KnockoutXpAndLevel : MonoBehaviour
         CashLabel.text = ScoreManager.Instance.userTotalClassicCash.ToString("#,0");
         CurrentXP = KnockoutLevelCalculator.GetCurrentXp(ScoreManager.Instance.userTotalKnockoutXp);
         xpLable.text = CurrentXP.ToString("#,0");
-        CurrentLevelXP = KnockoutLevelCalculator.GetCurrentLevel(ScoreManager.Instance.userTotalKnockoutXp);
-        levelLabel.text = CurrentLevelXP.ToString("#,0");
+        CurrentLevel = KnockoutLevelCalculator.GetCurrentLevel(ScoreManager.Instance.userTotalKnockoutXp);
+        levelLabel.text = CurrentLevel.ToString("#,0");
     }
 }

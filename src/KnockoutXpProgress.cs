@@ -32,11 +32,11 @@ public class KnockoutXpProgress : MonoBehaviour
     public void UpdateUI()
     {
         float level = KnockoutLevelCalculator.GetCurrentLevel(ScoreManager.Instance.userTotalKnockoutXp);
-        float cpximumXp = KnockoutLevelCalculator.GetCurrentXp(ScoreManager.Instance.userTotalKnockoutXp);
+        float currentXp = KnockoutLevelCalculator.GetCurrentXp(ScoreManager.Instance.userTotalKnockoutXp);
         // Level is a float here and goes straight into the maximum-XP lookup.
         float maxLevelXp = KnockoutLevelCalculator.GetMaxXpOfLevel(level);
 
-        CurXP = cpximumXp;
+        CurXP = currentXp;
         MaxXP = maxLevelXp;
 
         if (currentLevelLabel)
@@ -51,7 +51,7 @@ public class KnockoutXpProgress : MonoBehaviour
 
         if (minXpLabel)
         {
-            minXpLabel.text = cpximumXp.ToString("#,0");
+            minXpLabel.text = currentXp.ToString("#,0");
         }
 
         if (maxXpLabel)
@@ -63,13 +63,13 @@ public class KnockoutXpProgress : MonoBehaviour
     private void UpdateProgress()
     {
         float level = KnockoutLevelCalculator.GetCurrentLevel(ScoreManager.Instance.userTotalKnockoutXp);
-        float cpximumXp = KnockoutLevelCalculator.GetCurrentXp(ScoreManager.Instance.userTotalKnockoutXp);
+        float currentXp = KnockoutLevelCalculator.GetCurrentXp(ScoreManager.Instance.userTotalKnockoutXp);
         float maxLevelXp = KnockoutLevelCalculator.GetMaxXpOfLevel(level);
 
         if (xpProgress)
         {
             // Sets the bar at once on start; e.g. 150 of 300 gives 0.5.
-            xpProgress.value = (cpximumXp / maxLevelXp);
+            xpProgress.value = (currentXp / maxLevelXp);
         } 
     }
 
