@@ -96,7 +96,7 @@ public class LeaderBoardListLogic : MonoBehaviour
     public UIToggle OneWayToggle;
     public UIToggle TwoWayToggle;
     public UIToggle TimeToggle;
-    private ScoreData Mes;
+    private ScoreData scoresBySpan;
 
     private string selectedMode;
     private string selectedSpan;
@@ -107,17 +107,17 @@ public class LeaderBoardListLogic : MonoBehaviour
     {
         InitGameMode();
         this.selectedSpan = "DAILY";
-        Mes = new ScoreData();
+        scoresBySpan = new ScoreData();
     }
 
-    public void fillData(HttpPostResponseData Data, string span, GameObject loading)
+    public void fillData(HttpPostResponseData response, string span, GameObject loading)
     {
         // The request's own loading is removed even when the request failed.
         Destroy(loading);
-        if (Data.StatusCode == System.Net.HttpStatusCode.OK)
+        if (response.StatusCode == System.Net.HttpStatusCode.OK)
         {
             // Stores the response under the span requested; the span selected now is redrawn.
-            Mes.GetType().GetField(span).SetValue(Mes, JsonConvert.DeserializeObject<ScoreList>(Data.Response));
+            scoresBySpan.GetType().GetField(span).SetValue(scoresBySpan, JsonConvert.DeserializeObject<ScoreList>(response.Response));
             showCards(this.selectedMode, this.selectedSpan);
         }
     }
@@ -125,7 +125,7 @@ public class LeaderBoardListLogic : MonoBehaviour
     public void getDataFromServer(string span)
     {
         // Only fetches a span not cached yet; cached spans are redrawn directly.
-        if (this.Mes == null || this.Mes.GetType().GetField(span).GetValue(this.Mes) == null)
+        if (this.scoresBySpan == null || this.scoresBySpan.GetType().GetField(span).GetValue(this.scoresBySpan) == null)
         {
             GameObject loading = (GameObject)Instantiate(Resources.Load("Prefabs/ConnectingUI"));
             HttpWebRequestSender.Instance.SendPostRequest("Highscores/get", "type=" + span + "&id=" + GameManager.Instance.UserName, data => fillData(data, span, loading));
@@ -137,18 +137,18 @@ public class LeaderBoardListLogic : MonoBehaviour
 
     }
 
-    public void selectGameMode(string t)
+    public void selectGameMode(string mode)
     {
         // Toggle groups fire for the toggle turning off too; only the one turned on is handled.
         if (UIToggle.current.value)
         {
-            if (t == "TWOWAY")
+            if (mode == "TWOWAY")
             {
                 // These strings must match ScoreList field names, including the casing of
                 // "Twoway".
                 this.selectedMode = "Twoway";
             }
-            else if (t == "ONEWAY")
+            else if (mode == "ONEWAY")
             {
                 this.selectedMode = "OneWay";
             }
@@ -161,12 +161,12 @@ public class LeaderBoardListLogic : MonoBehaviour
         }
     }
 
-    public void selectSpan(string t)
+    public void selectSpan(string span)
     {
         if (UIToggle.current.value)
         {
-            this.selectedSpan = t;
-            getDataFromServer(t);
+            this.selectedSpan = span;
+            getDataFromServer(span);
         }
     }
 
@@ -178,20 +178,20 @@ public class LeaderBoardListLogic : MonoBehaviour
         {
             Destroy(this.transform.GetChild(i).gameObject);
         }
-        if (this.Mes != null && this.Mes.GetType().GetField(span).GetValue(this.Mes) != null)
+        if (this.scoresBySpan != null && this.scoresBySpan.GetType().GetField(span).GetValue(this.scoresBySpan) != null)
         {
-            ScoreList list = (ScoreList)this.Mes.GetType().GetField(span).GetValue(this.Mes);
+            ScoreList list = (ScoreList)this.scoresBySpan.GetType().GetField(span).GetValue(this.scoresBySpan);
             if (list != null && list.GetType().GetField(mode).GetValue(list) != null)
             {
                 AvatarDB avatarDB = GameObject.FindObjectOfType<AvatarDB>();
                 int i = 1;
                 ScoreItem[] items = (ScoreItem[])list.GetType().GetField(mode).GetValue(list);
-                CenterOnScrollView cent = null;
-                bool seprated = false;
+                CenterOnScrollView center = null;
+                bool separated = false;
                 foreach (ScoreItem item in items)
                 {
-                    GameObject temp = Instantiate(this.card);
-                    LeaderBoardCardLogic card = temp.GetComponent<LeaderBoardCardLogic>();
+                    GameObject row = Instantiate(this.card);
+                    LeaderBoardCardLogic card = row.GetComponent<LeaderBoardCardLogic>();
                     // Position in the list is the fallback rank when the server gives none.
                     String rank = i.ToString();
                     if (!String.IsNullOrEmpty(item.rank))
@@ -216,42 +216,42 @@ public class LeaderBoardListLogic : MonoBehaviour
                     );
                     // A bottom value of -1 marks the first entry after a gap, and one separator is
                     // placed before it.
-                    if (!seprated && item.bottom == -1)
+                    if (!separated && item.bottom == -1)
                     {
-                        seprated = true;
-                        GameObject sep = Instantiate(this.Contcard);
-                        sep.transform.parent = gameObject.transform;
-                        sep.transform.localScale = Vector3.one;
+                        separated = true;
+                        GameObject separator = Instantiate(this.Contcard);
+                        separator.transform.parent = gameObject.transform;
+                        separator.transform.localScale = Vector3.one;
                     }
                     // Centers on the user's own entry, otherwise the first; the last match wins,
                     // and the first row gets a border only if it is the user's own.
                     if (item.find == 1 || i == 1)
                     {
-                        cent = temp.AddComponent<CenterOnScrollView>();
+                        center = row.AddComponent<CenterOnScrollView>();
                         if (i != 1 || item.find == 1)
                         {
-                            GameObject border = temp.transform.Find("border").gameObject;
+                            GameObject border = row.transform.Find("border").gameObject;
                             border.SetActive(true);
                         }
                     }
-                    temp.transform.parent = gameObject.transform;
-                    temp.transform.localScale = Vector3.one;
+                    row.transform.parent = gameObject.transform;
+                    row.transform.localScale = Vector3.one;
                     i++;
                 }
                 UIGrid grid = gameObject.GetComponent<UIGrid>();
                 grid.repositionNow = true;
-                this.StartCoroutine(charand(cent));
+                this.StartCoroutine(CenterAfterReposition(center));
             }
         }
     }
 
-    private IEnumerator charand(CenterOnScrollView t)
+    private IEnumerator CenterAfterReposition(CenterOnScrollView center)
     {
         // Waits a frame so the grid has repositioned before centering.
         yield return null;
-        if (t != null)
+        if (center != null)
         {
-            t.SetToCenter();
+            center.SetToCenter();
         }
     }
 
