@@ -143,17 +143,17 @@ public class NewsMaster : MonoBehaviour
 		
 		for (int i = 0; i < data.Length; i++)
 		{
-			GameObject obj = (GameObject)Instantiate(NewsUnitPrefab);
-			obj.transform.parent = Grid.transform;
-			obj.transform.localScale = Vector3.one;
-			obj.transform.localPosition = Vector3.zero;
-			obj.transform.localEulerAngles = Vector3.zero;
-			PageUnit p = obj.AddComponent<PageUnit>();
-			p.draggable = dragPanel;
-			obj.GetComponent<NewsUnitScript>().Init(data[i], NewsContent, ScrollView);
+			GameObject unit = Instantiate(NewsUnitPrefab);
+			unit.transform.parent = Grid.transform;
+			unit.transform.localScale = Vector3.one;
+			unit.transform.localPosition = Vector3.zero;
+			unit.transform.localEulerAngles = Vector3.zero;
+			PageUnit page = unit.AddComponent<PageUnit>();
+			page.draggable = dragPanel;
+			unit.GetComponent<NewsUnitScript>().Init(data[i], NewsContent, ScrollView);
 			if (data[i].id == IDToShow)
 			{
-				ShownObj = obj.transform;
+				ShownObj = unit.transform;
 			}
 		}
 		// Grid must be repositioned before icons are set up and arranged, since arranging relies
@@ -176,14 +176,14 @@ public class NewsMaster : MonoBehaviour
 	/// </summary>
 	private void OnSeeNews(GameObject SeenObj)
 	{
-		NewsUnitScript scr = SeenObj.GetComponent<NewsUnitScript>();
-		if (!GetNewsUpdate.LastNews.SeenNews.Contains(scr.NewsID))
+		NewsUnitScript unit = SeenObj.GetComponent<NewsUnitScript>();
+		if (!GetNewsUpdate.LastNews.SeenNews.Contains(unit.NewsID))
 		{
-			GetNewsUpdate.LastNews.SeenNews.Add(scr.NewsID);
+			GetNewsUpdate.LastNews.SeenNews.Add(unit.NewsID);
 			GetNewsUpdate.Save();
 		}
 		
-		NewsData curData = data.First(p => p.id == scr.NewsID);
+		NewsData curData = data.First(p => p.id == unit.NewsID);
 		CurrentData = curData;
 		if (string.IsNullOrEmpty(curData.intent))
 		{

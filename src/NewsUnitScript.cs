@@ -43,24 +43,24 @@ public class NewsUnitScript : MonoBehaviour
 		// screen.
 		for (int i = pieces.Length - 1; i >= 0; i--)
 		{
-			GameObject obj = (GameObject)Instantiate(ContentPrefab);
-			obj.transform.parent = NewsContentGrid.transform;
-			obj.transform.localScale = Vector3.one;
-			obj.transform.localPosition= Vector3.zero;
+			GameObject piece = Instantiate(ContentPrefab);
+			piece.transform.parent = NewsContentGrid.transform;
+			piece.transform.localScale = Vector3.one;
+			piece.transform.localPosition= Vector3.zero;
 			
-			UILabel label = obj.GetComponentsInChildren<UILabel>(true)[0];
+			UILabel label = piece.GetComponentsInChildren<UILabel>(true)[0];
 			label.text = pieces[i];
 			
 			
 			// Both the piece and its label get drag forwarding and release hooks, so dragging on
 			// the text still scrolls the carousel and the page.
-			UIDragScrollView t = obj.AddComponent<UIDragScrollView>();
-			t.scrollView = RootView;
-			t.gameObject.AddComponent<OnPressFalseReciever>().onPressFalse.Add(new EventDelegate(page.OnChildrennUnPressed));
+			UIDragScrollView dragScroll = piece.AddComponent<UIDragScrollView>();
+			dragScroll.scrollView = RootView;
+			dragScroll.gameObject.AddComponent<OnPressFalseReciever>().onPressFalse.Add(new EventDelegate(page.OnChildrennUnPressed));
 			
-			t = label.gameObject.AddComponent<UIDragScrollView>();
-			t.scrollView = RootView;
-			t.gameObject.AddComponent<OnPressFalseReciever>().onPressFalse.Add(new EventDelegate(page.OnChildrennUnPressed));
+			dragScroll = label.gameObject.AddComponent<UIDragScrollView>();
+			dragScroll.scrollView = RootView;
+			dragScroll.gameObject.AddComponent<OnPressFalseReciever>().onPressFalse.Add(new EventDelegate(page.OnChildrennUnPressed));
 			
 		}
 		NewsContentGrid.Reposition();
@@ -73,11 +73,11 @@ public class NewsUnitScript : MonoBehaviour
 	/// <summary>
 	/// The download can finish after this unit is destroyed, so each reference is null-checked.
 	/// </summary>
-	private void OnLoadedTexture(Texture2D Loaded)
+	private void OnLoadedTexture(Texture2D texture)
 	{
 		if (NewsTexture != null)
 		{
-			NewsTexture.mainTexture = Loaded;
+			NewsTexture.mainTexture = texture;
 		}
 		if (LoadingObj != null)
 		{
