@@ -29,8 +29,6 @@ public class NewChallengeMenu : MonoBehaviour
 
     private ChallengeInfo challengeState = new ChallengeInfo();
 
-    static Action vo;
-
     Dictionary<long, string> avatarsMap = new Dictionary<long, string>();
 
     /// <summary>
@@ -110,8 +108,8 @@ public class NewChallengeMenu : MonoBehaviour
         if (ScoreManager.Instance.userTotalClassicCash >= challengeState.entranceFee)
         {
             challengeState.nickname = UserManager.Instance.userProfile.NickName;
-            string Data = Newtonsoft.Json.JsonConvert.SerializeObject(challengeState, FileSerializer.setting);
-            HttpWebRequestSender.Instance.SendPostRequest("matches/create", "matchData=" + Data, OnMatchCreate, false, true, 5000);
+            string matchData = Newtonsoft.Json.JsonConvert.SerializeObject(challengeState, FileSerializer.setting);
+            HttpWebRequestSender.Instance.SendPostRequest("matches/create", "matchData=" + matchData, OnMatchCreate, false, true, 5000);
         }
         else
         {
@@ -200,13 +198,13 @@ public class NewChallengeMenu : MonoBehaviour
 
         if (index > 0 && index < challengeState.UserIds.Count)
         {
-            var objs = FindObjectsOfType<FriendChoiceUnit>();
+            var units = FindObjectsOfType<FriendChoiceUnit>();
             Debug.Log("Index: " + index);
             Debug.Log("UserID: " + challengeState.UserIds[index]);
-            // If no friend unit in the scene has this id, obj is null and the next line throws.
-            var obj = Array.Find<FriendChoiceUnit>(objs, p => p.UserID == challengeState.UserIds[index]);
+            // If no friend unit in the scene has this id, unit is null and the next line throws.
+            var unit = Array.Find<FriendChoiceUnit>(units, p => p.UserID == challengeState.UserIds[index]);
 
-            obj.gameObject.AddComponent<CenterOnScrollView>().SetToCenter();
+            unit.gameObject.AddComponent<CenterOnScrollView>().SetToCenter();
         }
 
     }
@@ -214,14 +212,14 @@ public class NewChallengeMenu : MonoBehaviour
     public bool CanChooseAnotherFriend()
     {
         // Four is the largest number of participants, matching the "/4" shown in UpdateUI.
-        bool Result = challengeState.UserIds.Count < 4;
+        bool canChoose = challengeState.UserIds.Count < 4;
 
-        if (!Result)
+        if (!canChoose)
         {
             informivePopUp.Show("FRIENDS_ERROR");
         }
 
-        return Result;
+        return canChoose;
     }
 
     private void UpdateUI()
@@ -290,10 +288,10 @@ public class NewChallengeMenu : MonoBehaviour
                     {
                         avatarsMap.Add(data.data[i].id, data.data[i].avatar);
                     }
-                    var obj = Instantiate(FriendUIPrefab) as GameObject;
-                    obj.transform.SetParent(FriendsGrid.transform);
-                    obj.transform.localScale = Vector3.one;
-                    obj.GetComponent<FriendChoiceUnit>().Init(data.data[i], avatarDB);
+                    var unit = Instantiate(FriendUIPrefab);
+                    unit.transform.SetParent(FriendsGrid.transform);
+                    unit.transform.localScale = Vector3.one;
+                    unit.GetComponent<FriendChoiceUnit>().Init(data.data[i], avatarDB);
                 }
 
                 if (!HasFriend)
