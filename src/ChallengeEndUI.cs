@@ -406,7 +406,7 @@ public class ChallengeEndUI : MonoBehaviour
     }
     void OnBestRecord()
     {
-        PaperFallInstance = Instantiate(PaperFall) as GameObject;
+        PaperFallInstance = Instantiate(PaperFall);
         FireWorkAudio.Play();
     }
 

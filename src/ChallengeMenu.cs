@@ -69,10 +69,10 @@ public class ChallengeMenu : MonoBehaviour
         CardsGrid.transform.ClearChildren();
         for (int i = 0; i < matches.Length; i++)
         {
-            GameObject obj = Instantiate(CardPrefab) as GameObject;
-            obj.transform.SetParent(CardsGrid.transform);
-            obj.transform.localScale = Vector3.one;
-            ChallengeCard card = obj.GetComponent<ChallengeCard>();
+            GameObject cardObject = Instantiate(CardPrefab);
+            cardObject.transform.SetParent(CardsGrid.transform);
+            cardObject.transform.localScale = Vector3.one;
+            ChallengeCard card = cardObject.GetComponent<ChallengeCard>();
             card.FrinedPrefab = FriendPrefab;
             card.Init(matches[i], avatarDB);
         }

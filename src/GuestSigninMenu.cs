@@ -14,7 +14,7 @@ public class GuestSigninMenu : MonoBehaviour
 
     AvatarDB avatarDB;
 
-    GameObject SelectedAbatarBtn;
+    GameObject SelectedAvatarButton;
 
     void Awake()
     {
@@ -32,7 +32,7 @@ public class GuestSigninMenu : MonoBehaviour
             SelectedAvatar.mainTexture = avatarDB.GetAvatar(UserManager.Instance.userProfile.Avatar);
             // Avatar buttons are named by their index, so the stored avatar string is also their
             // index in the grid.
-            SelectedAbatarBtn = AvatarsGrid.transform.GetChild(int.Parse(UserManager.Instance.userProfile.Avatar)).gameObject;
+            SelectedAvatarButton = AvatarsGrid.transform.GetChild(int.Parse(UserManager.Instance.userProfile.Avatar)).gameObject;
         }
         else
         {
@@ -43,7 +43,7 @@ public class GuestSigninMenu : MonoBehaviour
     public void onAnimationFinish()
     {
         // Replays the click on the chosen avatar button so its selection state shows.
-        SelectedAbatarBtn.SendMessage("OnClick");
+        SelectedAvatarButton.SendMessage("OnClick");
     }
 
     void ValidateGoButton()
@@ -72,9 +72,9 @@ public class GuestSigninMenu : MonoBehaviour
     {
         int index = UnityEngine.Random.Range(0, avatarDB.Avatars.Length);
 
-        SelectedAbatarBtn = AvatarsGrid.transform.GetChild(index).gameObject;
+        SelectedAvatarButton = AvatarsGrid.transform.GetChild(index).gameObject;
         // Going through OnClick stores the avatar in the profile in the same way as a user tap.
-        SelectedAbatarBtn.SendMessage("OnClick");
+        SelectedAvatarButton.SendMessage("OnClick");
     }
 
 
@@ -82,7 +82,7 @@ public class GuestSigninMenu : MonoBehaviour
     {
         for (int i = 0; i < avatarDB.Avatars.Length; i++)
         {
-            GameObject unit = (GameObject)Instantiate(AvatarButtonPrefab);
+            GameObject unit = Instantiate(AvatarButtonPrefab);
             unit.transform.parent = AvatarsGrid.transform;
             unit.GetComponent<UIButton>().onClick.Add(new EventDelegate(new EventDelegate.Callback(OnAvatarClick)));
             unit.GetComponent<UITexture>().mainTexture = avatarDB.GetAvatar(i);
@@ -99,16 +99,16 @@ public class GuestSigninMenu : MonoBehaviour
         // Newlines are removed, and a name made only of spaces becomes empty so it fails
         // validation.
         newName = newName.Replace("\n", string.Empty);
-        bool trim = true;
+        bool allSpaces = true;
         for (int i = 0; i < newName.Length; i++)
         {
             if (newName[i] != ' ')
             {
-                trim = false;
+                allSpaces = false;
             }
         }
 
-        if (trim)
+        if (allSpaces)
         {
             newName = string.Empty;
         }

@@ -41,18 +41,18 @@ public class SearchFriendManager : MonoBehaviour
 
         for (int i = 0; i < data.data.Length; i++)
         {
-            GameObject obj = Instantiate(UIUnitPrefab) as GameObject;
-            obj.transform.SetParent(Grid.transform);
-            obj.transform.localScale = Vector3.one;
-            obj.transform.localPosition = Vector3.zero;
+            GameObject unit = Instantiate(UIUnitPrefab);
+            unit.transform.SetParent(Grid.transform);
+            unit.transform.localScale = Vector3.one;
+            unit.transform.localPosition = Vector3.zero;
 
-            TweenScale scaleTween = obj.AddComponent<TweenScale>();
+            TweenScale scaleTween = unit.AddComponent<TweenScale>();
             scaleTween.from = Vector3.one * 2.0f;
             scaleTween.to = Vector3.one;
             scaleTween.delay = 0.1f;
             scaleTween.duration = 0.6f;
 
-            TweenAlpha alphaTween = obj.AddComponent<TweenAlpha>();
+            TweenAlpha alphaTween = unit.AddComponent<TweenAlpha>();
             alphaTween.from = 0f;
             alphaTween.to = 1f;
             alphaTween.delay = 0f;
@@ -60,7 +60,7 @@ public class SearchFriendManager : MonoBehaviour
 
             
             // Entries are numbered from 1, not 0.
-            obj.GetComponent<FriendAddUnit>().Init(data.data[i], avatarDB, i+1);
+            unit.GetComponent<FriendAddUnit>().Init(data.data[i], avatarDB, i+1);
         }
 
         Grid.animateSmoothly = true;
