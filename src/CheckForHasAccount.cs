@@ -20,12 +20,12 @@ public class CheckForHasAccount : MonoBehaviour
         {
             try
             {
-                Dictionary<string, string> Retval = JsonConvert.DeserializeObject<Dictionary<string, string>>(data.Response);
+                Dictionary<string, string> reply = JsonConvert.DeserializeObject<Dictionary<string, string>>(data.Response);
 
                 // Set before the key lookup, so a reply without "fileExist" still counts as
                 // validated but is logged as a parse error.
                 IsValidated = true;
-                if (Retval["fileExist"] == "True")
+                if (reply["fileExist"] == "True")
                 {
                     HasAccount = true;
                 }
