@@ -31,8 +31,8 @@ public class ChallengeTimeAgent : MonoBehaviour
 
     public static void CreateAgent()
     {
-        GameObject g = new GameObject("ChallengeTimeAgent");
-        instance = g.AddComponent<ChallengeTimeAgent>();
+        GameObject agentObject = new GameObject("ChallengeTimeAgent");
+        instance = agentObject.AddComponent<ChallengeTimeAgent>();
     }
     #endregion
 
