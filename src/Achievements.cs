@@ -31,7 +31,7 @@ public class AchivementData
 }
 /// <summary>
 /// Old save format, read from Achivements.data only when the new file has no state. Every bool
-/// field name must be a key of dict, and every other field must share its name with an
+/// field name must be a key of oldFieldTypes, and every other field must share its name with an
 /// AchivementData field, or RecoverDataFromDeprecate throws.
 /// </summary>
 [System.Serializable]
@@ -129,7 +129,7 @@ public class Achievements:MonoBehaviour, IEzSaver
 	public Dictionary<NotificationType, ItemMaster.ItemComplex> RewardDic;
 
     /// <summary>
-    /// CopPerfect has no entry in dict, so a migrated old save never carries it.
+    /// CopPerfect has no entry in oldFieldTypes, so a migrated old save never carries it.
     /// </summary>
     public enum NotificationType
     {
@@ -230,7 +230,7 @@ public class Achievements:MonoBehaviour, IEzSaver
     /// Keys must match the bool field names of AchivementDataDeprecate exactly, including the
     /// spellings Ziczac and Bought.
     /// </summary>
-    Dictionary<string, NotificationType> dict = new Dictionary<string, NotificationType>()
+    Dictionary<string, NotificationType> oldFieldTypes = new Dictionary<string, NotificationType>()
     {
         {"Accidents_100", NotificationType.Accidents_100},
         {"CloseTakes_50",NotificationType.CloseTakes_50},
@@ -285,11 +285,11 @@ public class Achievements:MonoBehaviour, IEzSaver
 		}
 	}
     /// <summary>
-    /// Throws KeyNotFoundException for a name not in dict.
+    /// Throws KeyNotFoundException for a name not in oldFieldTypes.
     /// </summary>
     public Achievements.NotificationType getNotificationByKey(string key)
     {
-        return dict[key];
+        return oldFieldTypes[key];
     }
 
 	/// <summary>
@@ -544,8 +544,8 @@ public class Achievements:MonoBehaviour, IEzSaver
                 if (AchivementState == null)
                     AchivementState = new Dictionary<NotificationType, AchivementUnit>();
 
-                // Throws for a bool field name that is missing from dict.
-                NotificationType type = dict[info.Name];
+                // Throws for a bool field name that is missing from oldFieldTypes.
+                NotificationType type = oldFieldTypes[info.Name];
                 if (AchivementState.ContainsKey(type))
                     AchivementState[type].Got = (bool)info.GetValue(OldData);
                 else
