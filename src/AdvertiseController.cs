@@ -41,8 +41,8 @@ public static class AdvertiseController
         // Showing requires internet; hiding always goes through.
         if(show)
             show &=  AndroidHelper.Instance.IsInternetAvailable();
-        AndroidJavaClass myClass = new AndroidJavaClass("ir.adad.AdadUnityPlugin");
-        myClass.CallStatic("setDisabled", show ? "false" : "true");
+        AndroidJavaClass adadPlugin = new AndroidJavaClass("ir.adad.AdadUnityPlugin");
+        adadPlugin.CallStatic("setDisabled", show ? "false" : "true");
     }
 
     public static void ShowVideoAdd(Action<bool, bool, int> OnResult)
@@ -98,18 +98,17 @@ public static class AdvertiseController
     }
     
     static bool Intialized = false;
-    static Action<bool, bool> qv;
 
     private static void InitAddad()
     {
-		string horizontalpos = "bottom";
-		string verticalpos = "right";
+		string verticalpos = "bottom";
+		string horizontalpos = "right";
         AndroidJavaClass UnityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject currentActivity = UnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
-        AndroidJavaClass myClass = new AndroidJavaClass("ir.adad.AdadUnityPlugin");
+        AndroidJavaClass adadPlugin = new AndroidJavaClass("ir.adad.AdadUnityPlugin");
 
-        myClass.CallStatic("createAdView", currentActivity, horizontalpos, verticalpos);
+        adadPlugin.CallStatic("createAdView", currentActivity, verticalpos, horizontalpos);
     }
 
 }
