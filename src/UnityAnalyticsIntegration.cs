@@ -15,7 +15,7 @@ public class UnityAnalyticsIntegration : MonoBehaviour
 	
 	
 	const string UnityAppID = "YOUR_UNITY_APP_ID";
-	GoogleAnalyticsV4 googlePrefabInstane;
+	GoogleAnalyticsV4 googleAnalytics;
 	
 	public static GoogleAnalyticsV4 Instance { get; private set; }
 	public static UnityAnalyticsIntegration UnityInstance { get; private set; }
@@ -29,14 +29,14 @@ public class UnityAnalyticsIntegration : MonoBehaviour
 	void Awake()
 	{
 		UnityInstance = this;
-		googlePrefabInstane  = GetComponent<GoogleAnalyticsV4>();
-		Instance = googlePrefabInstane;
-		googlePrefabInstane.bundleVersion =VersionCheck.Version.ToString(4);
+		googleAnalytics  = GetComponent<GoogleAnalyticsV4>();
+		Instance = googleAnalytics;
+		googleAnalytics.bundleVersion =VersionCheck.Version.ToString(4);
 		
 		// Google Analytics hits are tied to the device identifier rather than the game user name
 		// used for Unity Analytics.
-		googlePrefabInstane.SetUserIDOverride(SystemInfo.deviceUniqueIdentifier);
-		googlePrefabInstane.logLevel = GoogleAnalyticsV4.DebugMode.ERROR;
+		googleAnalytics.SetUserIDOverride(SystemInfo.deviceUniqueIdentifier);
+		googleAnalytics.logLevel = GoogleAnalyticsV4.DebugMode.ERROR;
 		
 	}
 
@@ -60,23 +60,23 @@ public class UnityAnalyticsIntegration : MonoBehaviour
 	public static void OnRecovery(VirtualItem item, string payLoad, Dictionary<string,string> extra )
 	{
 		string PriceCurrencyCode = "IRR";
-		decimal ConvertedPriceICRR =1;
+		decimal ConvertedPriceIRR =1;
 		ShopPrices.ItemPrices CurrentItem = ShopPrices.GetItemPriceBySoomlaItemID(item.ID);
 		if (CurrentItem !=null)
 		{
-			ConvertedPriceICRR  = Convert.ToDecimal(CurrentItem.PriceAfterDiscount);
+			ConvertedPriceIRR  = Convert.ToDecimal(CurrentItem.PriceAfterDiscount);
 			if (CarsDataCollection.Region == ZenvoTor.Region.Iran)
 			{
-				ConvertedPriceICRR *= 10;
+				ConvertedPriceIRR *= 10;
 			}
 			
 		}
 		
-		Analytics.Transaction(item.ID, ConvertedPriceICRR, PriceCurrencyCode);
+		Analytics.Transaction(item.ID, ConvertedPriceIRR, PriceCurrencyCode);
 		
 		
 		// Tax and shipping are always sent as 0.
-		Instance.LogTransaction(item.ID,  VersionCheck.marketName,Convert.ToDouble(ConvertedPriceICRR), 0, 0, PriceCurrencyCode);
+		Instance.LogTransaction(item.ID,  VersionCheck.marketName,Convert.ToDouble(ConvertedPriceIRR), 0, 0, PriceCurrencyCode);
 		
 	}
 
@@ -89,7 +89,7 @@ public class UnityAnalyticsIntegration : MonoBehaviour
 	void OnLevelWasLoaded (int lvl)
 	{
 		// The screen is logged first, then the mode session for the new scene is closed or opened.
-		googlePrefabInstane.LogScreen(LevelChange.loadedLevelName);
+		googleAnalytics.LogScreen(LevelChange.loadedLevelName);
 		ModeSessionJobsOnLevelLoad (Application.loadedLevelName);
 	}
 	
@@ -119,7 +119,7 @@ public class UnityAnalyticsIntegration : MonoBehaviour
 			
 			if (GameManager.Instance.gameMode==GameMode.Classic)
 			{
-				googlePrefabInstane.LogTiming(new TimingHitBuilder().SetCustomDimension(1,GameManager.Instance.classicGameMode.ToString()).SetCustomDimension(2,
+				googleAnalytics.LogTiming(new TimingHitBuilder().SetCustomDimension(1,GameManager.Instance.classicGameMode.ToString()).SetCustomDimension(2,
 				                                                                                                                                            GameManager.Instance.IsTowWayGame?"TwoWay":"OneWay")
 				                              .SetTimingCategory("GamePlayTime")
 				                              .SetTimingInterval((long)Time.timeSinceLevelLoad)
@@ -128,7 +128,7 @@ public class UnityAnalyticsIntegration : MonoBehaviour
 
 			else if (GameManager.Instance.gameMode==GameMode.Career)
 			{
-				googlePrefabInstane.LogTiming(new TimingHitBuilder().SetCustomDimension(1,GameManager.Instance.careerGameMode.ToString()).SetCustomDimension(2,"Level_" + GameManager.Instance.CareerModeWaveIndex.ToString())
+				googleAnalytics.LogTiming(new TimingHitBuilder().SetCustomDimension(1,GameManager.Instance.careerGameMode.ToString()).SetCustomDimension(2,"Level_" + GameManager.Instance.CareerModeWaveIndex.ToString())
 				                              .SetTimingCategory("GamePlayTime")
 				                              .SetTimingInterval((long)Time.timeSinceLevelLoad)
 				                              .SetTimingLabel("CareerGameMode"));
@@ -137,7 +137,7 @@ public class UnityAnalyticsIntegration : MonoBehaviour
             else if (GameManager.Instance.gameMode == GameMode.KnockOut)
             {
                 // Knockout sets only dimension 2.
-                googlePrefabInstane.LogTiming(new TimingHitBuilder().SetCustomDimension(2, "LeagueType_" + GameManager.Instance.KnockoutLeagueType)
+                googleAnalytics.LogTiming(new TimingHitBuilder().SetCustomDimension(2, "LeagueType_" + GameManager.Instance.KnockoutLeagueType)
                                               .SetTimingCategory("GamePlayTime")
                                               .SetTimingInterval((long)Time.timeSinceLevelLoad)
                                               .SetTimingLabel("KnockOutGameMode"));
