@@ -16,7 +16,7 @@ public class ShowCertificate : MonoBehaviour
 
     void OnGUI()
     {
-        var mess = string.IsNullOrEmpty(certificate) ? "NULL" : certificate;
-        GUI.Label(new Rect(0, 0, Screen.width, Screen.height), mess);
+        var text = string.IsNullOrEmpty(certificate) ? "NULL" : certificate;
+        GUI.Label(new Rect(0, 0, Screen.width, Screen.height), text);
     }
 }

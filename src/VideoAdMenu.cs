@@ -75,15 +75,15 @@ public class VideoAdMenu : MonoBehaviour
         {
             // The sound plays on a new object, probably so it keeps playing while the menu moves
             // on to FinalUI.
-            GameObject temp = new GameObject("Audio");
-            AudioSource aud = temp.AddComponent<AudioSource>();
-            aud.volume = 1f;
-            aud.spatialBlend = 0f;
-            aud.playOnAwake = false;
-            aud.clip = audio.clip;
-            temp.AddComponent<AudioVolumeController>();
+            GameObject soundObject = new GameObject("Audio");
+            AudioSource soundSource = soundObject.AddComponent<AudioSource>();
+            soundSource.volume = 1f;
+            soundSource.spatialBlend = 0f;
+            soundSource.playOnAwake = false;
+            soundSource.clip = audio.clip;
+            soundObject.AddComponent<AudioVolumeController>();
 
-            aud.Play();
+            soundSource.Play();
         }
 
     }
