@@ -23,9 +23,9 @@ public class MyketWrapper
             {
                 instance = new MyketWrapper();
                 
-                MyketListener findObject = UnityEngine.Object.FindObjectOfType<MyketListener>() as MyketListener;
+                MyketListener oldListener = UnityEngine.Object.FindObjectOfType<MyketListener>() as MyketListener;
 
-                if (findObject != null) UnityEngine.Object.Destroy(findObject.gameObject);
+                if (oldListener != null) UnityEngine.Object.Destroy(oldListener.gameObject);
 
                 GameObject go = new GameObject("MyketListener");
                 UnityEngine.Object.DontDestroyOnLoad(go);

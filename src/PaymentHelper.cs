@@ -64,8 +64,8 @@ public static class PaymentHelper
         foreach (VirtualItem item in items)
         {
             _items.Add(item.ID, item);
-            var i = (PurchasableVirtualItem)item;
-            var purchase_type = i.PurchaseType as PurchaseWithMarket;
+            var purchasable = (PurchasableVirtualItem)item;
+            var purchase_type = purchasable.PurchaseType as PurchaseWithMarket;
 
             ItemIDToMarketID.Add(item.ID, purchase_type.MarketItem.ProductId);
             MarketIDToItemID.Add(purchase_type.MarketItem.ProductId, item.ID);
@@ -291,12 +291,12 @@ public static class PaymentHelper
             Debug.LogError(ex.Message + "  \n  " + ex.StackTrace);
             return "$0";
         }
-        PurchaseWithMarket tmp = item.PurchaseType as PurchaseWithMarket;
-        if (string.IsNullOrEmpty(tmp.MarketItem.MarketPriceAndCurrency))
+        PurchaseWithMarket marketPurchase = item.PurchaseType as PurchaseWithMarket;
+        if (string.IsNullOrEmpty(marketPurchase.MarketItem.MarketPriceAndCurrency))
         {
             return "$0";
         }
-        return tmp.MarketItem.MarketPriceAndCurrency;
+        return marketPurchase.MarketItem.MarketPriceAndCurrency;
     }
 
     /// <summary>
