@@ -67,7 +67,7 @@ public class AchievementCard : MonoBehaviour
 
         Achievements.Instance.Save();
 
-        ItemMaster.GiveItem(rewardObj.itemType, (int)rewardObj.Count);
+        ItemMaster.GiveItem(rewardObj.itemType, rewardObj.Count);
 
         UpdateUI();
 
