@@ -39,13 +39,13 @@ public class ShadowControllerForTraffic : MonoBehaviour
         {
             if (transform.position.x < 0)
             {
-                Vector3 tempPos = firstPos;
-                tempPos.x *= -1;
-                shadow.localPosition = tempPos;
+                Vector3 mirrored = firstPos;
+                mirrored.x *= -1;
+                shadow.localPosition = mirrored;
 
-                tempPos = firstScale;
-                tempPos.x *= -1;
-                shadow.localScale = tempPos;
+                mirrored = firstScale;
+                mirrored.x *= -1;
+                shadow.localScale = mirrored;
             }
             else
             {

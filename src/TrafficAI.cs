@@ -116,9 +116,9 @@ public class TrafficAI : MonoBehaviour
         myRigidbody.Sleep();
     }
 
-    void OnVisibleChange(bool state)
+    void OnVisibleChange(bool visible)
     {
-        if (state)
+        if (visible)
         {
             if (!IsCrashed)
             {

@@ -101,10 +101,10 @@ public class TrafficFlasherLight : MonoBehaviour
 		}
 		else
 		{
-			Color cBreak = BrakeLightLeft.material.GetColor("_TintColor");
-			cBreak.a = Mathf.Lerp(cBreak.a, MinAlpha, 0.2f * (1 / FadeOutTime));
-			BrakeLightLeft.material.SetColor("_TintColor", cBreak);
-			BrakeLightRight.material.SetColor("_TintColor", cBreak);
+			Color cBrake = BrakeLightLeft.material.GetColor("_TintColor");
+			cBrake.a = Mathf.Lerp(cBrake.a, MinAlpha, 0.2f * (1 / FadeOutTime));
+			BrakeLightLeft.material.SetColor("_TintColor", cBrake);
+			BrakeLightRight.material.SetColor("_TintColor", cBrake);
 		}
 	}
 	

@@ -37,13 +37,13 @@ public class TrafficManager : MonoBehaviour
     /// Tracks the free stretches of one lane during a placement round; each placed car splits one
     /// stretch in two.
     /// </summary>
-    private class LineStatue
+    private class LineStatus
     {
         private const int MaxExtentLenght = 30;
         private bool failedLastTime;
         private int filledExtents;
         private Extent[] extents;
-        public LineStatue()
+        public LineStatus()
         {
             extents = new Extent[MaxExtentLenght];
         }
@@ -101,7 +101,7 @@ public class TrafficManager : MonoBehaviour
     List<int> CarsToPlace = new List<int>();
     List<int> PlacedCars = new List<int>();
     List<int> AvailableLineIndexes;
-    LineStatue[] Lines;
+    LineStatus[] Lines;
     Transform CamTransform;
     [HideInInspector]
     public bool HasOppositLines;
@@ -114,11 +114,10 @@ public class TrafficManager : MonoBehaviour
 
 	private void Awake()
     {
-        // Despite the name, this is true when the mode is not Career.
-        bool isCarreer = !(GameManager.Instance.gameMode == GameMode.Career);
+        bool notCareer = !(GameManager.Instance.gameMode == GameMode.Career);
 		CamTransform = Camera.main.transform;
 		AvailableLineIndexes = new List<int>(4) { 0, 1, 2, 3 };
-		Lines = new LineStatue[4];
+		Lines = new LineStatus[4];
         HasOppositLines = GameManager.Instance.IsTowWayGame;
 
         if (Instance == null)
@@ -136,7 +135,7 @@ public class TrafficManager : MonoBehaviour
         // CarsToPlace.
         for (int i = 0; i < numberOfCarsInPool; i++)
         {
-            if(!isCarreer)
+            if(!notCareer)
             {
                 if (trafficObjects[i % trafficObjects.Length].IsBig) continue;
             }
@@ -172,7 +171,7 @@ public class TrafficManager : MonoBehaviour
         // Waits a physics step before placing; the collider bounds used below come from the cars'
         // current positions.
         yield return new WaitForFixedUpdate();
-        ResetPositionParamteres(area);
+        ResetPositionParameters(area);
 
         for (int i = 0; i < ReservedCars.Count; i++)
         {
@@ -206,7 +205,7 @@ public class TrafficManager : MonoBehaviour
         }
     }
 
-    void ResetPositionParamteres(Bounds Area)
+    void ResetPositionParameters(Bounds Area)
     {
         AvailableLineIndexes.Clear();
         AvailableLineIndexes.Capacity = 4;
@@ -217,7 +216,7 @@ public class TrafficManager : MonoBehaviour
 
         for (int i = 0; i < Lines.Length; i++)
         {
-            if (Lines[i] == null) Lines[i] = new LineStatue();
+            if (Lines[i] == null) Lines[i] = new LineStatus();
             // Lanes start no closer than the end of BannedArea, so cars are not placed inside it.
             Lines[i].Reset(Mathf.Max(Area.min.z,BannedArea.bounds.max.z), Area.max.z);
         }
