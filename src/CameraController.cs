@@ -50,7 +50,7 @@ public class CameraFixed : MonoBehaviour, IEzSaver
 	public Transform MotionParticle;
 	private Transform myTransform;
 	private bool OnShake;
-	private float w;
+	private float shakeWeight;
 	private CarMove userCar;
 	private Camera cam;
 	private Vector3 originalRotation;
@@ -128,12 +128,12 @@ public class CameraFixed : MonoBehaviour, IEzSaver
 		BaseFOV = Mathf.Max (BaseFOV, 40);
 		if (!OnShake)
 		{
-			w = 1;
+			shakeWeight = 1;
 			StartCoroutine (Shaking (scale));
 		} else
 		{
 			// A hit during a shake only resets the weight, so a second coroutine is never started.
-			w = 1;
+			shakeWeight = 1;
 		}
 	}
 
@@ -208,18 +208,18 @@ public class CameraFixed : MonoBehaviour, IEzSaver
 		OnShake = true;
 		Vector3 noise = Vector3.zero;
 		noise.z = 0;
-		while (w > 0)
+		while (shakeWeight > 0)
 		{
-			// Amplitude follows w, which drops by unscaled time from 1, so a shake lasts about one
-			// second whatever the time scale.
-			noise.x = UnityEngine.Random.Range (-1.0f, 1.0f) * w;
-			noise.y = UnityEngine.Random.Range (-1.0f, 1.0f) * w;
+			// Amplitude follows shakeWeight, which drops by unscaled time from 1, so a shake lasts
+			// about one second whatever the time scale.
+			noise.x = UnityEngine.Random.Range (-1.0f, 1.0f) * shakeWeight;
+			noise.y = UnityEngine.Random.Range (-1.0f, 1.0f) * shakeWeight;
 			myTransform.localEulerAngles = originalRotation + (noise * scale);
 			
 			
 			base.transform.position += new Vector3 (noise.x, 0, noise.y) * scale * PositionShake;
 			yield return null;
-			w -= Time.unscaledDeltaTime;
+			shakeWeight -= Time.unscaledDeltaTime;
 		}
 
 		myTransform.localEulerAngles = originalRotation;
@@ -318,10 +318,10 @@ public class CameraFixed : MonoBehaviour, IEzSaver
 	{
 		// If several cars are tagged Player, the last one found wins. With none, userCar stays
 		// null and LateUpdate skips the FOV and effect updates.
-		foreach (var t in FindObjectsOfType <CarMove>())
+		foreach (var car in FindObjectsOfType <CarMove>())
 		{
-			if (t.CompareTag ("Player"))
-				userCar = t;
+			if (car.CompareTag ("Player"))
+				userCar = car;
 		}
 	}
 	

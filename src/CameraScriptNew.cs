@@ -81,13 +81,13 @@ public class CameraScriptNew : MonoBehaviour {
 		velocityOfTarget = Mathf.Lerp(velocityOfTarget, targetVelocityMagnitude, Time.fixedDeltaTime * 2);
 		GetComponent<Camera>().fieldOfView = Mathf.Lerp (GetComponent<Camera>().fieldOfView, targetFov, Time.deltaTime * 3);
 
-		// Standard perspective scale 1 / tan(fov / 2) divided by the aspect ratio; 0.0174532924
-		// converts degrees to radians. At fov 60 this is about 1.732 / aspect.
-		myProjectionMatrix.m00 = ( 1 / Mathf.Tan( GetComponent<Camera>().fieldOfView / 2 * 0.0174532924f ) / ( (float) Screen.width / (float)Screen.height ) );
+		// Standard perspective scale 1 / tan(fov / 2) divided by the aspect ratio. At fov 60
+		// this is about 1.732 / aspect.
+		myProjectionMatrix.m00 = ( 1 / Mathf.Tan( GetComponent<Camera>().fieldOfView / 2 * Mathf.Deg2Rad ) / ( (float) Screen.width / Screen.height ) );
 		// A non-zero m02 or m12 shifts the frustum sideways or vertically without rotating the
 		// camera; the default vertObl of -0.25 moves the image off-centre.
 		myProjectionMatrix.m02 = horizObl;
-		myProjectionMatrix.m11 = (1 / Mathf.Tan( GetComponent<Camera>().fieldOfView / 2 * 0.0174532924f ) );
+		myProjectionMatrix.m11 = (1 / Mathf.Tan( GetComponent<Camera>().fieldOfView / 2 * Mathf.Deg2Rad ) );
 		myProjectionMatrix.m12 = vertObl;
 		// OpenGL-style depth terms from the near and far planes; near must differ from far or this
 		// divides by zero.
@@ -102,9 +102,9 @@ public class CameraScriptNew : MonoBehaviour {
 		if (type == RaceCameraType.Back || type == RaceCameraType.Far) {
 			// Look point on a sphere of radiusOfCameraTarget around the target, on the opposite
 			// side from the camera (teta + 180), lowered or raised by the car's pitch.
-			cameraTargetPosition.x = radiusOfCameraTarget * (Mathf.Cos ((tetaForTarget + 180) * 0.0174532924f) * Mathf.Sin ((phieOfCameraTarget - phieOffset) * 0.0174532924f));
-			cameraTargetPosition.y = radiusOfCameraTarget * Mathf.Cos ((phieOfCameraTarget - phieOffset) * 0.0174532924f);
-			cameraTargetPosition.z = radiusOfCameraTarget * (Mathf.Sin ((tetaForTarget + 180) * 0.0174532924f) * Mathf.Sin ((phieOfCameraTarget - phieOffset) * 0.0174532924f));
+			cameraTargetPosition.x = radiusOfCameraTarget * (Mathf.Cos ((tetaForTarget + 180) * Mathf.Deg2Rad) * Mathf.Sin ((phieOfCameraTarget - phieOffset) * Mathf.Deg2Rad));
+			cameraTargetPosition.y = radiusOfCameraTarget * Mathf.Cos ((phieOfCameraTarget - phieOffset) * Mathf.Deg2Rad);
+			cameraTargetPosition.z = radiusOfCameraTarget * (Mathf.Sin ((tetaForTarget + 180) * Mathf.Deg2Rad) * Mathf.Sin ((phieOfCameraTarget - phieOffset) * Mathf.Deg2Rad));
 			myTransform.rotation = Quaternion.Lerp(myTransform.rotation, Quaternion.LookRotation(target.position + cameraTargetPosition - myTransform.position), Time.deltaTime * 4);
 		} else if (type != RaceCameraType.Inside)
 			myTransform.rotation = target.rotation;
@@ -127,9 +127,9 @@ public class CameraScriptNew : MonoBehaviour {
 	/// in degrees.
 	/// </summary>
 	private void CalcPolarPosition () {
-		targetPosition.x = distance * (Mathf.Cos (teta * 0.0174532924f) * Mathf.Sin ((phie + phieOffset) * 0.0174532924f)) + target.position.x;
-		targetPosition.y = distance * Mathf.Cos ((phie + phieOffset) * 0.0174532924f) + target.position.y;
-		targetPosition.z = distance * (Mathf.Sin (teta * 0.0174532924f) * Mathf.Sin ((phie + phieOffset) * 0.0174532924f)) + target.position.z;
+		targetPosition.x = distance * (Mathf.Cos (teta * Mathf.Deg2Rad) * Mathf.Sin ((phie + phieOffset) * Mathf.Deg2Rad)) + target.position.x;
+		targetPosition.y = distance * Mathf.Cos ((phie + phieOffset) * Mathf.Deg2Rad) + target.position.y;
+		targetPosition.z = distance * (Mathf.Sin (teta * Mathf.Deg2Rad) * Mathf.Sin ((phie + phieOffset) * Mathf.Deg2Rad)) + target.position.z;
 	}
 
 	void OnDrawGizmosSelected() {

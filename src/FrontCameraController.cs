@@ -17,9 +17,9 @@ public class FrontCameraController : ThirdCameraController
 
     public override void UpdateCamPos(Transform cameraTransform, Transform Target)
     {
-        Vector3 CargetPos = Target.position + Offset;
+        Vector3 TargetPos = Target.position + Offset;
 
-        cameraTransform.position = CargetPos;
+        cameraTransform.position = TargetPos;
     }
 
     public override Vector3 GetMotionEffectLocalPos()
