@@ -50,7 +50,7 @@ public class CurrentClassicStat
         OverTakeScore = OverTakeAmount * 10 * 25;
         // Power 1.2 makes combos grow a little faster than linearly; e.g. a combo of 10 gives
         // about 15.85 × 150 ≈ 2377.
-        OverTakeComboScore = Mathf.Pow((float)OverTakeComboAmount, 1.2f) * 150;
+        OverTakeComboScore = Mathf.Pow(OverTakeComboAmount, 1.2f) * 150;
         ZicZacScore = ZicZacAmount * 100;
         ZicZacComboScore = ZicZacComboAmount * 300;
         KeepAbove100KmhScore = KeepAbove100KmhAmount * 5 * 25;
@@ -65,7 +65,7 @@ public class CurrentClassicStat
     {
         DistanceMoney = DistanceAmount * 120;
         OverTakeMoney = OverTakeAmount * 10;
-        OverTakeComboMoney = Mathf.Pow((float)OverTakeComboAmount, 1.2f) * 15;
+        OverTakeComboMoney = Mathf.Pow(OverTakeComboAmount, 1.2f) * 15;
         ZicZacMoney = ZicZacAmount * 10;
         ZicZacComboMoney = ZicZacComboAmount * 15;
         KeepAbove100KmhMoney = KeepAbove100KmhAmount * 5;

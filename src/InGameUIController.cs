@@ -130,7 +130,7 @@ public class InGameUIController : MonoBehaviour
 
     private Camera MainCamera;
 
-    private int lastScoreValue;
+    private int lastComboCount;
     private float LastMeasuredtime;
     private bool ShownHighScoreRecord, ShownComboRecord;
 
@@ -412,11 +412,11 @@ public class InGameUIController : MonoBehaviour
             overtakeComboLabel.text = carOverTake.CurrentComboCount.ToString();
             // The floating number is refreshed only when the combo changes to a new nonzero value;
             // a drop to zero leaves the old text.
-            if (carOverTake.CurrentComboCount != 0 && carOverTake.CurrentComboCount != lastScoreValue)
+            if (carOverTake.CurrentComboCount != 0 && carOverTake.CurrentComboCount != lastComboCount)
             {
                 middleScreenScoreObject.GetComponentInChildren<UILabel>().text = carOverTake.CurrentComboCount.ToString();
 
-                if (lastScoreValue != carOverTake.CurrentComboCount)
+                if (lastComboCount != carOverTake.CurrentComboCount)
                 {
                     // The floating number is placed over the car's screen position at the moment
                     // the combo changes, then its tweens restart from the beginning.
@@ -433,7 +433,7 @@ public class InGameUIController : MonoBehaviour
 
             // The last value is stored even when it is zero, so the same count reached again after
             // a reset triggers the animation again.
-            lastScoreValue = carOverTake.CurrentComboCount;
+            lastComboCount = carOverTake.CurrentComboCount;
 
         }
 

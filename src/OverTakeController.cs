@@ -13,11 +13,11 @@ public class OverTakeController : MonoBehaviour {
 
     public int CurrentComboCount
     {
-        get { return (int)tempCombo; }
+        get { return comboCount; }
     }
     public void Reset()
     {
-        tempCombo = (safeInt)0;
+        comboCount = 0;
         // Infinity means no pass yet. The time difference is then negative infinity, so the combo
         // neither grows nor resets until a pass.
         lastExitTime = float.PositiveInfinity;
@@ -43,10 +43,10 @@ public class OverTakeController : MonoBehaviour {
     public float maxComboTime = 3.0f; //time between two overTake to make combo
     float lastExitTime = float.PositiveInfinity;
 
-    safeInt tempCombo;
+    safeInt comboCount;
     List<GameObject> BlackList = new List<GameObject>();
     public System.Action<Collider> OnOverTake = (a) => { };
-    List<Collider> DependingColliders = new List<Collider>();
+    List<Collider> PendingColliders = new List<Collider>();
     #endregion
 
     #region Losses
@@ -58,26 +58,26 @@ public class OverTakeController : MonoBehaviour {
             {
                 GetComponent<AudioSource>().PlayOneShot(GetComponent<AudioSource>().clip);
             }
-            if (!DependingColliders.Contains(other))
+            if (!PendingColliders.Contains(other))
             {
-                DependingColliders.Add(other);
+                PendingColliders.Add(other);
 
             }
         }
     }
     void OnTriggerExit(Collider other)
     {
-        if (!myCar.Crached && other.tag == "Traffic" && !BlackList.Contains(other.gameObject) && DependingColliders.Contains(other))
+        if (!myCar.Crached && other.tag == "Traffic" && !BlackList.Contains(other.gameObject) && PendingColliders.Contains(other))
         {
            
             StartCoroutine(AddToBlackList(other.gameObject));
-            DependingColliders.Remove(other);
+            PendingColliders.Remove(other);
             // Ghost cars are still blacklisted and cleared, but earn no score or combo.
             if (myCar.gameObject.layer != LayerMask.NameToLayer("PlayerGhost"))
             {
                 ScoreManager.Instance.IncCloseOvertake();
                 lastExitTime = Time.time;
-                CheckTackeover();
+                CheckCombo();
                 OnOverTake(other);
             }
         }
@@ -99,24 +99,24 @@ public class OverTakeController : MonoBehaviour {
     /// lastExitTime raises the combo, so each pass counts once. Passes at 10.0 s and 12.5 s give
     /// combo 1 then 2, and a step 3 s after the last pass resets it to 0.
     /// </summary>
-    void CheckTackeover()
+    void CheckCombo()
     {
         if ((Time.time - lastExitTime) < maxComboTime)
         {
             if (lastExitTime == Time.time)
             {
-                tempCombo = (safeInt)((int)tempCombo + 1);
+                comboCount = comboCount + 1;
                 if (overTakeSound != null)
                 {
                     overTakeSound.Play();
                 }
-                ScoreManager.Instance.ComboInGame((int)tempCombo);
-                ScoreManager.Instance.SetComboOverTake((int)tempCombo);
+                ScoreManager.Instance.ComboInGame(comboCount);
+                ScoreManager.Instance.SetComboOverTake(comboCount);
             }
         }
         else
         {
-            tempCombo = (safeInt)0;
+            comboCount = 0;
         }
     }
 
@@ -125,13 +125,13 @@ public class OverTakeController : MonoBehaviour {
     void OnCollision(Collision collision)
     {
         // A car that was hit leaves the pending list, so exiting its trigger scores nothing.
-        if (DependingColliders.Contains(collision.collider))
+        if (PendingColliders.Contains(collision.collider))
         {
-            DependingColliders.Remove(collision.collider);
+            PendingColliders.Remove(collision.collider);
         }
     }
     void FixedUpdate()
     {
-        CheckTackeover();
+        CheckCombo();
     }
 }

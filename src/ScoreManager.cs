@@ -212,7 +212,7 @@ public class ScoreManager : IEzSaver
                     .SetEventCategory("RecordAmount")
                     .SetEventLabel("ClassicRecord")
                     .SetEventAction(GameManager.Instance.classicGameMode.ToString())
-                    .SetEventValue((long)1)
+                    .SetEventValue(1)
                     .SetCustomMetric(
                         1, currentClassicStat.DistanceAmount.ToString("0.00"))
                     .SetCustomMetric(
@@ -254,7 +254,7 @@ public class ScoreManager : IEzSaver
                     .SetEventCategory("RecordAmount")
                     .SetEventLabel("CareerRecord")
                     .SetEventAction(GameManager.Instance.careerGameMode.ToString())
-                    .SetEventValue((long)1)
+                    .SetEventValue(1)
                     .SetCustomMetric(
                         1, currentClassicStat.DistanceAmount.ToString("0.00"))
                     .SetCustomMetric(
@@ -279,7 +279,7 @@ public class ScoreManager : IEzSaver
                 .SetEventCategory("RecordAmount")
                 .SetEventLabel("KnockOutRecord")
                 .SetEventAction("LeagueType_"+GameManager.Instance.KnockoutLeagueType)
-                .SetEventValue((long)1)
+                .SetEventValue(1)
                 .SetCustomMetric(
                     1, currentClassicStat.DistanceAmount.ToString("0.00"))
                 .SetCustomMetric(
@@ -313,36 +313,36 @@ public class ScoreManager : IEzSaver
     {
         var highscore = createHighscoreFromStats(totalScore);
 
-        string mod;
+        string modeName;
 
         // Any mode other than Endless is reported as TimeTrial.
         if (mode == ClassicGameMode.Endless)
         {
             if (GameManager.Instance.IsTowWayGame)
-                mod = "Twoway";
+                modeName = "Twoway";
             else
-                mod = "OneWay";
+                modeName = "OneWay";
         }
         else
         {
-            mod = "TimeTrial";
+            modeName = "TimeTrial";
         }
 
         var serializedHighscore = JsonConvert.SerializeObject(highscore);
 
         // The JSON is appended as a raw form field without URL encoding.
         HttpWebRequestSender.Instance.SendPostRequest("Highwayracerusers/saveHighscore",
-            "mode=" + mod + "&score=" + serializedHighscore,OnServerResponse);
+            "mode=" + modeName + "&score=" + serializedHighscore,OnServerResponse);
 
     }
 
 
     //------- اگه رکوردش رو زده تشویق بشه و صدای دیکه پخش بشه
-    public void ComboInGame(int TempCombo)
+    public void ComboInGame(int combo)
     {
         if (Achievements.Instance)
         {
-            Achievements.Instance.CheckCloseCombo(TempCombo);
+            Achievements.Instance.CheckCloseCombo(combo);
         }
         if(GameManager.Instance.gameMode != GameMode.Classic)
             return;
@@ -354,7 +354,7 @@ public class ScoreManager : IEzSaver
                 {
                     // The > 0 check keeps a first-ever run from raising a "record beaten" event
                     // when there is no earlier record.
-                    if (userScoreData.Twoway.MaxComboOverTake < TempCombo && userScoreData.Twoway.MaxComboOverTake > 0)
+                    if (userScoreData.Twoway.MaxComboOverTake < combo && userScoreData.Twoway.MaxComboOverTake > 0)
                     {
                         if(OnComboRecordUpdate != null)
                             OnComboRecordUpdate();
@@ -362,7 +362,7 @@ public class ScoreManager : IEzSaver
                 }
                 else
                 {
-                    if (userScoreData.OneWay.MaxComboOverTake < TempCombo && userScoreData.OneWay.MaxComboOverTake > 0)
+                    if (userScoreData.OneWay.MaxComboOverTake < combo && userScoreData.OneWay.MaxComboOverTake > 0)
                     {
                         if (OnComboRecordUpdate != null)
                             OnComboRecordUpdate();
@@ -370,7 +370,7 @@ public class ScoreManager : IEzSaver
                 }
                 break;
             case ClassicGameMode.TimeTrial:
-                if (userScoreData.TimeTrial.MaxComboOverTake < TempCombo && userScoreData.TimeTrial.MaxComboOverTake > 0)
+                if (userScoreData.TimeTrial.MaxComboOverTake < combo && userScoreData.TimeTrial.MaxComboOverTake > 0)
                 {
                     if (OnComboRecordUpdate != null)
                         OnComboRecordUpdate();
@@ -466,7 +466,7 @@ public class ScoreManager : IEzSaver
             return;
 
         // Stays 0 unless this run set a new record.
-        float temphighscore = 0;
+        float newHighScore = 0;
 
         switch (GameManager.Instance.classicGameMode)
         {
@@ -484,7 +484,7 @@ public class ScoreManager : IEzSaver
                         // it; the combo check below may still raise it.
                         userScoreData.Twoway = createHighscoreFromStats(currentClassicStat.TotalScore, userScoreData.Twoway.MaxComboOverTake);
 
-                        temphighscore = userScoreData.Twoway.HighScore;
+                        newHighScore = userScoreData.Twoway.HighScore;
 
                     }
 
@@ -512,7 +512,7 @@ public class ScoreManager : IEzSaver
                         }
                         userScoreData.OneWay = createHighscoreFromStats(currentClassicStat.TotalScore, userScoreData.OneWay.MaxComboOverTake);
 
-                        temphighscore = userScoreData.OneWay.HighScore;
+                        newHighScore = userScoreData.OneWay.HighScore;
 
 
                     }
@@ -540,7 +540,7 @@ public class ScoreManager : IEzSaver
 
                     userScoreData.TimeTrial = createHighscoreFromStats(currentClassicStat.TotalScore, userScoreData.TimeTrial.MaxComboOverTake);
 
-                    temphighscore = userScoreData.TimeTrial.HighScore;
+                    newHighScore = userScoreData.TimeTrial.HighScore;
                 }
 
                 if (userScoreData.TimeTrial.MaxComboOverTake < currentClassicStat.OverTakeComboAmount)
@@ -561,7 +561,7 @@ public class ScoreManager : IEzSaver
         // Saves again; when called from SaveAndResetClassicParams the file is written twice.
         SaveToFile();
 
-        NotifyAchievementOnHighScore(temphighscore);
+        NotifyAchievementOnHighScore(newHighScore);
     }
 
     #region Recovery

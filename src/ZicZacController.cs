@@ -6,15 +6,15 @@ public class ZicZacController : MonoBehaviour
 {
     public float ComboMaxTime = 10;
     private float LastTime = Mathf.Infinity;
-    private safeInt tempCombo;
+    private safeInt comboCount;
 
-    private const float MaxNewZizZacDeltaTime = 1.5f;
+    private const float MaxNewZicZacDeltaTime = 1.5f;
 
     private CarMove myCar;
     private System.Collections.Generic.List<GameObject> trafficsCars = new System.Collections.Generic.List<GameObject>();
     private System.Collections.Generic.List<GameObject> BlackList = new System.Collections.Generic.List<GameObject>();
 
-    private System.Collections.Generic.List<Collider> DependingColliders = new System.Collections.Generic.List<Collider>(); 
+    private System.Collections.Generic.List<Collider> PendingColliders = new System.Collections.Generic.List<Collider>(); 
 
     void Awake()
     {
@@ -25,7 +25,7 @@ public class ZicZacController : MonoBehaviour
 
     public void Reset()
     {
-        tempCombo = 0;
+        comboCount = 0;
         LastTime = Mathf.Infinity;
         BlackList.Clear();
     }
@@ -44,7 +44,7 @@ public class ZicZacController : MonoBehaviour
 
     public int CurrentComboCount
     {
-        get { return tempCombo; }
+        get { return comboCount; }
     }
 
     void OnTriggerEnter(Collider other)
@@ -57,12 +57,12 @@ public class ZicZacController : MonoBehaviour
             if (!trafficsCars.Contains(other.gameObject))
             {
                 trafficsCars.Add(other.gameObject);
-                CheackZicZac();
+                CheckZicZac();
 
 
-                if (!DependingColliders.Contains(other))
+                if (!PendingColliders.Contains(other))
                 {
-                    DependingColliders.Add(other);
+                    PendingColliders.Add(other);
                 }
             }
         }
@@ -73,20 +73,20 @@ public class ZicZacController : MonoBehaviour
         if (other.CompareTag("Traffic"))
         {
             trafficsCars.Remove(other.gameObject);
-            DependingColliders.Remove(other);
+            PendingColliders.Remove(other);
         }
 
     }
 
     private void OnCollision(Collision collision)
     {
-        if (DependingColliders.Contains(collision.collider))
+        if (PendingColliders.Contains(collision.collider))
         {
-            DependingColliders.Remove(collision.collider);
+            PendingColliders.Remove(collision.collider);
         }
     }
 
-    void CheackZicZac()
+    void CheckZicZac()
     {
         if (myCar.Crached)
             return;
@@ -113,13 +113,13 @@ public class ZicZacController : MonoBehaviour
 
                 if (Time.time - LastTime < ComboMaxTime)
                 {
-                    tempCombo++;
-                    ScoreManager.Instance.SetComboZicZac(tempCombo);
+                    comboCount++;
+                    ScoreManager.Instance.SetComboZicZac(comboCount);
                 }
                 else
                 {
-                    tempCombo = 1;
-                    ScoreManager.Instance.SetComboZicZac(tempCombo);
+                    comboCount = 1;
+                    ScoreManager.Instance.SetComboZicZac(comboCount);
                 }
 
                 LastTime = Time.time;
@@ -127,7 +127,7 @@ public class ZicZacController : MonoBehaviour
         }
         else if (Time.time - LastTime > ComboMaxTime)
         {
-            tempCombo = 0;
+            comboCount = 0;
         }
     }
 
@@ -139,7 +139,7 @@ public class ZicZacController : MonoBehaviour
 
         // Two overtakes less than 1.5 s apart at different lane x positions (more than 0.1 apart)
         // count as a zigzag.
-        if (Time.time - LastOverTakeTime < MaxNewZizZacDeltaTime)
+        if (Time.time - LastOverTakeTime < MaxNewZicZacDeltaTime)
         {
             if (Mathf.Abs(other.transform.position.x - LastOverTakePos) > 0.1f)
             {
@@ -151,13 +151,13 @@ public class ZicZacController : MonoBehaviour
 
                 if (Time.time - LastTime < ComboMaxTime)
                 {
-                    tempCombo++;
-                    ScoreManager.Instance.SetComboZicZac(tempCombo);
+                    comboCount++;
+                    ScoreManager.Instance.SetComboZicZac(comboCount);
                 }
                 else
                 {
-                    tempCombo = 1;
-                    ScoreManager.Instance.SetComboZicZac(tempCombo);
+                    comboCount = 1;
+                    ScoreManager.Instance.SetComboZicZac(comboCount);
                 }
 
                 LastTime = Time.time;
@@ -179,6 +179,6 @@ public class ZicZacController : MonoBehaviour
 
     void FixedUpdate()
     {
-        CheackZicZac();
+        CheckZicZac();
     }
 }
