@@ -16,10 +16,10 @@ public class CarInput : MonoBehaviour
     private float accelerometerCurrntX = 0f;
     private float keyboardCurrntX = 0f;
     private TouchInput touchInput = new TouchInput();
-    private bool nitroRequset = false;
+    private bool nitroRequest = false;
     private float SteerSliderValue, TouchSteerValue;
     private float nitroingTime = 0f;
-    private bool NitroPrees = false;
+    private bool NitroPressed = false;
     private struct TouchInput
     {
         public bool Throttle;
@@ -71,19 +71,19 @@ public class CarInput : MonoBehaviour
             return;
         }
 
-        UpdateAcclerationStatues();
+        UpdateAccelerationStatus();
         car.braking = touchInput.Brake || Input.GetAxisRaw("Vertical") < 0;
         // Braking overrides throttle, including auto acceleration.
         car.accelerating = (touchInput.Throttle || Input.GetAxisRaw("Vertical") > 0 || GameSettings.Instance.data.accerationType == AccelerationType.Auto) && !car.braking;
 
 
         // nitro
-        nitroRequset = nitroRequset || Input.GetKeyDown(KeyCode.LeftShift);
+        nitroRequest = nitroRequest || Input.GetKeyDown(KeyCode.LeftShift);
         if (car.nitroInUse && !car.IsUsingDoubleNitroPower)
         {
             // Double nitro starts on a new request while nitro is active, or after nitro has run
             // more than TimeToDoubleNitro seconds while the button or Shift is held.
-            if (nitroRequset || (nitroingTime > TimeToDoubleNitro && (NitroPrees || Input.GetKey(KeyCode.LeftShift))))
+            if (nitroRequest || (nitroingTime > TimeToDoubleNitro && (NitroPressed || Input.GetKey(KeyCode.LeftShift))))
             {
                 car.UseDoubleNitroPower();
             }
@@ -94,12 +94,12 @@ public class CarInput : MonoBehaviour
             nitroingTime = 0;
         }
 
-        if (nitroRequset)
+        if (nitroRequest)
         {
             car.nitroInUse = true;
         }
         // The request is consumed every frame, so each press or Shift down counts once.
-        nitroRequset = false;
+        nitroRequest = false;
     }
 
     #region input
@@ -122,13 +122,13 @@ public class CarInput : MonoBehaviour
     }
     public void CarNitroPress()
     {
-        nitroRequset = true;
-        NitroPrees = true;
+        nitroRequest = true;
+        NitroPressed = true;
     }
 
     public void CarNitroRelease()
     {
-        NitroPrees = false;
+        NitroPressed = false;
     }
 
     public void SteerSliderValueChange()
@@ -167,7 +167,7 @@ public class CarInput : MonoBehaviour
         }
     }
 
-    void UpdateAcclerationStatues()
+    void UpdateAccelerationStatus()
     {
         if (GameSettings.Instance.data.accerationType == AccelerationType.Auto)
         {

@@ -86,9 +86,8 @@ public class CarMotionVisualEffect : MonoBehaviour
         if (car.IsChangingGear)
         {
 
-            float GearChangeRot = GearXRotation;
             newRotation.x = Mathf.Lerp(newRotation.x,
-                GearChangeRot
+                GearXRotation
                 , GearChangeEffectSpeed * Time.deltaTime);
         }
         else

@@ -373,15 +373,15 @@ public class CarMove : MonoBehaviour
         // Refill time is proportional to what is missing: from 0.35 with 20 s full, it takes 13 s
         // after a 0.5 s delay.
         float FillTime = nitroTimeTakeToFull - nitroVolume * nitroTimeTakeToFull;
-        float w = 0;
-        while (w < 1)
+        float fillProgress = 0;
+        while (fillProgress < 1)
         {
             if (nitroVolume >= 1)
             {
                 break;
             }
-            w += Time.deltaTime * (1f / FillTime);
-            nitroVolume = Mathf.Lerp(NitroFirstVolume, 1f, w);
+            fillProgress += Time.deltaTime * (1f / FillTime);
+            nitroVolume = Mathf.Lerp(NitroFirstVolume, 1f, fillProgress);
             yield return null;
         }
         yield return null;

@@ -137,17 +137,17 @@ public class Health : MonoBehaviour, IHealth {
         if (!other.collider.isTrigger) {
             LastHitTime = Time.time;
 
-			float mag = GetComponent <Rigidbody>().velocity.magnitude;
+			float ownSpeed = GetComponent <Rigidbody>().velocity.magnitude;
 			float hitMag = other.relativeVelocity.magnitude;
 
 			// Against a static object the share is impact speed over MaxVelDif: 10 over 20 gives
 			// 0.5.
 			hitMag /= MaxVelDif;
 
-			if (other.collider.GetComponent <Rigidbody>() != null && other.collider.GetComponent <Rigidbody>().velocity.magnitude + mag > 0) {
+			if (other.collider.GetComponent <Rigidbody>() != null && other.collider.GetComponent <Rigidbody>().velocity.magnitude + ownSpeed > 0) {
 				// Against a moving body the share is that body's speed over the sum of both
 				// speeds: 30 against our 10 gives 0.75. Two stopped bodies keep the impact share.
-				hitMag = other.collider.GetComponent <Rigidbody>().velocity.magnitude / (other.collider.GetComponent <Rigidbody>().velocity.magnitude + mag);
+				hitMag = other.collider.GetComponent <Rigidbody>().velocity.magnitude / (other.collider.GetComponent <Rigidbody>().velocity.magnitude + ownSpeed);
 			}
 
 			// Every counted hit takes at least 20% and at most 100% of HealthDecreaseIntensity, so

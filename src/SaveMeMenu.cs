@@ -88,14 +88,14 @@ public class SaveMeMenu : MonoBehaviour
 	
 	private void UnCrashCar()
 	{
-		UserCarBlinkTillEmptySpace t = userCar.GetComponent<UserCarBlinkTillEmptySpace>();
-		if (t == null)
+		UserCarBlinkTillEmptySpace blink = userCar.GetComponent<UserCarBlinkTillEmptySpace>();
+		if (blink == null)
 		{
-			t = userCar.gameObject.AddComponent<UserCarBlinkTillEmptySpace>();
+			blink = userCar.gameObject.AddComponent<UserCarBlinkTillEmptySpace>();
 		}
-		t.BlinkAndReset();
-		t.OnBlinkingEnd -= UnRegisterUnCrashEvent;
-		t.OnBlinkingEnd += UnRegisterUnCrashEvent;
+		blink.BlinkAndReset();
+		blink.OnBlinkingEnd -= UnRegisterUnCrashEvent;
+		blink.OnBlinkingEnd += UnRegisterUnCrashEvent;
 	}
 	
 	private void UnRegisterUnCrashEvent()

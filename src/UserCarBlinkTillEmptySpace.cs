@@ -15,7 +15,7 @@ public class UserCarBlinkTillEmptySpace : MonoBehaviour
     Transform myTransform;
     Renderer[] myRenders;
     bool RenderersStatus = true;
-    int defualtLayer;
+    int defaultLayer;
 
     CarMove myCar;
 
@@ -32,7 +32,7 @@ public class UserCarBlinkTillEmptySpace : MonoBehaviour
 
         myTransform = this.transform;
 
-        defualtLayer = this.gameObject.layer;
+        defaultLayer = this.gameObject.layer;
     }
 
 
@@ -45,7 +45,7 @@ public class UserCarBlinkTillEmptySpace : MonoBehaviour
     {
         StopAllCoroutines();
 
-        gameObject.layer = defualtLayer;
+        gameObject.layer = defaultLayer;
 
         // RenderersStatus true means the renderers are visible. Otherwise one more toggle brings
         // them back.
@@ -91,7 +91,7 @@ public class UserCarBlinkTillEmptySpace : MonoBehaviour
         yield return StartCoroutine(WaitForEmptyPlace());
         StopCoroutine("blink");
 
-        gameObject.layer = defualtLayer;
+        gameObject.layer = defaultLayer;
 
         if (OnBlinkingEnd != null)
             OnBlinkingEnd();

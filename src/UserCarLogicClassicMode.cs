@@ -18,7 +18,7 @@ public class UserCarLogicClassicMode : UserCarBaseCollisionHandler
         myCar.Crach();
         Crached = myCar.Crached;
         // Keeps repeated crashes from queuing more than one SaveMeUI.
-        if (!isRestrating)
+        if (!isRestarting)
             StartCoroutine("ResetGame");
     }
 
@@ -30,19 +30,19 @@ public class UserCarLogicClassicMode : UserCarBaseCollisionHandler
 
     void ResetToDefault()
     {
-        isRestrating = false;
+        isRestarting = false;
         StopAllCoroutines();
     }
 
-    bool isRestrating = false;
+    bool isRestarting = false;
     IEnumerator ResetGame()
     {
-        isRestrating = true;
+        isRestarting = true;
         
         yield return new WaitForSeconds(3.5f);
         Crached = false;
         MenuManager.Instance.Show("SaveMeUI");
-        isRestrating = false;
+        isRestarting = false;
     }
 
 

@@ -5,7 +5,7 @@ public class WheelsRotator : MonoBehaviour
 {
 	private float dps;
 	private Rigidbody MyRigidbody;
-	private float environment;
+	private float circumference;
 	public List<Transform> wheels;
 	
 	public void Start()
@@ -15,7 +15,7 @@ public class WheelsRotator : MonoBehaviour
 		{
 			// The circumference is the rendered height times pi. If no wheel is set it stays 0,
 			// and Update divides by zero.
-			environment = wheels[0].GetComponentInChildren<Renderer>().bounds.size.y * Mathf.PI;
+			circumference = wheels[0].GetComponentInChildren<Renderer>().bounds.size.y * Mathf.PI;
 		}
 	}
 	
@@ -23,7 +23,7 @@ public class WheelsRotator : MonoBehaviour
 	{
 		// Turns per second times 360 degrees gives degrees this frame; the 60 factor makes it per
 		// minute as written.
-		dps = (MyRigidbody.velocity.z / environment) * 60f * 6f * Time.deltaTime;
+		dps = (MyRigidbody.velocity.z / circumference) * 60f * 6f * Time.deltaTime;
 		
 		for (int i = 0; i < wheels.Count; i ++)
 		{
