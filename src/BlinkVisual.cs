@@ -21,9 +21,8 @@ public class BlinkVisual : MonoBehaviour
 
     void Awake()
     {
-        var temp = GetComponentsInChildren<Renderer>();
-        renderers = temp.Where((a) => a.GetComponent<HeadLightController>() == null && 
-                                                     !a.name.ToLower().Contains("shadow")).ToList();
+        renderers = GetComponentsInChildren<Renderer>().Where((r) => r.GetComponent<HeadLightController>() == null && 
+                                                     !r.name.ToLower().Contains("shadow")).ToList();
 
     }
 

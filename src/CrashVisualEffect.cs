@@ -26,7 +26,7 @@ public class CrashVisualEffect : MonoBehaviour {
 		{
 			freeIndexes.Add(i);
 			// Emitters are parented to this car, so their positions are stored in local space.
-			particles[i] = (Instantiate(ParticlePrefab) as GameObject).GetComponent<ParticleSystem>();
+			particles[i] = Instantiate(ParticlePrefab).GetComponent<ParticleSystem>();
 			particles[i].transform.parent = myTransform;
 			particles[i].Stop ();
 			particles[i].Clear();

@@ -69,7 +69,7 @@ public class LifeUIController : MonoBehaviour
     {
         for (int i = 0; i < Lifes; i++)
         {
-            GameObject go = Instantiate(LifePrefab) as GameObject;
+            GameObject go = Instantiate(LifePrefab);
             go.transform.parent = Container;
             widgets.Add(go.GetComponent<UISprite>());
             go.GetComponent<UISprite>().depth = 3;
