@@ -203,14 +203,14 @@ public class ClockController : MonoBehaviour {
 	}
 
 	private void FindCurrentState(){
-		TimeStateInfo temp = CurrentInfo;
+		TimeStateInfo previousInfo = CurrentInfo;
 		// A range unwrapped past 24 can only match TheTime + 24. For example, hour 3 falls in
 		// 20..29 as 27.
 		CurrentInfo = Array.Find(timeInfos, p=> p.MinHour<=TheTime && p.MaxHour>=TheTime);
 		if(CurrentInfo==null)
 			CurrentInfo = Array.Find(timeInfos, p=> p.MinHour<=TheTime+24&& p.MaxHour>=TheTime+24);
 		// Day and night events fire only when the state actually changes, not every frame.
-		if(temp!=CurrentInfo){
+		if(previousInfo!=CurrentInfo){
 			if(CurrentInfo.state==TimeState.AfterNoonToNight||CurrentInfo.state==TimeState.NightToMorning)
 				OnNight();
 			else
@@ -234,18 +234,18 @@ public class ClockController : MonoBehaviour {
 		if(t<CurrentInfo.MinHour)
 			t+=24;
 		// For example, range 20..29 with rotations 180..200 at hour 2 gives t = 26, fraction 6/9
-		// and R of about 193.3.
-		float R = Mathf.Lerp(CurrentInfo.StartLightXRotation,CurrentInfo.EndLightXRotation,(t-CurrentInfo.MinHour)/(CurrentInfo.MaxHour-CurrentInfo.MinHour));
-		Sun.rotation = Quaternion.Euler(R, StartLightEuluer.y, StartLightEuluer.z);
+		// and rotationX of about 193.3.
+		float rotationX = Mathf.Lerp(CurrentInfo.StartLightXRotation,CurrentInfo.EndLightXRotation,(t-CurrentInfo.MinHour)/(CurrentInfo.MaxHour-CurrentInfo.MinHour));
+		Sun.rotation = Quaternion.Euler(rotationX, StartLightEuluer.y, StartLightEuluer.z);
 	}
 
 	private void UpdateLightColor() {
 		float t = TheTime;
 		if(t<CurrentInfo.MinHour)
 			t+=24;
-		float R = Mathf.Clamp01((t-CurrentInfo.MinHour)/(CurrentInfo.MaxHour-CurrentInfo.MinHour));
-		R = CurrentInfo.Curve.Evaluate(R);
-		SunLight.color =  Color.Lerp(CurrentInfo.ColorA,CurrentInfo.ColorB,R);
+		float colorLerp = Mathf.Clamp01((t-CurrentInfo.MinHour)/(CurrentInfo.MaxHour-CurrentInfo.MinHour));
+		colorLerp = CurrentInfo.Curve.Evaluate(colorLerp);
+		SunLight.color =  Color.Lerp(CurrentInfo.ColorA,CurrentInfo.ColorB,colorLerp);
 		// The sun turns off once it points upward, meaning below the horizon, or its green channel
 		// drops under 0.2. Street lights switch only when their state differs.
 		if(-Sun.forward.y<0||SunLight.color.g<.2f){

@@ -72,7 +72,7 @@ public class DayNightShaderAgent : MonoBehaviour {
 	}
 
 	void FindMainLight(){
-		var Lights = FindObjectsOfType<Light>();
-		sun = Array.Find(Lights, p=>p.type==LightType.Directional);
+		var lights = FindObjectsOfType<Light>();
+		sun = Array.Find(lights, p=>p.type==LightType.Directional);
 	}
 }

@@ -49,7 +49,7 @@ public class SeamlessTrackCreator : MonoBehaviour {
 	bool lightsActive ;
 
     List<int> availableIndexes = new List<int>();
-    List<int> choisedIndexes = new List<int>();
+    List<int> chosenIndexes = new List<int>();
 
     List<IgnoredMesh> ignoredMeshes = new List<IgnoredMesh>(); 
 	Plane[] planes ;
@@ -103,7 +103,7 @@ public class SeamlessTrackCreator : MonoBehaviour {
         // Choose the initial tracks
         for (int i = 0; i < TracksInuseList.Length; i++)
         {
-            // Every piece chosen here goes into choisedIndexes in road order, and NextTrack
+            // Every piece chosen here goes into chosenIndexes in road order, and NextTrack
             // depends on that order.
             TracksInuseList[i] = AllPooledTracks[ChooseTrackNumber()];
         }
@@ -183,8 +183,8 @@ public class SeamlessTrackCreator : MonoBehaviour {
     public void NextTrack()
     {   
         // Move the corrent track index to availabe list
-        availableIndexes.Add(choisedIndexes[0]);
-        choisedIndexes.RemoveAt(0);
+        availableIndexes.Add(chosenIndexes[0]);
+        chosenIndexes.RemoveAt(0);
 
         // Update the visual tracks list
         UpdateTrackList();
@@ -250,7 +250,7 @@ public class SeamlessTrackCreator : MonoBehaviour {
         }
     }
     /// <summary>
-    /// Choose a availabe random index , update the available and choise list
+    /// Choose a availabe random index , update the available and chosen list
     /// </summary>
     /// <returns></returns>
     int ChooseTrackNumber()
@@ -259,7 +259,7 @@ public class SeamlessTrackCreator : MonoBehaviour {
         // the pool is larger than the number in use.
         int index = availableIndexes[Random.Range(0, availableIndexes.Count)];
         availableIndexes.Remove(index);
-        choisedIndexes.Add(index);
+        chosenIndexes.Add(index);
         return index;
     }
     /// <summary>
@@ -277,13 +277,13 @@ public class SeamlessTrackCreator : MonoBehaviour {
         }
 		clock.StartUp() ;
 
-		DayNightShaderAgent system=null ;
+		DayNightShaderAgent dayNightAgent=null ;
 
 		if(Tracks[currentEnvironmentIndex].UseNewDayNightSystem)
 		{
-			system=((GameObject)Instantiate((GameObject)Tracks[currentEnvironmentIndex].DayNightAgent)).GetComponent<DayNightShaderAgent>() ;
+			dayNightAgent=Instantiate((GameObject)Tracks[currentEnvironmentIndex].DayNightAgent).GetComponent<DayNightShaderAgent>() ;
 		}
-		clock.Init(Tracks[currentEnvironmentIndex].UseNewDayNightSystem ,system) ;
+		clock.Init(Tracks[currentEnvironmentIndex].UseNewDayNightSystem ,dayNightAgent) ;
 
 
     }
