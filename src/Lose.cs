@@ -48,18 +48,18 @@ public class Lose : MonoBehaviour
         {
             // A reason with no entry in ReasonTexts hides the label rather than showing an empty
             // string.
-            KeyValue Reason = Array.Find(ReasonTexts, delegate (KeyValue p)
+            KeyValue reasonText = Array.Find(ReasonTexts, delegate (KeyValue p)
             {
                 return p.Reason == CareerModeStats.Instance.Reason;
             });
-            if (Reason == null)
+            if (reasonText == null)
             {
                 LoseLabel.enabled = false;
             }
             else
             {
                 LoseLabel.enabled = true;
-                LoseLabel.text = Localization.dictionary[Reason.LocalizationKey][Localization.languageIndex];
+                LoseLabel.text = Localization.dictionary[reasonText.LocalizationKey][Localization.languageIndex];
             }
         }
         for (int i = 0; i < CopEnabledObjs.Length; i++)

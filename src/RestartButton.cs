@@ -29,10 +29,10 @@ public class RestartButton : MonoBehaviour
         {
             GameObject.DestroyImmediate(Characters[i].gameObject);
         }
-        TargetFinder[] TFs = Player.GetComponentsInChildren<TargetFinder>();
-        for (int i = 0; TFs != null && i < TFs.Length; i++)
+        TargetFinder[] targetFinders = Player.GetComponentsInChildren<TargetFinder>();
+        for (int i = 0; targetFinders != null && i < targetFinders.Length; i++)
         {
-            GameObject.DestroyImmediate(TFs[i]);
+            GameObject.DestroyImmediate(targetFinders[i]);
         }
     }
     public static void SetObjectsActivation(bool state)
