@@ -33,8 +33,7 @@ public class FPSDisplayScript : MonoBehaviour
         {
             // display two fractional digits (f2 format)
             float fps = accum / frames;
-            string format = System.String.Format("{0:F2} FPS", fps);
-            GetComponent<GUIText>().text = format;
+            GetComponent<GUIText>().text = System.String.Format("{0:F2} FPS", fps);
 
             // Below 10 shows red, below 30 yellow, and anything else green.
             if (fps < 10)

@@ -14,7 +14,6 @@ public class FaceCamera : MonoBehaviour {
             FindCamera();
             return;
         }
-        Quaternion TargetRotation = Quaternion.LookRotation(Target.position - transform.position);
-        transform.rotation = TargetRotation;
+        transform.rotation = Quaternion.LookRotation(Target.position - transform.position);
     }
 }
