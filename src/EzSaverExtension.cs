@@ -26,13 +26,12 @@ public static class EzSaverExtension
     {
         if (syncSaveing)
         {
-            WriteToFileData data = new WriteToFileData(fileName, obj);
-            FileHelper.WriteToMasterFile(FileHelper.ConvertToJson<T>(data.obj), data.fileName, true);
+            FileHelper.WriteToMasterFile(FileHelper.ConvertToJson<T>(obj), fileName, true);
         }
 
         // The queued work runs even when syncSaveing is true, so the value is stored twice in the
         // old file.
-        queue.QueueWork(WriteToFilee<T>, new WriteToFileData(fileName, obj));
+        queue.QueueWork(WriteQueuedToMasterFile<T>, new WriteToFileData(fileName, obj));
 
         FileSerializer.Serialize(obj, (serializedResult) =>
         {
@@ -43,20 +42,20 @@ public static class EzSaverExtension
     /// <summary>
     /// Runs on the queue; arg.Arg must be a WriteToFileData or the casts throw.
     /// </summary>
-    private static void WriteToFilee<T>(object Data)
+    private static void WriteQueuedToMasterFile<T>(object workItem)
     {
-        WorkItemArg arg = (WorkItemArg)Data;
-        WriteToFileData FileData = (WriteToFileData)arg.Arg;
+        WorkItemArg arg = (WorkItemArg)workItem;
+        WriteToFileData fileData = (WriteToFileData)arg.Arg;
         try
         {
-            FileHelper.WriteToMasterFile(FileHelper.ConvertToJson<T>(FileData.obj), FileData.fileName);
+            FileHelper.WriteToMasterFile(FileHelper.ConvertToJson<T>(fileData.obj), fileData.fileName);
         }
         catch (DirectoryNotFoundException)
         {
             // Only the first write is retried after creating the folder; a second failure escapes
             // this handler.
             Directory.CreateDirectory(FileHelper.DataPath);
-            FileHelper.WriteToMasterFile(FileHelper.ConvertToJson<T>(FileData.obj), FileData.fileName);
+            FileHelper.WriteToMasterFile(FileHelper.ConvertToJson<T>(fileData.obj), fileData.fileName);
         }
         catch (System.Exception ex)
         {
@@ -65,26 +64,26 @@ public static class EzSaverExtension
     }
 
     /// <summary>
-    /// Reads the new store into t, but the value returned always comes from the old master file, so
-    /// t only matters for its side effects and logging.
+    /// Reads the new store into newResult, but the value returned always comes from the old master
+    /// file, so newResult only matters for its side effects and logging.
     /// </summary>
     public static T ReadFromFile<T>(this IEzSaver myInterface, string fileName) where T : new()
     {
         // For reference types default is null, so a new T is built; value types keep default.
-        T t = default(T) == null ? new T() : default(T);
+        T newResult = default(T) == null ? new T() : default(T);
 
         try
         {
-            t = FileSerializer.Deserialize<T>(FileHelperNew.GetString(fileName));
+            newResult = FileSerializer.Deserialize<T>(FileHelperNew.GetString(fileName));
         }
         catch (System.Collections.Generic.KeyNotFoundException)
         {
-            t = default(T) == null ? new T() : default(T);
+            newResult = default(T) == null ? new T() : default(T);
         }
         catch (System.Exception ex) 
         {
             Debug.LogError("Should not happend: " + ex.Message);
-            t = default(T) == null ? new T() : default(T);
+            newResult = default(T) == null ? new T() : default(T);
         }
 
         T oldResult;
