@@ -58,11 +58,11 @@ public class FileHelper
     /// </summary>
     static FileHelper()
     {
-        Newtonsoft.Json.JsonSerializerSettings s = new Newtonsoft.Json.JsonSerializerSettings();
-        s.Converters.Add(new safeIntConverter());
-        s.Converters.Add(new safeFloatConverter());
-        s.DateFormatHandling = Newtonsoft.Json.DateFormatHandling.IsoDateFormat;
-        setting = s;
+        Newtonsoft.Json.JsonSerializerSettings settings = new Newtonsoft.Json.JsonSerializerSettings();
+        settings.Converters.Add(new safeIntConverter());
+        settings.Converters.Add(new safeFloatConverter());
+        settings.DateFormatHandling = Newtonsoft.Json.DateFormatHandling.IsoDateFormat;
+        setting = settings;
     }
 
     /// <summary>
@@ -80,7 +80,7 @@ public class FileHelper
 
             HttpWebRequestSender.Instance.StartCoroutine(WaiteForDataToSendToServer());
 
-            Thread t = new Thread(() =>
+            Thread thread = new Thread(() =>
             {
                 // The master file is loaded before SubFiles is read; a load that throws ends the
                 // sync, so a later one can run.
@@ -95,7 +95,7 @@ public class FileHelper
                     Debug.LogError(ex.Message);
                 }
             });
-            t.Start();
+            thread.Start();
         }
     }
 
@@ -124,24 +124,24 @@ public class FileHelper
         }
     }
 
-    private static void SynkFileWithServerAsynk<T, U>(Dictionary<string, string> dic)
+    private static void SynkFileWithServerAsynk<T, U>(Dictionary<string, string> entries)
     {
-        Dictionary<string, string> d = new Dictionary<string, string>();
+        Dictionary<string, string> toUpload = new Dictionary<string, string>();
 
         InitalizeMasterFileIfNeeded();
         try
         {
-            foreach (KeyValuePair<string, string> kv in dic)
+            foreach (KeyValuePair<string, string> kv in entries)
             {
                 // Keys listed here stay local and are never uploaded.
                 if (kv.Key != "serverKey.data" && kv.Key != "PaymentBackUps" && kv.Key != "PriceList.data" && 
                     kv.Key != "News.data" && kv.Key != "NewNews.data" && kv.Key != "Achivements.data")
-                    d[kv.Key] = kv.Value;
+                    toUpload[kv.Key] = kv.Value;
             }
 
-            if (d.Count > 0)
+            if (toUpload.Count > 0)
             {
-                dataToServer = Newtonsoft.Json.JsonConvert.SerializeObject(d);
+                dataToServer = Newtonsoft.Json.JsonConvert.SerializeObject(toUpload);
                 isDataReady = true;
             }
             else
@@ -167,12 +167,12 @@ public class FileHelper
         {
             try
             {
-                Dictionary<string, string> d = JsonConvert.DeserializeObject<Dictionary<string, string>>(Data.Response);
-                if (d != null && d.ContainsKey("file"))
+                Dictionary<string, string> reply = JsonConvert.DeserializeObject<Dictionary<string, string>>(Data.Response);
+                if (reply != null && reply.ContainsKey("file"))
                 {
-                    if (d["file"].Length > 0)
+                    if (reply["file"].Length > 0)
                     {
-                        ReWriteMasterFile(d["file"]);
+                        ReWriteMasterFile(reply["file"]);
                     }
                 }
             }
@@ -327,9 +327,9 @@ public class FileHelper
         {
             // Encryption runs under SubFiles' own access, and only the disk write takes
             // MasterFileLock.
-            SubFiles.DoProccess((temp)=>
+            SubFiles.DoProccess((entries)=>
             {
-                byte[] toSave = SecurityHelper.Encrypt(System.Text.Encoding.Unicode.GetBytes(ConvertToJson<Dictionary<string, string>>(temp)), GameManager.Instance.UserName + 2911.ToString());
+                byte[] toSave = SecurityHelper.Encrypt(System.Text.Encoding.Unicode.GetBytes(ConvertToJson<Dictionary<string, string>>(entries)), GameManager.Instance.UserName + 2911.ToString());
                 lock (MasterFileLock)
                 {
                     WriteToFile(toSave, MasterFileName);

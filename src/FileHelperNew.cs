@@ -57,9 +57,9 @@ public class FileHelperNew
         SubFiles[key] = data;
 
         Dictionary<string, string> toSave = new Dictionary<string, string>();
-        SubFiles.DoProccess((temp)=>
+        SubFiles.DoProccess((entries)=>
         {
-            foreach (var pair in temp)
+            foreach (var pair in entries)
             {
                 toSave[pair.Key] = pair.Value;
             }
@@ -121,10 +121,10 @@ public class FileHelperNew
                 if (FileExists(MasterFileName))
                 {
                     byte[] buffer = SecurityHelper.Decrypt(ReadFromFile(MasterFileName), GameManager.Instance.UserName + 2911.ToString());
-                    string dataSTR = System.Text.Encoding.UTF8.GetString(buffer);
+                    string json = System.Text.Encoding.UTF8.GetString(buffer);
                         Debug.LogWarning("new save: file loaded successfully: ");
                     if (buffer.Length > 0)
-                        SubFiles = new SafeDictionary<string, string>((Dictionary<string, string>)JsonConvert.DeserializeObject<Dictionary<string, string>>(dataSTR));
+                        SubFiles = new SafeDictionary<string, string>(JsonConvert.DeserializeObject<Dictionary<string, string>>(json));
 
                     else
                         SubFiles = new SafeDictionary<string, string>();
