@@ -48,28 +48,26 @@ public class FileSerializer {
 
 
     // ------------------ Serializer -----------------------
-    public static void Serialize(object d, System.Action<object> OnComplete){
-        queue.QueueWork(SerializeAsync, d, OnComplete);
+    public static void Serialize(object obj, System.Action<object> OnComplete){
+        queue.QueueWork(SerializeAsync, obj, OnComplete);
     }
     static void SerializeAsync(object data){
-        WorkItemArg w = (WorkItemArg)data;
-        string result = ConvertToJson(w.Arg);   
-        w.Result = result;
+        WorkItemArg workItem = (WorkItemArg)data;
+        workItem.Result = ConvertToJson(workItem.Arg);
     }
   
     // ----------------- De-serializer ---------------------
-    public static void DeserializeAsync<T>(string d, System.Action<object> OnComplete){
-        queue.QueueWork(m_Deserialize, new DesrializeArg(){myType = typeof(T), data=d}, OnComplete);
+    public static void DeserializeAsync<T>(string json, System.Action<object> OnComplete){
+        queue.QueueWork(DeserializeQueued, new DesrializeArg(){myType = typeof(T), data=json}, OnComplete);
     }
-    public static T Deserialize<T>(string d)
+    public static T Deserialize<T>(string json)
     {
-        return (T)ConvertFromJson(d, typeof(T));
+        return (T)ConvertFromJson(json, typeof(T));
     }
-    static void m_Deserialize(object data){
-        WorkItemArg w = (WorkItemArg) data;
-        DesrializeArg d = (DesrializeArg)w.Arg;
-        object result = ConvertFromJson(d.data, d.myType);
-        w.Result = result;
+    static void DeserializeQueued(object data){
+        WorkItemArg workItem = (WorkItemArg) data;
+        DesrializeArg arg = (DesrializeArg)workItem.Arg;
+        workItem.Result = ConvertFromJson(arg.data, arg.myType);
     }
 
     public static string ConvertToJson(object obj){
