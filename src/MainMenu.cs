@@ -53,16 +53,16 @@ public class MainMenu : MonoBehaviour
             {
                 return;
             }
-            Dictionary<string, string> rp = JsonConvert.DeserializeObject<Dictionary<string, string>>(Data.Response);
-            if (rp.ContainsKey("Show") && Boolean.Parse(rp["Show"]) )
+            Dictionary<string, string> reply = JsonConvert.DeserializeObject<Dictionary<string, string>>(Data.Response);
+            if (reply.ContainsKey("Show") && Boolean.Parse(reply["Show"]) )
             {
                 
-                GameObject text = StarCar.transform.Find("Car pack/Label").gameObject;
+                GameObject label = StarCar.transform.Find("Car pack/Label").gameObject;
                 GameObject photo = StarCar.transform.Find("Car pack").gameObject;
                 // Assumes "photo", "text" and "give" are present whenever Show is true; a missing
                 // key throws.
-                string ph = rp["photo"];
-                if (ph == "peikan")
+                string photoName = reply["photo"];
+                if (photoName == "peikan")
                 {
                     photo.GetComponent<UITexture>().mainTexture = this.Peikan;
                 }
@@ -70,10 +70,10 @@ public class MainMenu : MonoBehaviour
                 {
                     photo.GetComponent<UITexture>().mainTexture = this.Norouz;
                 }
-                text.GetComponent<UILabel>().text = rp["text"];
+                label.GetComponent<UILabel>().text = reply["text"];
                 StarCar.gameObject.SetActive(true);
                 // A give value of "true" makes rating award a car instead of only marking rated.
-                if (rp["give"] == "true")
+                if (reply["give"] == "true")
                 {
                     this.Give = true;
                 }
@@ -91,25 +91,25 @@ public class MainMenu : MonoBehaviour
 
         if (Data.StatusCode == System.Net.HttpStatusCode.OK)
         {
-            Dictionary<string, string> rp = JsonConvert.DeserializeObject<Dictionary<string, string>>(Data.Response);
+            Dictionary<string, string> reply = JsonConvert.DeserializeObject<Dictionary<string, string>>(Data.Response);
             
-            if (rp.ContainsKey("banned"))
+            if (reply.ContainsKey("banned"))
             {
-                ShowBannedPop(rp["banned"]);
+                ShowBannedPop(reply["banned"]);
             }
 
             GCMAgent.RefreshTokenValidation();
         }
     }
 
-    public void ShowBannedPop(string mes)
+    public void ShowBannedPop(string message)
     {
         if (this == null)
         {
             return;
         }
-        UILabel text = this.BannedPop.transform.Find("MenuBGSprite/Label").GetComponent<UILabel>();
-        text.text = mes;
+        UILabel label = this.BannedPop.transform.Find("MenuBGSprite/Label").GetComponent<UILabel>();
+        label.text = message;
         this.BannedPop.SetActive(true);
     }
 
@@ -177,10 +177,10 @@ public class MainMenu : MonoBehaviour
         // Opens the store app through an Android intent; if that throws, for example outside
         // Android, the web page is opened.
         try{
-            AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
-            AndroidJavaClass UriClass = new AndroidJavaClass("android.net.Uri");
-            AndroidJavaObject uriObject = UriClass.CallStatic<AndroidJavaObject>("parse", "bazaar://details?id=" + packageName);
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+            AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
+            AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
+            AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("parse", "bazaar://details?id=" + packageName);
             AndroidJavaObject intentObject = new AndroidJavaObject("android.content.Intent", "android.intent.action.EDIT", uriObject);
             currentActivity.Call("startActivity", intentObject);
         }catch{
@@ -201,8 +201,8 @@ public class MainMenu : MonoBehaviour
     
     private void AndroidShare(string Subject, string Text, string ChooserTitle)
     {
-        AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-        AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
+        AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
         // shareText is called on the current activity with subject, text and chooser title.
         currentActivity.Call("shareText", Subject, Text, ChooserTitle);
     }
