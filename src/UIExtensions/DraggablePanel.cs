@@ -30,11 +30,11 @@ namespace UIExtensions
 
         public void Arrange()
         {
-            Transform CurrentTransfom = null;
-            float CurrentDistance = float.PositiveInfinity;
+            Transform nearestPage = null;
+            float nearestDistance = float.PositiveInfinity;
             // Includes inactive pages; sibling order must match the order of the icons for
             // highlighting to line up.
-            var Pages = GetComponentsInChildren<PageUnit>(true).Select(a => a.transform).ToList();
+            var pages = GetComponentsInChildren<PageUnit>(true).Select(unit => unit.transform).ToList();
             float point = BasePos.x;
 
             if (type == Grid.Type.Vertical)
@@ -47,9 +47,9 @@ namespace UIExtensions
             point -= GetMomentumDist(type == Grid.Type.Horizontal ? view.currentMomentum.x : view.currentMomentum.y, view.momentumAmount);
 
 
-            for (int i = 0; i < Pages.Count; i++)
+            for (int i = 0; i < pages.Count; i++)
             {
-                var page = Pages[i];
+                var page = pages[i];
 
                 float dist;
 
@@ -62,20 +62,20 @@ namespace UIExtensions
                     dist = Mathf.Abs(page.position.y - point);
                 }
 
-                if (dist < CurrentDistance)
+                if (dist < nearestDistance)
                 {
-                    CurrentDistance = dist;
-                    CurrentTransfom = page;
+                    nearestDistance = dist;
+                    nearestPage = page;
                 }
             }
-            if (CurrentTransfom != null)
+            if (nearestPage != null)
             {
 
                 // Adds a new CenterOnScrollView every time it is called; that component does the
                 // snapping.
-                CurrentTransfom.gameObject.AddComponent<CenterOnScrollView>().SetToCenter();
-                UpdateIcons(CurrentTransfom.GetSiblingIndex());
-                OnSeenObj(CurrentTransfom.gameObject);
+                nearestPage.gameObject.AddComponent<CenterOnScrollView>().SetToCenter();
+                UpdateIcons(nearestPage.GetSiblingIndex());
+                OnSeenObj(nearestPage.gameObject);
             }
         }
 
@@ -96,18 +96,18 @@ namespace UIExtensions
             icons.Clear();
 
 
-            var Pages = GetComponentsInChildren<PageUnit>(true).Select(a => a.transform).ToList();
+            var pages = GetComponentsInChildren<PageUnit>(true).Select(unit => unit.transform).ToList();
 
-            for (int i = 0; i < Pages.Count; i++)
+            for (int i = 0; i < pages.Count; i++)
             {
-                GameObject obj = (GameObject)Instantiate(Icon);
+                GameObject icon = Instantiate(Icon);
 
-                obj.transform.SetParent(PageIconsGrid.transform);
+                icon.transform.SetParent(PageIconsGrid.transform);
 
                 // Resets scale after parenting, since SetParent keeps the world scale.
-                obj.transform.localScale = Vector3.one;
+                icon.transform.localScale = Vector3.one;
 
-                icons.Add(obj.GetComponent<UISprite>());
+                icons.Add(icon.GetComponent<UISprite>());
             }
 
             PageIconsGrid.Reposition();

@@ -60,17 +60,17 @@ namespace UIExtensions
 
             // Keeps the old positions, then lays out the grid to get the targets, then moves each
             // widget back to start its tween from the old spot.
-            var pos = new Vector3[widgets.Count];
+            var oldPositions = new Vector3[widgets.Count];
             for (int i = 0; i < widgets.Count; i++)
             {
-                pos[i] = widgets[i].transform.localPosition;
+                oldPositions[i] = widgets[i].transform.localPosition;
             }
 
             RepositionWithoutUpdate();
             for (int i = 0; i < widgets.Count; i++)
             {
-                CoroutineAgent.StartCoroutine(AnimatePos(LerpTime, pos[i], widgets[i].transform.localPosition, widgets[i].transform));
-                widgets[i].transform.localPosition = pos[i];
+                CoroutineAgent.StartCoroutine(AnimatePos(LerpTime, oldPositions[i], widgets[i].transform.localPosition, widgets[i].transform));
+                widgets[i].transform.localPosition = oldPositions[i];
             }
         }
 
@@ -79,25 +79,25 @@ namespace UIExtensions
         {
             if (type == Type.Horizontal)
             {
-                var Width = GetWidth();
+                var width = GetWidth();
                 // The Center anchor starts at -total/2 so the row is centred on the origin. For
                 // example a width of 100 starts at -50.
-                var cur = -(Width / 2);
+                var cur = -(width / 2);
 
                 if (anchor == Anchor.Min)
                     cur = 0;
                 else if (anchor == Anchor.Max)
-                    cur = -Width;
+                    cur = -width;
 
                 for (int i = 0; i < widgets.Count; i++)
                 {
                     // Assumes every child has a UIWidget; a child without one shifts GetChild(i)
                     // out of line with widgets[i].
-                    var tr = transform.GetChild(i);
+                    var child = transform.GetChild(i);
                     var widget = widgets[i];
                     // The step uses the bounds including its children, as GetWidth does.
                     var bounds = widget.GetWholeBounds(transform);
-                    tr.localPosition = new Vector3(cur + bounds.extents.x, 0, 0);
+                    child.localPosition = new Vector3(cur + bounds.extents.x, 0, 0);
 
                     cur += bounds.size.x + Spacing;
                 }
@@ -105,21 +105,21 @@ namespace UIExtensions
 
             else if (type == Type.Vertical)
             {
-                var Height = GetHeight();
-                Debug.Log(Height);
-                var cur = -(Height / 2);
+                var height = GetHeight();
+                Debug.Log(height);
+                var cur = -(height / 2);
 
                 if (anchor == Anchor.Min)
                     cur = 0;
                 else if (anchor == Anchor.Max)
-                    cur = -Height;
+                    cur = -height;
 
                 for (int i = 0; i < widgets.Count; i++)
                 {
-                    var tr = transform.GetChild(i);
+                    var child = transform.GetChild(i);
                     var widget = widgets[i];
                     var bounds = widget.GetWholeBounds(transform);
-                    tr.localPosition = new Vector3(0, cur + bounds.extents.y, 0);
+                    child.localPosition = new Vector3(0, cur + bounds.extents.y, 0);
 
 
                     cur += bounds.size.y + Spacing;
@@ -166,16 +166,16 @@ namespace UIExtensions
             int count = transform.childCount;
             for (int i = 0; i < count; i++)
             {
-                var Child = transform.GetChild(i);
-                var wid = Child.GetComponent<UIWidget>();
-                if (wid)
+                var child = transform.GetChild(i);
+                var widget = child.GetComponent<UIWidget>();
+                if (widget)
                 {
-                    widgets.Add(wid);
+                    widgets.Add(widget);
                 }
             }
         }
 
-        IEnumerator AnimatePos(float LerpTime, Vector3 a, Vector3 b, Transform targetTransform)
+        IEnumerator AnimatePos(float LerpTime, Vector3 from, Vector3 to, Transform targetTransform)
         {
             float t = 0;
 
@@ -185,7 +185,7 @@ namespace UIExtensions
                 if (!targetTransform)
                     break;
 
-                targetTransform.localPosition = Vector3.Lerp(a, b, t);
+                targetTransform.localPosition = Vector3.Lerp(from, to, t);
 
                 // A LerpTime of zero makes t infinite on the first step, which then jumps straight
                 // to the final position.
@@ -199,7 +199,7 @@ namespace UIExtensions
             // Snaps to the exact target, since t can pass 1 before the loop ends.
             if (targetTransform)
             {
-                targetTransform.localPosition = b;
+                targetTransform.localPosition = to;
             }
         }
 

@@ -18,9 +18,9 @@ namespace UIExtensions
         /// <summary>
         /// Snaps to the nearest page when the press is released.
         /// </summary>
-        void OnPress(bool isDows)
+        void OnPress(bool isDown)
         {
-            if (!isDows)
+            if (!isDown)
             {
                 draggable.Arrange();
             }
