@@ -19,14 +19,14 @@ public class CenterOnScrollView : MonoBehaviour
 		}
 		else if(panel != null && panel.clipping != UIDrawCall.Clipping.None)
 		{
-			UIScrollView sv = panel.GetComponent<UIScrollView>();
+			UIScrollView scrollView = panel.GetComponent<UIScrollView>();
 			Vector3 offset = -panel.cachedTransform.InverseTransformPoint(transform.position);
 
-			if(!sv.canMoveHorizontally)
+			if(!scrollView.canMoveHorizontally)
 			{
 				offset.x = panel.cachedTransform.localPosition.x;
 			}
-			if(!sv.canMoveVertically)
+			if(!scrollView.canMoveVertically)
 			{
 				offset.y = panel.cachedTransform.localPosition.y;
 			}

@@ -15,10 +15,10 @@ public class FontOverLocalization : MonoBehaviour
 		{
 			// Matches Localization.language exactly; with no match the label keeps its current
 			// font.
-			FontOverLocalizationData temp = data.FirstOrDefault(q => q.Language == Localization.language);
+			FontOverLocalizationData match = data.FirstOrDefault(q => q.Language == Localization.language);
 
-			if(temp != null)
-			GetComponent<UILabel>().trueTypeFont = temp.font;
+			if(match != null)
+			GetComponent<UILabel>().trueTypeFont = match.font;
 		}
 	}
 }

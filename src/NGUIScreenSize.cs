@@ -9,27 +9,27 @@ public class NGUIScreenSize {
     /// </summary>
     public static NGUIDisplaySize GetSize(UIRoot Root)
     {
-        var NewRes = (float)Root.activeHeight / (float)Screen.height;
+        var scale = (float)Root.activeHeight / (float)Screen.height;
         return new NGUIDisplaySize()
         {
-            width = Mathf.CeilToInt(Screen.width * NewRes),
-            height = Mathf.CeilToInt(Screen.height * NewRes)
+            width = Mathf.CeilToInt(Screen.width * scale),
+            height = Mathf.CeilToInt(Screen.height * scale)
         };
     }
 
     /// <summary>
-    /// Maps screen pixels to UIRoot coordinates centred on 0, and depth is dropped. Size.width/2 is
+    /// Maps screen pixels to UIRoot coordinates centred on 0, and depth is dropped. size.width/2 is
     /// integer division, so a width of 961 maps to ±480.
     /// </summary>
     public static Vector3 WorldToScreenPoint(UIRoot Root,Camera Cam,Vector3 WorldPoint)
     {
-        var Size = GetSize(Root);
-        var NewWorld = Cam.WorldToScreenPoint(WorldPoint);
-        Vector3 Result;
-        Result.x = MathHelper.ToNewRange(NewWorld.x, 0, Screen.width,-Size.width/2,Size.width/2);
-        Result.y = MathHelper.ToNewRange(NewWorld.y, 0, Screen.height, -Size.height / 2, Size.height / 2);
-        Result.z = 0;
+        var size = GetSize(Root);
+        var screenPoint = Cam.WorldToScreenPoint(WorldPoint);
+        Vector3 result;
+        result.x = MathHelper.ToNewRange(screenPoint.x, 0, Screen.width,-size.width/2,size.width/2);
+        result.y = MathHelper.ToNewRange(screenPoint.y, 0, Screen.height, -size.height / 2, size.height / 2);
+        result.z = 0;
 
-        return Result;
+        return result;
     }
 }

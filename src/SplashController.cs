@@ -29,14 +29,14 @@ public class SplashController : MonoBehaviour
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		alpha = GetComponentInChildren<AnimatedAlpha>();
 		
-		float w = 0;
+		float blend = 0;
 		alpha.alpha = 0;
-		while (w < 1)
+		while (blend < 1)
 		{
-			// Lerping from the current alpha with a growing w eases in, over about 2 s at 0.5 per
+			// Lerping from the current alpha with a growing blend eases in, over about 2 s at 0.5 per
 			// second.
-			alpha.alpha = Mathf.Lerp(alpha.alpha, 1, w);
-			w += Time.deltaTime * 0.5f;
+			alpha.alpha = Mathf.Lerp(alpha.alpha, 1, blend);
+			blend += Time.deltaTime * 0.5f;
 			yield return null;
 		}
 		alpha.alpha = 1;

@@ -17,14 +17,14 @@ public static class UIHelpers
         for (int i = 0; i < widget.transform.childCount; i++)
         {
             Transform child = widget.transform.GetChild(i);
-            var wid = child.GetComponent<UIWidget>();
+            var childWidget = child.GetComponent<UIWidget>();
 
-            if (wid)
+            if (childWidget)
             {
-                var temp = GetWholeBounds(wid, RelativeTransform);
+                var childBounds = GetWholeBounds(childWidget, RelativeTransform);
 
-                max = Vector3.Max(max, temp.max);
-                min = Vector3.Min(min, temp.min);
+                max = Vector3.Max(max, childBounds.max);
+                min = Vector3.Min(min, childBounds.min);
             }
         }
 

@@ -16,9 +16,9 @@ public class runTextester : MonoBehaviour {
     IEnumerator Load()
     {
         yield return new WaitForSeconds(1);
-        runTex.LoadAsync((Texture2D Tex) =>
+        runTex.LoadAsync((Texture2D texture) =>
         {
-            tex.mainTexture = Tex;
+            tex.mainTexture = texture;
         });
     }
 }
