@@ -25,8 +25,7 @@ public static class MathHelper
         int g = Mathf.RoundToInt(color.g * 255);
         int b = Mathf.RoundToInt(color.b * 255);
 
-        int color32 = (r << 16) + (g << 8) + (b);
-        return color32;
+        return (r << 16) + (g << 8) + (b);
     }
 
     /// <summary>
@@ -35,9 +34,9 @@ public static class MathHelper
     /// </summary>
     public static Color GetAvgColor(Texture2D img, params Color[] colors)
     {
-        var avg = img.GetPixels32();
+        var pixels = img.GetPixels32();
 
-        int length = avg.Length;
+        int length = pixels.Length;
 
         float r = 0;
         float g = 0;
@@ -47,23 +46,23 @@ public static class MathHelper
         {
             length--;
 
-            r += avg[length].r;
-            g += avg[length].g;
-            b += avg[length].b;
+            r += pixels[length].r;
+            g += pixels[length].g;
+            b += pixels[length].b;
 
         } while (length > 0);
 
-        length = avg.Length;
+        length = pixels.Length;
 
-        Color col1 = new Color32((byte)(r / length), (byte)(g / length), (byte)(b / length), 0);
+        Color imageAvg = new Color32((byte)(r / length), (byte)(g / length), (byte)(b / length), 0);
 
         if (colors.Length > 0)
         {
-            Color col2 = GetColorsAvg(colors);
-            return (col1 + col2) * .5f;
+            Color colorsAvg = GetColorsAvg(colors);
+            return (imageAvg + colorsAvg) * .5f;
         }
 
-        return col1;
+        return imageAvg;
     }
 
     public static Color GetColorsAvg(params Color[] colors)
@@ -95,9 +94,7 @@ public static class MathHelper
     /// </summary>
     public static float ToNewRange(float OldValue, float OldMin, float OldMax, float NewMin, float NewMax)
     {
-        float NewValue = (OldValue - OldMin) * (NewMax - NewMin) / (OldMax - OldMin) + NewMin;
-
-        return NewValue;
+        return (OldValue - OldMin) * (NewMax - NewMin) / (OldMax - OldMin) + NewMin;
     }
 
     /// <summary>
@@ -192,20 +189,20 @@ public static class MathHelper
     public static Vector3 IntersectionPointXZ(Vector3 v1Pos, Vector3 v1Dir,
                                 Vector3 v2Pos, Vector3 v2Dir)
     {
-        Vector3 buffer;
-        buffer.x = v2Pos.x - v1Pos.x;
-        buffer.z = v2Pos.z - v1Pos.z;
-        buffer.y = 0f;
+        Vector3 offset;
+        offset.x = v2Pos.x - v1Pos.x;
+        offset.z = v2Pos.z - v1Pos.z;
+        offset.y = 0f;
 
-        var a = PerpProductXZ(buffer, v2Dir);
+        var a = PerpProductXZ(offset, v2Dir);
         var b = PerpProductXZ(v1Dir, v2Dir);
 
         var t = a / b;
-        Vector3 resault;
-        resault.x = v1Pos.x + v1Dir.x * t;
-        resault.z = v1Pos.z + v1Dir.z * t;
-        resault.y = 0f;
-        return resault;
+        Vector3 result;
+        result.x = v1Pos.x + v1Dir.x * t;
+        result.z = v1Pos.z + v1Dir.z * t;
+        result.y = 0f;
+        return result;
 
     }
 
@@ -229,26 +226,26 @@ public static class MathHelper
         float high = 1;
         float low = 0;
 
-        float condition;
+        float value;
         float maxValue = expectedValue + Mathf.Abs(maxDistanceFromExpectedValue);
         float minValue = expectedValue - Mathf.Abs(maxDistanceFromExpectedValue);
 
         do
         {
             mid = (high + low) *.5f;
-            condition = (curve.Evaluate(mid) * CurveMultipler);
-            if (condition <= maxValue && condition >= minValue) return mid;
-            if (condition < expectedValue)
+            value = (curve.Evaluate(mid) * CurveMultipler);
+            if (value <= maxValue && value >= minValue) return mid;
+            if (value < expectedValue)
             {
                 low = mid;
             }
-            else if (condition > expectedValue)
+            else if (value > expectedValue)
             {
                 high = mid;
             }
             iterationCount--;
         } while (iterationCount != 0);
-        Debug.LogError("Can not find Value closect is: " + condition);
+        Debug.LogError("Can not find Value closect is: " + value);
 
         return float.NaN;
     }
@@ -258,15 +255,15 @@ public static class MathHelper
     /// </summary>
     public static float MaxValue(params float[] values)
     {
-        float correntvalue = values[0];
+        float largest = values[0];
         if (values.Length > 1)
         {
             for (int i = 1; i < values.Length; i++)
             {
-                if (Mathf.Abs(correntvalue) < Mathf.Abs(values[i])) correntvalue = values[i];
+                if (Mathf.Abs(largest) < Mathf.Abs(values[i])) largest = values[i];
             }
         }
-        return correntvalue;
+        return largest;
     }
 
     /// <summary>
@@ -275,10 +272,10 @@ public static class MathHelper
     /// </summary>
     public static void RotateInOtherSpace(this Transform target, float x, float y, float z, Transform space)
     {
-        Vector3 ax = space.TransformVector(Vector3.up);
-        Vector3 ay = space.TransformVector(Vector3.right);
-        Vector3 az = space.TransformVector(Vector3.forward);
-        target.rotation = Quaternion.AngleAxis(z, az) * Quaternion.AngleAxis(x, ay) * Quaternion.AngleAxis(y, ax) * target.rotation;
+        Vector3 up = space.TransformVector(Vector3.up);
+        Vector3 right = space.TransformVector(Vector3.right);
+        Vector3 forward = space.TransformVector(Vector3.forward);
+        target.rotation = Quaternion.AngleAxis(z, forward) * Quaternion.AngleAxis(x, right) * Quaternion.AngleAxis(y, up) * target.rotation;
     }
 
     public static Vector3 AbsVector(Vector3 vector3)
