@@ -27,10 +27,10 @@ public class MeshCombiner : MonoBehaviour
 
     public static void ResolveGameObject(GameObject obj)
     {
-        Dictionary<Material, MeshDataHolder> list = new Dictionary<Material, MeshDataHolder>();
+        Dictionary<Material, MeshDataHolder> holders = new Dictionary<Material, MeshDataHolder>();
 
-        Stopwatch st = new Stopwatch();
-        st.Start();
+        Stopwatch stopwatch = new Stopwatch();
+        stopwatch.Start();
 
         // Inactive children are not collected and keep their own meshes.
         var meshList = new List<MeshRenderer>(obj.GetComponentsInChildren<MeshRenderer>());
@@ -47,9 +47,9 @@ public class MeshCombiner : MonoBehaviour
 
             if (item.sharedMaterial == null) continue;
 
-            var mesh = item.GetComponent<MeshFilter>();
+            var meshFilter = item.GetComponent<MeshFilter>();
 
-            if (mesh == null || mesh.mesh == null)
+            if (meshFilter == null || meshFilter.mesh == null)
             {
                 Debug.LogWarning(item.name + " has no meshfilter or mesh is null");
                 continue;
@@ -57,61 +57,61 @@ public class MeshCombiner : MonoBehaviour
 
             // The first renderer with a mesh per material becomes the head, and all others are
             // expressed in its local space.
-            if (!list.ContainsKey(item.sharedMaterial))
+            if (!holders.ContainsKey(item.sharedMaterial))
             {
-                list.Add(item.sharedMaterial, new MeshDataHolder() { head = item.transform});
+                holders.Add(item.sharedMaterial, new MeshDataHolder() { head = item.transform});
             }
 
             // The implicit conversion to MeshData copies the mesh arrays, so it must run before
             // the DestroyImmediate below.
-            list[item.sharedMaterial].meshdataList.Add(mesh);
+            holders[item.sharedMaterial].meshdataList.Add(meshFilter);
 
             var relativeMatrix = Matrix4x4.identity;
 
             // The head keeps the identity matrix, so its own vertices stay in place.
-            if (item.transform != list[item.sharedMaterial].head)
+            if (item.transform != holders[item.sharedMaterial].head)
             {
                 // Item local space to world space, then world space into the head's local space.
-                relativeMatrix = list[item.sharedMaterial].head.worldToLocalMatrix * item.transform.localToWorldMatrix;
+                relativeMatrix = holders[item.sharedMaterial].head.worldToLocalMatrix * item.transform.localToWorldMatrix;
             }
 
-            list[item.sharedMaterial].combineList.Add(new CombineInstance()
+            holders[item.sharedMaterial].combineList.Add(new CombineInstance()
             {
-                mesh = mesh.mesh,
+                mesh = meshFilter.mesh,
                 transform = relativeMatrix,
             });
 
 
             // Removing the original filter and renderer stops the geometry being drawn twice. It
             // also frees the head's slots, so AddComponent below works.
-            DestroyImmediate(mesh);
+            DestroyImmediate(meshFilter);
             DestroyImmediate(item);
 
         }
 
-        foreach (var item in list)
+        foreach (var item in holders)
         {
-            GameObject me = item.Value.head.gameObject;
-            MeshFilter filter = me.AddComponent<MeshFilter>();
-            MeshRenderer rend = me.AddComponent<MeshRenderer>();
+            GameObject head = item.Value.head.gameObject;
+            MeshFilter filter = head.AddComponent<MeshFilter>();
+            MeshRenderer meshRenderer = head.AddComponent<MeshRenderer>();
             // Merges into a single submesh and applies each transform. The new filter's mesh
             // starts empty.
             filter.mesh.CombineMeshes(item.Value.combineList.ToArray(), true, true);
-            rend.sharedMaterial = item.Key;
+            meshRenderer.sharedMaterial = item.Key;
 
         }
 
-        st.Stop();
-        print(st.ElapsedMilliseconds + " " + st.ElapsedTicks);
+        stopwatch.Stop();
+        print(stopwatch.ElapsedMilliseconds + " " + stopwatch.ElapsedTicks);
     }
 
     private static void RemoveExceptions(List<MeshRenderer> list)
     {
-        list.RemoveAll((p) =>
+        list.RemoveAll((renderer) =>
         {
             for (int i = 0; i < Exceptions.Length; i++)
             {
-                if (ContainInSelfOrParents(Exceptions[i], p.transform))
+                if (ContainInSelfOrParents(Exceptions[i], renderer.transform))
                 {
                     return true;
                 }
@@ -189,30 +189,30 @@ public class MeshCombiner : MonoBehaviour
         // New mesh variable
         Mesh mesh = new Mesh();
 
-        int _vertexCount = 0;
-        int _indecesCount = 0;
+        int vertexCount = 0;
+        int indexCount = 0;
 
         for (int i = 0; i < meshes.Count; i++)
         {
 
-            _vertexCount += meshes[i].vertexCount;
-            _indecesCount += meshes[i].indices.Length;
+            vertexCount += meshes[i].vertexCount;
+            indexCount += meshes[i].indices.Length;
 
         }
 
         // Pre-allocation of new data objects
-        Vector3[] vertices = new Vector3[_vertexCount];
-        Vector3[] normals = new Vector3[_vertexCount];
-        Vector2[] texcoords = new Vector2[_vertexCount];
-        Vector4[] tangents = new Vector4[_vertexCount];
-        int[] triangles = new int[_indecesCount];
+        Vector3[] vertices = new Vector3[vertexCount];
+        Vector3[] normals = new Vector3[vertexCount];
+        Vector2[] texcoords = new Vector2[vertexCount];
+        Vector4[] tangents = new Vector4[vertexCount];
+        int[] triangles = new int[indexCount];
 
-        Matrix4x4 deafultmatrix = meshes[0].worldToLocalMatrix;
+        Matrix4x4 targetMatrix = meshes[0].worldToLocalMatrix;
 
-        Matrix4x4 worldmatrix;
+        Matrix4x4 worldMatrix;
         Vector3 pos;
         Vector3 attachedNormal;
-        Vector3 attachedtangent;
+        Vector3 attachedTangent;
         int counter = 0;
         int offset = 0;
         int normalCount;
@@ -221,7 +221,7 @@ public class MeshCombiner : MonoBehaviour
         for (int i = 0; i < meshes.Count; i++)
         {
             // Put the local vertex data into world space, then transform it into new mesh's space
-            worldmatrix = meshes[i].localToWorldMatrix;
+            worldMatrix = meshes[i].localToWorldMatrix;
             normalCount = meshes[i].normals.Length;
             tangentCount = meshes[i].tangents.Length;
             texcoordCount = meshes[i].uv.Length;
@@ -229,20 +229,20 @@ public class MeshCombiner : MonoBehaviour
             {
 
 
-                pos = worldmatrix.MultiplyPoint(meshes[i].vertices[j]);
-                vertices[j + offset] = deafultmatrix.MultiplyPoint(pos);
+                pos = worldMatrix.MultiplyPoint(meshes[i].vertices[j]);
+                vertices[j + offset] = targetMatrix.MultiplyPoint(pos);
                 if (normalCount > 0)
                 {
-                    attachedNormal = worldmatrix.MultiplyVector(meshes[i].normals[j]);
-                    normals[j + offset] = deafultmatrix.MultiplyVector(attachedNormal);
+                    attachedNormal = worldMatrix.MultiplyVector(meshes[i].normals[j]);
+                    normals[j + offset] = targetMatrix.MultiplyVector(attachedNormal);
                 }
                 if (texcoordCount > 0) texcoords[j + offset] = meshes[i].uv[j];
 
 
                 if (tangentCount > 0)
                 {
-                    attachedtangent = worldmatrix.MultiplyVector(meshes[i].tangents[j]);
-                    tangents[j + offset] = deafultmatrix.MultiplyVector(attachedtangent);
+                    attachedTangent = worldMatrix.MultiplyVector(meshes[i].tangents[j]);
+                    tangents[j + offset] = targetMatrix.MultiplyVector(attachedTangent);
                 }
             }
 
