@@ -84,20 +84,20 @@ public static class EzSoundMonoBehaviourExtender
         {
             if (fieldInfo.FieldType == typeof(EzSound))
             {
-                EzSound val = (EzSound)fieldInfo.GetValue(myMonoBehaviour);
-                val.myGameObject = myMonoBehaviour.gameObject;
+                EzSound sound = (EzSound)fieldInfo.GetValue(myMonoBehaviour);
+                sound.myGameObject = myMonoBehaviour.gameObject;
                 // Touching Source here creates the AudioSource now rather than on first play.
-                if(val.clips.Length > 0)
-                    val.Source.clip = val.clips[0];
+                if(sound.clips.Length > 0)
+                    sound.Source.clip = sound.clips[0];
             }
             else if (fieldInfo.FieldType == typeof(EzSound[]))
             {
-                EzSound[] val = (EzSound[])fieldInfo.GetValue(myMonoBehaviour);
-                foreach (EzSound e in val)
+                EzSound[] sounds = (EzSound[])fieldInfo.GetValue(myMonoBehaviour);
+                foreach (EzSound sound in sounds)
                 {
-                    e.myGameObject = myMonoBehaviour.gameObject;
-                    if(e.clips.Length > 0)
-                    e.Source.clip = e.clips[0];
+                    sound.myGameObject = myMonoBehaviour.gameObject;
+                    if(sound.clips.Length > 0)
+                    sound.Source.clip = sound.clips[0];
                 }
             }
             

@@ -46,11 +46,11 @@ public class GameManagerAgent : MonoBehaviour
 
     public static EnemyHealthBar CreateHealthBarForObject(EnemyHealth health)
     {
-        GameObject obj = new GameObject("HealthBar");
-        obj.transform.SetParent(health.transform);
-        obj.transform.localPosition = Vector3.up * 2;
-        obj.AddComponent<Slider>();
-        EnemyHealthBar bar = obj.AddComponent<EnemyHealthBar>();
+        GameObject barObject = new GameObject("HealthBar");
+        barObject.transform.SetParent(health.transform);
+        barObject.transform.localPosition = Vector3.up * 2;
+        barObject.AddComponent<Slider>();
+        EnemyHealthBar bar = barObject.AddComponent<EnemyHealthBar>();
         bar.health = health;
         return bar;
     }
@@ -61,25 +61,25 @@ public class GameManagerAgent : MonoBehaviour
     /// </summary>
     public static PosIndicator CreatePositionIndicatorForObject(Transform target)
     {
-        GameObject obj = new GameObject("PosIndicator");
+        GameObject indicatorObject = new GameObject("PosIndicator");
         UIRoot root = FindObjectOfType<UIRoot>();
         if (root != null)
-            obj.transform.SetParent(root.transform);
-        obj.AddComponent<UISprite>();
-        new GameObject("Distance").AddComponent<UILabel>().transform.SetParent(obj.transform);
-        PosIndicator pos = obj.AddComponent<PosIndicator>();
-        pos.GradientSprUp = CreateGradient(obj.transform, "GradientUp");
-        pos.GradientSprDown = CreateGradient(obj.transform, "GradientDown");
-        pos.Me = target;
-        return pos;
+            indicatorObject.transform.SetParent(root.transform);
+        indicatorObject.AddComponent<UISprite>();
+        new GameObject("Distance").AddComponent<UILabel>().transform.SetParent(indicatorObject.transform);
+        PosIndicator indicator = indicatorObject.AddComponent<PosIndicator>();
+        indicator.GradientSprUp = CreateGradient(indicatorObject.transform, "GradientUp");
+        indicator.GradientSprDown = CreateGradient(indicatorObject.transform, "GradientDown");
+        indicator.Me = target;
+        return indicator;
     }
 
     static GameObject CreateGradient(Transform parent, string name)
     {
-        GameObject obj = new GameObject(name);
-        obj.transform.SetParent(parent);
-        obj.AddComponent<UISprite>();
-        obj.AddComponent<TweenColor>();
-        return obj;
+        GameObject gradient = new GameObject(name);
+        gradient.transform.SetParent(parent);
+        gradient.AddComponent<UISprite>();
+        gradient.AddComponent<TweenColor>();
+        return gradient;
     }
 }

@@ -21,14 +21,14 @@ public class QueueWorkItem
 
     public void QueueWork(WaitCallback callback, object arg,Action<object> OnComplete = null)
     {
-        var wargs = new WorkItemArg() { Arg = arg, CB = OnComplete };
-        WorkItemArgManager.SetData(wargs);
+        var workItem = new WorkItemArg() { Arg = arg, CB = OnComplete };
+        WorkItemArgManager.SetData(workItem);
         lock (works)
         {
             works.Enqueue(new Work()
             {
                 callback = callback,
-                parameter = wargs
+                parameter = workItem
             });
             // A thread starts only when this is the sole item: a running thread takes the others,
             // and it decides to end under the same lock.

@@ -10,8 +10,8 @@ class ReflectionHelper
     /// </summary>
     public static string GetVariableName<T>(Expression<Func<T>> expr)
     {
-        var e = (MemberExpression)expr.Body;
-        return e.Member.Name;
+        var member = (MemberExpression)expr.Body;
+        return member.Member.Name;
     }
 
     public static string GetFunctionName<T>(Action<T> method)

@@ -7,13 +7,13 @@ public class WorkItemArgManager : MonoBehaviour
     static bool IsInit = false;
     static WorkItemArgManager instance;
 
-    public static void SetData(WorkItemArg obj)
+    public static void SetData(WorkItemArg workItem)
     {
         Init();
         
-        if (instance && obj.CB != null)
+        if (instance && workItem.CB != null)
         {
-            instance.StartCoroutine(instance.CheckForDone(obj));
+            instance.StartCoroutine(instance.CheckForDone(workItem));
         }
 
     }
@@ -22,18 +22,18 @@ public class WorkItemArgManager : MonoBehaviour
     /// Checks once per frame; a work item whose Result stays null is polled forever, and CB never
     /// runs.
     /// </summary>
-    IEnumerator CheckForDone(WorkItemArg obj)
+    IEnumerator CheckForDone(WorkItemArg workItem)
     {
-        if (obj == null)
+        if (workItem == null)
             yield break;
 
-        while (obj.Result == null)
+        while (workItem.Result == null)
         {
             yield return null;
         }
 
-        if (obj.Result != null && obj.CB != null)
-            obj.CB(obj.Result);
+        if (workItem.Result != null && workItem.CB != null)
+            workItem.CB(workItem.Result);
     }
 
     private static void Init()
