@@ -161,13 +161,13 @@ public class FileHelper
     /// The server may send back a full "file" dictionary; if so it replaces local data and the app
     /// restarts. isSynking is reset and the callback runs for every response, including failures.
     /// </summary>
-    public static void afterSync(HttpPostResponseData Data)
+    public static void afterSync(HttpPostResponseData response)
     {
-        if (Data.StatusCode == System.Net.HttpStatusCode.OK)
+        if (response.StatusCode == System.Net.HttpStatusCode.OK)
         {
             try
             {
-                Dictionary<string, string> reply = JsonConvert.DeserializeObject<Dictionary<string, string>>(Data.Response);
+                Dictionary<string, string> reply = JsonConvert.DeserializeObject<Dictionary<string, string>>(response.Response);
                 if (reply != null && reply.ContainsKey("file"))
                 {
                     if (reply["file"].Length > 0)
@@ -178,12 +178,12 @@ public class FileHelper
             }
             catch (System.Exception ex)
             {
-                LogToServer.Log("FileSynking", ex.Message + " \n " + ex.StackTrace + " \n Data: " + Data.Response);
+                LogToServer.Log("FileSynking", ex.Message + " \n " + ex.StackTrace + " \n Data: " + response.Response);
             }
         }
         isSynking = false;
         // A null callback throws here after isSynking is already reset.
-        SynkDoneCallBack(Data);
+        SynkDoneCallBack(response);
 
     }
 

@@ -43,9 +43,9 @@ public class MainMenu : MonoBehaviour
         UserManager.Instance.SaveToFile(false);
     }
 
-    private void Show5Star(HttpPostResponseData Data)
+    private void Show5Star(HttpPostResponseData response)
     {
-        if (Data.StatusCode == System.Net.HttpStatusCode.OK )
+        if (response.StatusCode == System.Net.HttpStatusCode.OK )
         {
             // The response may arrive after the menu was destroyed; Unity's overloaded null check
             // catches that.
@@ -53,7 +53,7 @@ public class MainMenu : MonoBehaviour
             {
                 return;
             }
-            Dictionary<string, string> reply = JsonConvert.DeserializeObject<Dictionary<string, string>>(Data.Response);
+            Dictionary<string, string> reply = JsonConvert.DeserializeObject<Dictionary<string, string>>(response.Response);
             if (reply.ContainsKey("Show") && Boolean.Parse(reply["Show"]) )
             {
                 
@@ -82,16 +82,16 @@ public class MainMenu : MonoBehaviour
         }
     }
     
-    public void afterSync(HttpPostResponseData Data)
+    public void afterSync(HttpPostResponseData response)
     {
         if (!this)
         {
             return;
         }
 
-        if (Data.StatusCode == System.Net.HttpStatusCode.OK)
+        if (response.StatusCode == System.Net.HttpStatusCode.OK)
         {
-            Dictionary<string, string> reply = JsonConvert.DeserializeObject<Dictionary<string, string>>(Data.Response);
+            Dictionary<string, string> reply = JsonConvert.DeserializeObject<Dictionary<string, string>>(response.Response);
             
             if (reply.ContainsKey("banned"))
             {
