@@ -17,10 +17,10 @@ public class MessageOnVisible : MonoBehaviour {
 	/// this object.
 	/// </summary>
 	protected void Awake () {
-		foreach (MeshRenderer mesh in GetComponentsInChildren<MeshRenderer>()) {
-			if ((mesh.gameObject.GetComponent<RenderListener> () == null)) {
+		foreach (MeshRenderer meshRenderer in GetComponentsInChildren<MeshRenderer>()) {
+			if ((meshRenderer.gameObject.GetComponent<RenderListener> () == null)) {
 				partCount++;
-				RenderListener listener = mesh.gameObject.AddComponent<RenderListener> ();
+				RenderListener listener = meshRenderer.gameObject.AddComponent<RenderListener> ();
 				listener.controller = this;
 			}
 		}
